@@ -1,0 +1,58 @@
+using DRARITEC.Crafties.Manipulation.StatesContainers;
+using UnityEngine;
+
+namespace DRARITEC.Crafties.Manipulation.Controllers
+{
+    using DRARITEC.Crafties.Manipulation.Controllers.PaintedObjects;
+
+    /// <summary>
+    /// A paint roller whose colour lives in a ColorContainer and whose "painted" flag follows the
+    /// "WithColor" state.
+    /// </summary>
+    internal class RollerController : InteractiveObjectController
+    {
+        [SerializeField] private StatesContainer _stateContainer;
+        [SerializeField] private ColorContainer _colorContainer;
+
+        public bool isColored { get; set; }
+
+        public override void Awake()
+        {
+            base.Awake();
+            
+            _stateContainer.StateChanged += StateContainerOnStateChanged;
+        }
+
+        /// <summary>
+        /// Keeps isColored in step with state changes made from outside this class, such as
+        /// clearing.
+        /// </summary>
+        private void StateContainerOnStateChanged()
+        {
+            isColored = _stateContainer.CurrentState == "WithColor";
+        }
+
+        public Color Color
+        {
+            get { return _colorContainer.Color; }
+            set { _colorContainer.Color = value; }
+        }
+
+        public void ChangeColor(Color color)
+        {
+            // The state is only changed when needed, so the change is not repeated when the roller
+            // is already coloured.
+            if (_stateContainer.CurrentState != "WithColor")
+            {
+                _stateContainer.ChangeState("WithColor", true);
+            }
+
+            isColored = true;
+
+            // ApplyColor replaces the roller's colour; it does not mix it.
+            _colorContainer.ApplyColor(color);
+        }
+
+
+    }
+}

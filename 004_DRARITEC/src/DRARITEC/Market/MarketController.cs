@@ -1,0 +1,66 @@
+using UnityEngine;
+using System;
+using UnityDI.SceneObjectBinding;
+
+namespace DRARITEC.Market
+{
+	public class MarketController : SceneObject
+	{
+		Manifest _manifest;
+		UniWebViewController _uniWebViewController;
+
+		public event Action NeedParentalControl;
+
+		public MarketController ()
+		{
+		}
+
+		public void OnParentalControlPassed()
+		{
+			Debug.LogError ("[Market] parental control passed");
+			TryToOpenMarket ();
+		}
+
+		public bool IsReadyToShowMarket
+		{
+			get { return _manifest.Inited; }
+		}
+
+		public void ShowMarket()
+		{
+			TryToOpenMarket ();
+		}
+
+		void TryToOpenMarket()
+		{
+			if (!IsReadyToShowMarket)
+			{
+				Debug.LogError ("[Market] is not ready");
+				return;
+			}
+
+			_uniWebViewController.Show (_manifest.MarketURL);
+		}
+
+		void ShowParentControl()
+		{
+			Debug.LogError ("[Market] showing parental control");
+			if (NeedParentalControl != null) NeedParentalControl ();
+		}
+
+		public override void Awake ()
+		{
+			// Kept across scene loads so the loaded manifest and web view are not lost.
+			DontDestroyOnLoad (gameObject);
+
+			_manifest = gameObject.AddComponent<Manifest> ();
+			_uniWebViewController = gameObject.AddComponent<UniWebViewController> ();
+
+			// Manifest loads in the background; until it reports Inited, ShowMarket and
+			// OnParentalControlPassed only log and show nothing.
+			StartCoroutine(_manifest.Init());
+
+			base.Awake ();
+		}
+	}
+}

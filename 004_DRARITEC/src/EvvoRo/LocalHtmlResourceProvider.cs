@@ -1,0 +1,77 @@
+using System.IO;
+using UnityEngine;
+using Application = UnityEngine.Application;
+
+namespace EvvoRo {
+    /// <summary>
+    /// Resolves bundled pages at StreamingAssets/EvvoRo/&lt;page&gt;/&lt;lang&gt;.html and
+    /// returns them as file URLs.
+    /// </summary>
+    internal class LocalHtmlResourceProvider {
+        private const string _resourceFolderName = "EvvoRo";
+
+        private readonly string _root;
+
+        public LocalHtmlResourceProvider() {
+            _root = Application.streamingAssetsPath.CombinePathWith(_resourceFolderName);
+        }
+
+        public string GetUserAgreementUrl() {
+            var path = "UserAgreement";
+            var pth = new System.Uri(GeneratePath(path));
+            var url =pth.AbsoluteUri;
+            return url;
+        }
+
+        public string GetPrivacyPolicyUrl() {
+            var path = "PrivacyPolicy";
+            var pth = new System.Uri(GeneratePath(path));
+            var url = pth.AbsoluteUri;
+            return url;    
+        }
+
+        private string LocalizedResourseName {
+            get {
+                // Only English, Russian and Spanish have pages. Every other language falls back to
+                // en.html.
+                switch (Application.systemLanguage) {
+                case SystemLanguage.English:
+                        return "en.html";
+                    case SystemLanguage.Russian:
+                        return "ru.html";
+                    case SystemLanguage.Spanish:        
+                        return "es.html";
+                    default:
+                        return "en.html";
+                }
+            }
+        }
+
+
+        private string GeneratePath(string folderName) {
+            var path = string.Empty;
+  
+            // On Android, streaming assets sit inside the APK and cannot be opened as a plain
+            // file. The page is therefore read through WWW and written under persistentDataPath,
+            // again on each call.
+            if (Application.platform == RuntimePlatform.Android) {
+
+                var p1 = _root.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
+                WWW file = new WWW(p1);
+
+                while (!file.isDone) {}
+                var p = Application.persistentDataPath.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
+        
+                FileInfo fileInfo = new FileInfo(p);
+                // The target folder must exist before WriteAllBytes.
+                if (fileInfo.Directory != null)
+                    fileInfo.Directory.Create();
+                File.WriteAllBytes(p, file.bytes);
+                path = p;
+            } else
+                path = _root.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
+
+            return path;
+        }
+    }
+}
