@@ -24,7 +24,7 @@ namespace FenleNix.Default.RemoteContent {
 		/// <summary>
 		/// Sets the progress changed callback.
 		/// </summary>
-		/// <param name="callback">Callback, may be called from NGUI thread.</param>
+		/// <param name="callback">Callback, called on the main thread.</param>
 		public IProgressTask<T> NotifyProgressChanged(Action<IProgressTask<T>> callback) {
 			_progressChangedEvent += callback;
 			return this;
@@ -45,10 +45,9 @@ namespace FenleNix.Default.RemoteContent {
 							() => Finish(false, "Error downloading file from server. Server response: " + status));
 						return;
 					}
-					// Progress jumps from 0 to 1 only; no partial progress is reported, and the
-					// callback runs on the worker thread.
+					// Progress jumps from 0 to 1 only; no partial progress is reported.
 					Progress = 1f;
-					FireProgressChanged();
+					MessageQueue.Instance.PostAction(FireProgressChanged);
 					// The write time is stamped with the server's update time, so LatestInCache
 					// compares like with like.
 					File.SetLastWriteTime(_content.FilePath, _serverTimeStamp);

@@ -1,0 +1,26 @@
+using System;
+using System.Diagnostics;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in and the SDK keep static state, as Unity does: one test at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Tests
+{
+    /// <summary>Runs the player loop, as the host does, until a condition holds.</summary>
+    static class Frames
+    {
+        public static void Until(Func<bool> done, int seconds = 20)
+        {
+            var clock = Stopwatch.StartNew();
+            while (!done())
+            {
+                Assert.True(clock.Elapsed.TotalSeconds < seconds, "Timed out waiting for the condition");
+                EngineHost.RunFrame();
+                Thread.Sleep(1);
+            }
+        }
+    }
+}
