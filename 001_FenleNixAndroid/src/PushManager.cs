@@ -68,12 +68,12 @@ namespace FenleNix.Android
             {
                 // The push message is expected to be a JSON object; any other shape makes this
                 // cast throw.
-                IDictionary<String, Object> json = (IDictionary<String, Object>) JSON.Instance.Parse(GetPushNotificationMessage());
+                IDictionary<String, object> json = (IDictionary<String, object>) JSON.Instance.Parse(GetPushNotificationMessage());
                 _listener.OnNotificationReceived(ConvertNotification(json));
             }
         }
 
-        IDictionary<String, String> ConvertNotification(IDictionary<String, Object> json) {
+        IDictionary<String, String> ConvertNotification(IDictionary<String, object> json) {
             IDictionary<String, String> result = new Dictionary<String, String>();
             foreach (KeyValuePair<string, object> entry in json) {
                 // Every value is flattened with ToString, so nested objects or arrays arrive as

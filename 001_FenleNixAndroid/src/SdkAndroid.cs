@@ -131,10 +131,9 @@ namespace FenleNix.Android
             {
                 // Seconds to milliseconds, truncated: 2.5 becomes 2500, 0.0004 becomes 0.
                 _timeout = (int) (timeout * 1000f);
-                // The native setters receive the raw seconds value, while the cached field stores
-                // milliseconds.
-                _sdkMain.CallStatic("setSocketTimeout", timeout);
-                _sdkMain.CallStatic("setConnectionTimeout", timeout);
+                // The native setters take milliseconds, like getSocketTimeout.
+                _sdkMain.CallStatic("setSocketTimeout", _timeout);
+                _sdkMain.CallStatic("setConnectionTimeout", _timeout);
             }
         }
 

@@ -39,15 +39,14 @@ namespace FenleNix.Android.IAP
 
 		public IProduct[] GetProducts()
 		{
-			// Products are cached after the first non-null fetch; later native updates are not
+			// Products are cached after the first non-empty fetch; later native updates are not
 			// seen.
-			if (_products == null) {
+			if (_products == null || _products.Length == 0) {
 				using (AndroidJavaObject products = _manager.Call<AndroidJavaObject> ("getProducts")) {
 						_products = ProductsFromJavaObjects (products);
-						return ProductsFromJavaObjects (products);
 				}
-			} else
-				return _products;
+			}
+			return _products;
 		}
 
 		public IProduct[] GetPurchasedNonConsumables()
@@ -76,14 +75,25 @@ namespace FenleNix.Android.IAP
 
 		public void RestorePurchases(IRestorePurchaseListener listener) 
 		{
-
+			IProduct[] restored;
+			try {
+				restored = GetPurchasedNonConsumables ();
+			} catch (Exception e) {
+				MessageQueue.Instance.PostAction (() => listener.OnRestoreFailed (e.Message));
+				return;
+			}
+			MessageQueue.Instance.PostAction (() => {
+				foreach (IProduct product in restored)
+					listener.OnPurchaseRestored (product);
+				listener.OnRestoreFinishedSuccessfully ();
+			});
 		}
 
 		public static IProduct[] ProductsFromJavaObjects(AndroidJavaObject obj)
 		{
-			// A zero raw pointer means Java returned null; this returns an empty array instead of
-			// converting.
-			if (obj.GetRawObject ().ToInt32 () == 0) {
+			// A null or zero-pointer result means Java returned null; this returns an empty array
+			// instead of converting.
+			if (obj == null || obj.GetRawObject () == IntPtr.Zero) {
 				Log.D ("No products received");
 				return new IProduct[] {};
 			}

@@ -46,20 +46,18 @@ namespace FenleNix.Android.IAP
 			else if (methodName == "onPurchaseSucceeded")
 			{
 				((FenleNix.Android.IAP.InAppPurchaseManagerAndroid)SdkAndroid.GetInAppPurchaseManager()).PurchaseInProgress = false;
-				// Unlike the other outcomes, success calls the listener directly on the calling
-				// thread instead of on the next frame.
 				var purchase = Purchase.FromJavaObject(javaArgs[1]);
-				_listener.OnPurchaseSucceeded(product, purchase);
+				MessageQueue.Instance.ScheduleNextFrame(() => _listener.OnPurchaseSucceeded(product, purchase));
 			}
 			else 
 			{
 				Log.D("Unknown method called:" + methodName);
 			}
 						
-			// All Java arguments are released, including the product's own Java object, so the C#
-			// product keeps only its copied fields.
-			foreach (var item in javaArgs)
-			    item.Dispose();
+			// The other Java arguments are released; the product keeps its own Java object, so it
+			// can be passed back to LaunchPurchaseFlow.
+			for (int i = 1; i < javaArgs.Length; i++)
+			    javaArgs[i].Dispose();
 			return null; // void method has no return value
 		}
 	}

@@ -12,8 +12,8 @@ namespace FenleNix.Android.RemoteContent
     abstract class DownloadContentTask<T> : BasicTask<T>, IProgressTask<T>, IDownloadFinishedListener where T : class
     {
         /// <summary>
-        /// Progress holds the last value reported by the native side and is raised to subscribers
-        /// synchronously on that callback's thread.
+        /// Progress holds the last value reported by the native side; subscribers are notified on
+        /// the main thread.
         /// </summary>
         public Single Progress { get; private set; }
 
@@ -29,7 +29,7 @@ namespace FenleNix.Android.RemoteContent
         public void OnDownloadProgress(Single progress)
         {
             Progress = progress;
-            FireProgressChanged();
+            MessageQueue.Instance.PostAction(FireProgressChanged);
         }
 
         public void OnDownloadFailed(String errorMessage)
