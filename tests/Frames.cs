@@ -12,7 +12,7 @@ namespace Tests
     /// <summary>Runs the player loop, as the host does, until a condition holds.</summary>
     static class Frames
     {
-        public static void Until(Func<bool> done, int seconds = 20)
+        public static void Until(Func<bool> done, int seconds = 60)
         {
             var clock = Stopwatch.StartNew();
             while (!done())

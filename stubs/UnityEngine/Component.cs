@@ -1,4 +1,4 @@
-// Stand-in for Unity's Component, Behaviour and Transform (parent/children only; no spatial maths yet).
+// Stand-in for Unity's Component, Behaviour and Transform (parent/children here; the spatial part is in TransformSpatial.cs).
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -69,7 +69,9 @@ namespace UnityEngine
         {
             if (ReferenceEquals(p, parentT)) return;
             if (p != null && p.IsChildOf(this)) { Debug.LogError("Cannot parent " + name + " under its own child"); return; }
+            var world = (position, rotation, lossyScale);
             EngineHost.ChangeHierarchy(go, () => { parentT?.children.Remove(this); parentT = p; p?.children.Add(this); });
+            if (worldPositionStays) KeepWorld(world.position, world.rotation, world.lossyScale);
         }
         public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 

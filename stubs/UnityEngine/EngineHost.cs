@@ -48,6 +48,7 @@ namespace UnityEngine
             GUI.skin = null;
             Application.LoadSettings();
             PlayerPrefs.Reload();
+            ResetDevices();
         }
 
         public static void RunFrames(int count) { for (int i = 0; i < count; i++) RunFrame(); }
@@ -64,6 +65,7 @@ namespace UnityEngine
             SendToEnabled("OnGUI", false);
             ResumeCoroutines(true);
             ProcessDestroys();
+            FinishFrame();
         }
 
         public static void Pause() { Paused = true; SendToActive("OnApplicationPause", true); }

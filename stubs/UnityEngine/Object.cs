@@ -71,8 +71,13 @@ namespace UnityEngine
         public static Object[] FindObjectsOfType(Type type)
         {
             var live = EngineHost.Objects.Where(g => Alive(g) && g.activeInHierarchy);
-            if (type.IsAssignableFrom(typeof(GameObject))) return live.Where(type.IsInstanceOfType).ToArray();
-            return live.SelectMany(g => g.components).Where(c => Alive(c) && type.IsInstanceOfType(c)).ToArray();
+            Object[] found = type.IsAssignableFrom(typeof(GameObject)) ? live.Where(type.IsInstanceOfType).ToArray()
+                : live.SelectMany(g => g.components).Where(c => Alive(c) && type.IsInstanceOfType(c)).ToArray();
+            // An array of the asked type, so callers may cast it (as UIRoot[]).
+            if (!typeof(Object).IsAssignableFrom(type)) return found;
+            var result = Array.CreateInstance(type, found.Length);
+            Array.Copy(found, result, found.Length);
+            return (Object[])result;
         }
     }
 }

@@ -11,7 +11,7 @@ namespace UnityEngine
 {
     public class WWW : CustomYieldInstruction, IDisposable
     {
-        static readonly HttpClient Http = new HttpClient();
+        internal static readonly HttpClient Http = new HttpClient();
         volatile bool done;
         byte[] data;
         string err;
@@ -61,7 +61,7 @@ namespace UnityEngine
             done = true;
         }
 
-        static bool ProxySet => !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy"));
+        internal static bool ProxySet => !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("HTTP_PROXY") ?? Environment.GetEnvironmentVariable("http_proxy"));
 
         async Task Fetch(byte[] postData, Dictionary<string, string> requestHeaders)
         {

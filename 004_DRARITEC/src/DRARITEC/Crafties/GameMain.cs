@@ -81,7 +81,7 @@ namespace DRARITEC.Crafties
 			_container.RegisterInstance<Container>(_container);
 
 			_container.RegisterSingleton<IInputController, InputController>();
-			_container.RegisterSingleton<AudioSettings>();
+			_container.RegisterSingleton<Audio.AudioSettings>();
 			_container.RegisterType<ObjectManipulator>();
 			_container.RegisterType<ISurfaceFinder, SurfaceFinder>();
 			// Scene objects are bound by game object name; renaming one in the scene breaks its

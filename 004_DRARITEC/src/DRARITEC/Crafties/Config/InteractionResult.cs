@@ -1,6 +1,7 @@
 namespace DRARITEC.Crafties.Config
 {
     using DRARITEC.Crafties.Audio;
+    using UnityEngine;
 
     public class InteractionResult
     {

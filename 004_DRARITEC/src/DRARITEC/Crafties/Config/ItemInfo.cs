@@ -1,6 +1,7 @@
 namespace DRARITEC.Crafties.Config
 {
     using System.Collections.Generic;
+    using UnityEngine;
     
     public class ItemInfo
     {

@@ -7,6 +7,7 @@ using DRARITEC.Crafties.Manipulation;
 using DRARITEC.Crafties.Manipulation.Controllers;
 using DRARITEC.Crafties.Manipulation.Drop;
 using DRARITEC.IAP;
+using QuaroLor;
 using UnityDI;
 using UnityEngine;
 

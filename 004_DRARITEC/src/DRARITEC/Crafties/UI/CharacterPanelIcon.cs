@@ -95,7 +95,7 @@ namespace DRARITEC.Crafties.UI
             base.Awake();
             // Dependencies have to be injected before the subscriptions below, since they use
             // ZoomHelper and UiController.
-            SceneObjectBinding.SceneObject.Builder.BuildUp(this);
+            UnityDI.SceneObjectBinding.SceneObject.Builder.BuildUp(this);
             ZoomHelper.ZoomInStartedCallback += OnObjectZoomIn;
             ZoomHelper.ZoomOutFinishedCallback += OnObjectZoomOut;
             UiController.OnShowedPurchasePopup += OnOnShowedPurchasePopup;

@@ -1,0 +1,9 @@
+namespace DRARITEC.Crafties.Manipulation.Drop
+{
+    /// <summary>
+    /// A character's hand.
+    /// </summary>
+    public class HandSlotDropDetector : SlotDropDetector
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace DRARITEC.Crafties.Manipulation.Surface
+{
+    public class SurfaceFinder : ISurfaceFinder
+    {
+    }
+}

@@ -1,0 +1,8 @@
+namespace DRARITEC.IAP
+{
+    public enum ProductType
+    {
+        Consumable,
+        NonConsumable
+    }
+}

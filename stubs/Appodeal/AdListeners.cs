@@ -1,0 +1,30 @@
+// Stand-in for the Appodeal Unity plug-in's listener interfaces (AppodealAds.Unity.Common), as the project implements them.
+namespace AppodealAds.Unity.Common
+{
+    public interface IInterstitialAdListener
+    {
+        void onInterstitialLoaded();
+        void onInterstitialFailedToLoad();
+        void onInterstitialShown();
+        void onInterstitialClosed();
+        void onInterstitialClicked();
+    }
+
+    public interface ISkippableVideoAdListener
+    {
+        void onSkippableVideoLoaded();
+        void onSkippableVideoFailedToLoad();
+        void onSkippableVideoShown();
+        void onSkippableVideoFinished();
+        void onSkippableVideoClosed();
+    }
+
+    public interface INonSkippableVideoAdListener
+    {
+        void onNonSkippableVideoLoaded();
+        void onNonSkippableVideoFailedToLoad();
+        void onNonSkippableVideoShown();
+        void onNonSkippableVideoFinished();
+        void onNonSkippableVideoClosed();
+    }
+}
