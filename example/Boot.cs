@@ -1,4 +1,10 @@
 using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DRARITEC.Crafties;
 using FenleNix;
 using Stubs.Server;
 using UnityEngine;
@@ -19,10 +25,71 @@ namespace Example
         {
             // Unity runs with the project folder as working directory; here that is the output folder.
             Environment.CurrentDirectory = AppContext.BaseDirectory;
+            // Unity's runtime has BinaryFormatter (cloud save); .NET runs it only with this switch.
+            AppContext.SetSwitch("System.Runtime.Serialization.EnableUnsafeBinaryFormatterSerialization", true);
             Server = Server ?? StandInServer.Start();
+            NewProcess();
             EngineHost.Reset();
             Sdk.SetAppId(AppId, Server.BaseUrl);
             return Server;
+        }
+
+        /// <summary>
+        /// Start, then the boot scene, then frames until GameMain.Start has run to its end (its last
+        /// step, the statistics' init, sends the login).
+        /// </summary>
+        public static void StartGame()
+        {
+            Start();
+            EngineHost.RegisterScene(BootScene.Name, BootScene.Build);
+            EngineHost.LoadScene(BootScene.Name);
+            var ga = GameObject.Find("GAv3").GetComponent<GoogleAnalyticsV3>();
+            for (int frame = 0; !ga.Hits.Any(h => h.Contains("/LOGIN/")); frame++)
+            {
+                if (frame == 10)
+                    throw new InvalidOperationException("GameMain.Start did not run to its end");
+                EngineHost.RunFrame();
+            }
+        }
+
+        /// <summary>
+        /// A start is a new process: the static state of the game and of the SDK's and plug-ins' native sides
+        /// starts anew, as a new process makes it. The first start records the value each static field starts
+        /// with; later starts put them back and empty the collections that started empty.
+        /// </summary>
+        static void NewProcess()
+        {
+            if (_initialStatics == null)
+            {
+                var types = typeof(GameMain).Assembly.GetTypes().Concat(typeof(EngineHost).Assembly.GetTypes()
+                    .Where(t => t.Namespace != null && t.Namespace.StartsWith("Stubs.") && !t.Namespace.StartsWith("Stubs.Server")));
+                // Closed generic bases (a singleton base per type) hold statics too.
+                types = types.Concat(types.Select(t => t.BaseType).Where(b => b != null && b.IsConstructedGenericType && !b.ContainsGenericParameters));
+                // The message queue is left: the old process's worker threads still post to it.
+                _initialStatics = types.Where(t => !t.IsGenericTypeDefinition && !t.Name.Contains("<") && t != typeof(MessageQueue)).Distinct()
+                    .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    .Where(f => !f.IsLiteral).ToDictionary(f => f, f => f.GetValue(null));
+                _emptyCollections = _initialStatics.Values.OfType<ICollection>().Where(c => c.Count == 0).ToList();
+                return;
+            }
+            foreach (var pair in _initialStatics)
+                if (!pair.Key.IsInitOnly)
+                    pair.Key.SetValue(null, pair.Value);
+            foreach (var collection in _emptyCollections)
+            {
+                var clear = collection.GetType().GetMethod("Clear", Type.EmptyTypes);
+                if (clear != null)
+                    clear.Invoke(collection, null);
+            }
+        }
+
+        static Dictionary<FieldInfo, object> _initialStatics;
+        static List<ICollection> _emptyCollections;
+
+        /// <summary>A new device: empty persistent data (PlayerPrefs), used from the next start on. Each test starts on one.</summary>
+        public static void NewDevice()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "UnityStandIn", "Devices", Guid.NewGuid().ToString("N")));
         }
 
         /// <summary>Starts the server again after it was stopped.</summary>

@@ -5,14 +5,15 @@ using UnityEngine;
 namespace Example
 {
     /// <summary>
-    /// Starts the program and runs the player loop until standard input closes, or for the number
+    /// Starts the game (the boot scene) and runs the player loop until standard input closes, or for the number
     /// of frames given as the first argument, then quits.
     /// </summary>
     public static class Program
     {
         public static int Main(string[] args)
         {
-            var server = Boot.Start();
+            Boot.StartGame();
+            var server = Boot.Server;
             Debug.Log("Stand-in server at " + server.BaseUrl + ", platform " + Application.platform);
             int frames = args.Length > 0 ? int.Parse(args[0]) : -1;
             bool inputClosed = false;

@@ -20,6 +20,7 @@ namespace Tests
         public AndroidBoot()
         {
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
+            Boot.NewDevice();
             Boot.Start();
         }
 

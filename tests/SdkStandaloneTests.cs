@@ -19,6 +19,7 @@ namespace Tests
 
         public SdkStandaloneTests()
         {
+            Boot.NewDevice();
             _serverUrl = Boot.Start().BaseUrl;
         }
 

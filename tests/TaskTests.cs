@@ -13,6 +13,7 @@ namespace Tests
     {
         public TaskTests()
         {
+            Boot.NewDevice();
             Boot.Start();
         }
 

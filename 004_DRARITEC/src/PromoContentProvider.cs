@@ -11,7 +11,7 @@ public class PromoContentProvider : SceneObject
 {
     private InAppInfo[] _rewardsInfos;
 
-    private readonly string _rewardsInfo = "Config/Generated/rewardsInfo.csv";
+    private readonly string _rewardsInfo = "Config/Generated/rewardsInfo";
 
     /// <summary>
     /// Reads a semicolon-separated table in which column 0 is the content object and column 1 is

@@ -28,7 +28,7 @@ public class QuaroLorSystem
     {
         bool showed = false;
 
-        showed = BannerSystem.ShowBannerIfPossible(null);
+        showed = BannerSystem.ShowBannerIfPossible(this);
 
         if (!showed)
         {

@@ -11,7 +11,8 @@ public class GoogleAnalyticsV3 : MonoBehaviour
 
     public static GoogleAnalyticsV3 getInstance() { return instance; }
 
-    void Awake() { instance = this; }
+    /// <summary>The plug-in keeps its tracker object across scene loads.</summary>
+    void Awake() { instance = this; DontDestroyOnLoad(gameObject); }
 
     public void StartSession() { Hit("StartSession"); }
     public void StopSession() { Hit("StopSession"); }

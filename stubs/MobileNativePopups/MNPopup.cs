@@ -1,7 +1,11 @@
-// Stand-in for Mobile Native Popups' MNPopup: a message with buttons, shown through the Android dialog (MNAndroidNative), which the host answers with NativePopupsManager.HostAnswer.
+// Stand-in for Mobile Native Popups' MNPopup: a message with buttons, shown by the platform's alert (the project's MNAndroidAlert,
+// MNIOSAlert, or MNP_EditorTesting in the editor); the alert answers with the index of the pressed button.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 public class MNPopup
 {
@@ -9,7 +13,20 @@ public class MNPopup
 
     readonly string title;
     readonly string message;
-    readonly List<KeyValuePair<string, MNPopupAction>> actions = new List<KeyValuePair<string, MNPopupAction>>();
+    readonly Dictionary<string, MNPopupAction> actions = new Dictionary<string, MNPopupAction>();
+
+    // The library's Resources prefab that MNP_EditorTesting loads: the editor popup UI.
+    static MNPopup()
+    {
+        Resources.HostAdd("MNP_EditorTestingUI", () =>
+        {
+            var ui = new GameObject("MNP_EditorTestingUI");
+            ui.SetActive(false);
+            ui.AddComponent<MNP_EditorUIController>();
+            Object.DontDestroyOnLoad(ui);
+            return ui;
+        });
+    }
 
     public MNPopup(string title, string message)
     {
@@ -19,26 +36,32 @@ public class MNPopup
 
     public void AddAction(string title, MNPopupAction action)
     {
-        actions.Add(new KeyValuePair<string, MNPopupAction>(title, action));
+        actions[title] = action;
     }
 
-    /// <summary>The dialog answers to the GameObject "AndroidPopUp" with the index of the pressed button.</summary>
     public void Show()
     {
-        new GameObject("AndroidPopUp").AddComponent<Answer>().popup = this;
-        MNAndroidNative.showMessage(title, message, string.Join("|", actions.Select(a => a.Key)), MNP_PlatformSettings.Instance.AndroidDialogTheme);
+        if (Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
+        {
+            var alertType = GameType(Application.platform == RuntimePlatform.Android ? "MNAndroidAlert" : "MNIOSAlert");
+            dynamic alert = alertType.GetMethod("Create").Invoke(null, new object[] { title, message, actions.Keys });
+            alert.OnComplete = new Action<string>(OnPopupCompleted);
+            alert.Show();
+        }
+        else
+        {
+            dynamic editor = GameType("MNP_EditorTesting").GetProperty("Instance", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy).GetValue(null);
+            editor.ShowPopup(title, message, actions, (MNPopupAction)null);
+        }
     }
 
-    sealed class Answer : MonoBehaviour
-    {
-        internal MNPopup popup;
+    // The alerts are the project's customised classes, compiled into the game's assembly with the library in Unity.
+    static Type GameType(string name) => Type.GetType(name + ", Assembly-CSharp", true);
 
-        void onPopUpCallBack(string result)
-        {
-            Destroy(gameObject);
-            var action = popup.actions[int.Parse(result)].Value;
-            if (action != null) action();
-        }
+    void OnPopupCompleted(string buttonIndex)
+    {
+        var action = actions.Values.ElementAt(int.Parse(buttonIndex));
+        if (action != null) action();
     }
 }
 

@@ -36,6 +36,12 @@ namespace Stubs.Server
             // Reachability probe: SdkUtilsStandalone.IsNetworkAvailable sends HEAD http://google.com and wants 200.
             ["google.com"] = _ => ServerResponse.Bytes(new byte[0], "text/html"),
             ["www.google.com"] = _ => ServerResponse.Bytes(new byte[0], "text/html"),
+            ["ad.banners.example"] = BannerApi.Handle,
+            ["cdn.studio.example"] = AdConfigCdn.Handle,
+            ["promo.example"] = PromoServer.Handle,
+            ["cdn.market-cdn.example"] = WebPages.Handle,
+            ["policies.example"] = WebPages.Handle,
+            ["manual.example"] = WebPages.Handle,
         };
 
         static readonly object Gate = new object();

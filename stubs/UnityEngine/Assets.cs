@@ -1,4 +1,4 @@
-// Stand-in for Unity's assets: Resources (files under <output>/Resources/<path>.<ext>; text -> TextAsset, png/jpg -> Texture2D), TextAsset,
+// Stand-in for Unity's assets: Resources (files under <output>/Resources/<path>.<ext>; text -> TextAsset, png/jpg -> Texture2D, json -> a ScriptableObject type asked for), TextAsset,
 // ScriptableObject, Material, Shader, and WebCamTexture/WebCamDevice (a stand-in camera: devices and frame from EngineHost).
 using System;
 using System.Collections.Generic;
@@ -13,17 +13,26 @@ namespace UnityEngine
         static readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
         static readonly string[] TextExtensions = { ".txt", ".json", ".csv", ".xml", ".bytes", ".html", ".htm", ".yaml", ".fnt" };
         static string Root => Path.Combine(AppContext.BaseDirectory, "Resources");
+        static readonly Dictionary<string, Func<Object>> made = new Dictionary<string, Func<Object>>();
+
+        /// <summary>Not Unity: a Resources asset that is no file here (a plug-in's prefab), made at its first load in each engine run.</summary>
+        public static void HostAdd(string path, Func<Object> make) => made[path] = make;
 
         public static Object Load(string path) => Load(path, typeof(Object));
         public static T Load<T>(string path) where T : Object => Load(path, typeof(T)) as T;
         /// <summary>The asset at the path (file name without extension) of the wanted type; null when missing.</summary>
         public static Object Load(string path, Type systemTypeInstance)
         {
+            if (made.TryGetValue(path, out var make))
+            {
+                if (!loaded.TryGetValue(path, out var asset) || !Object.Alive(asset)) loaded[path] = asset = make();
+                return systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
+            }
             var dir = Path.Combine(Root, Path.GetDirectoryName(path) ?? "");
             var name = Path.GetFileName(path);
             if (!Directory.Exists(dir)) return null;
             return Directory.GetFiles(dir, name + ".*").Where(f => Path.GetFileNameWithoutExtension(f) == name).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(Asset).FirstOrDefault(a => a != null && systemTypeInstance.IsInstanceOfType(a));
+                .Select(f => Asset(f, systemTypeInstance)).FirstOrDefault(a => a != null && systemTypeInstance.IsInstanceOfType(a));
         }
 
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
@@ -32,7 +41,7 @@ namespace UnityEngine
             var dir = Path.Combine(Root, path);
             if (!Directory.Exists(dir)) return Load(path, systemTypeInstance) is Object one ? new[] { one } : new Object[0];
             return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(Asset).Where(a => a != null && systemTypeInstance.IsInstanceOfType(a)).ToArray();
+                .Select(f => Asset(f, systemTypeInstance)).Where(a => a != null && systemTypeInstance.IsInstanceOfType(a)).ToArray();
         }
 
         /// <summary>Every object of the type, in the scene (also inactive) or loaded from Resources, as an array of that type.</summary>
@@ -45,18 +54,33 @@ namespace UnityEngine
             return (Object[])result;
         }
 
-        static Object Asset(string file)
+        static Object Asset(string file, Type type)
         {
-            if (loaded.TryGetValue(file, out var known) && Object.Alive(known)) return known;
             var ext = Path.GetExtension(file).ToLowerInvariant();
+            // A ScriptableObject asset is kept as JSON of its serialized fields; loading it sends OnEnable, as Unity does.
+            var scriptable = ext == ".json" && typeof(ScriptableObject).IsAssignableFrom(type);
+            var key = scriptable ? file + "|" + type.FullName : file;
+            if (loaded.TryGetValue(key, out var known) && Object.Alive(known)) return known;
             Object asset = null;
-            if (ext == ".png" || ext == ".jpg" || ext == ".jpeg")
+            if (scriptable)
+            {
+                asset = (Object)System.Text.Json.JsonSerializer.Deserialize(File.ReadAllText(file), type, new System.Text.Json.JsonSerializerOptions { IncludeFields = true });
+                type.GetMethod("OnEnable", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null)?.Invoke(asset, null);
+            }
+            else if (ext == ".png" || ext == ".jpg" || ext == ".jpeg")
             {
                 var tex = new Texture2D(2, 2);
                 if (tex.LoadImage(File.ReadAllBytes(file))) asset = tex;
             }
             else if (TextExtensions.Contains(ext)) asset = new TextAsset(File.ReadAllBytes(file));
-            if (asset != null) { asset.name = Path.GetFileNameWithoutExtension(file); loaded[file] = asset; }
+            else if (ext == ".wav")
+            {
+                // Canonical PCM header: channels at 22, rate at 24, bits per sample at 34, data size at 40.
+                var b = File.ReadAllBytes(file);
+                int channels = BitConverter.ToInt16(b, 22), bytes = channels * BitConverter.ToInt16(b, 34) / 8;
+                asset = AudioClip.Create("", BitConverter.ToInt32(b, 40) / bytes, channels, BitConverter.ToInt32(b, 24), false);
+            }
+            if (asset != null) { asset.name = Path.GetFileNameWithoutExtension(file); loaded[key] = asset; }
             return asset;
         }
     }

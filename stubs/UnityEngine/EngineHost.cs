@@ -88,13 +88,20 @@ namespace UnityEngine
             if (!SceneNames.Contains(name)) SceneNames.Add(name);
         }
 
-        /// <summary>Destroys the objects not marked DontDestroyOnLoad, runs the scene's builder (none: empty scene), sends OnLevelWasLoaded.</summary>
+        /// <summary>Destroys the objects not marked DontDestroyOnLoad, runs the scene's builder (none: empty scene), wakes the
+        /// new objects (Awake/OnEnable in creation order, once the whole scene exists, as Unity does), sends OnLevelWasLoaded.</summary>
         public static void LoadScene(string name)
         {
             foreach (var g in Objects.Where(g => g.transform.parentT == null && !g.dontDestroyOnLoad).ToArray()) DestroyNow(g);
             ActiveScene = name;
             Time.levelStart = Time.t;
-            if (SceneBuilders.TryGetValue(name, out var build)) build();
+            if (SceneBuilders.TryGetValue(name, out var build))
+            {
+                buildingScene = true;
+                try { build(); } finally { buildingScene = false; }
+                foreach (var g in Objects.ToArray())
+                    if (g.activeInHierarchy) foreach (var c in g.components.ToArray()) Activate(c);
+            }
             SendToActive("OnLevelWasLoaded", SceneNames.IndexOf(name));
         }
 
@@ -146,9 +153,11 @@ namespace UnityEngine
             return found;
         }
 
+        static bool buildingScene;
+
         internal static void Activate(Component c)
         {
-            if (c.destroyed) return;
+            if (c.destroyed || buildingScene) return;
             if (!c.awoken) { c.awoken = true; if (c is MonoBehaviour mb) Send(mb, "Awake"); }
             if (c is Behaviour b && !b.destroyed && b.enabledFlag && !b.on && b.go.activeInHierarchy)
             {

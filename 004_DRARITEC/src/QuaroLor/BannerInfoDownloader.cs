@@ -31,6 +31,10 @@ namespace QuaroLor
 
       var banners = ParseBannerInfos(www.text);
       var campaigns = ParseCampaignInfos(www.text);
+      if (banners == null || campaigns == null)
+      {
+        yield break;
+      }
       var campaignStorage = new CampaignStorage(campaigns);
 
       storage.PutBannerMetadata(banners, campaignStorage);

@@ -15,9 +15,9 @@ namespace QuaroLor
     internal class BannerStorage
     {
         private const string ShowCounterKey = "quarolor.show_counters";
-        private CampaignStorage _campaignStorage;
-        private IList<BannerInfo> _staticBanners;
-        private IList<BannerInfo> _videoBanners;
+        private CampaignStorage _campaignStorage = new CampaignStorage(new Campaign[0]);
+        private IList<BannerInfo> _staticBanners = new List<BannerInfo>();
+        private IList<BannerInfo> _videoBanners = new List<BannerInfo>();
         
         /// <summary>
         /// A banner counts as a video exactly when VideoFilename is non-null, so the two lists

@@ -25,7 +25,7 @@ namespace QuaroLor
 
     public void Reset()
     {
-      _nextShowTime = DateTime.Now + Timeout;
+      _nextShowTime = Timeout == TimeSpan.MaxValue ? DateTime.MaxValue : DateTime.Now + Timeout;
     }
   }
 }

@@ -48,13 +48,17 @@ namespace DRARITEC.Config
             string language = Application.systemLanguage.ToString();
             print("Current system language is " + language);
 
+            // The device locale is read through Java, which exists only on Android.
+            var onAndroid = Application.platform == RuntimePlatform.Android;
+            if (onAndroid) {
             var cls = new AndroidJavaClass("java.util.Locale");
             AndroidJavaObject loc = cls.CallStatic<AndroidJavaObject>("getDefault");
             Debug.Log("Country: " + loc.Call<string>("getCountry"));
             Debug.Log("Language: " + loc.Call<string>("getLanguage"));
+            }
 
             // Check individual cases.
-            if ("Unknown" == language) {
+            if ("Unknown" == language && onAndroid) {
                 if (IsHindi())
                     language = "Hindi";
                 else if (IsMalay())
@@ -62,7 +66,7 @@ namespace DRARITEC.Config
             }
             
             // Filipino overrides whatever systemLanguage reported.
-            if (IsFilipino())
+            if (onAndroid && IsFilipino())
                 language = "Filipino";
 
             else if ("Chinese" == language || 
@@ -74,7 +78,7 @@ namespace DRARITEC.Config
             }
 
             else if ("Portuguese" == language && 
-                     ! IsBrazil())
+                     ! (onAndroid && IsBrazil()))
                 language = "English";
 
             // Check if current language is supported.

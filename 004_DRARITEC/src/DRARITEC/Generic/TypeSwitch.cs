@@ -16,13 +16,13 @@ namespace DRARITEC.Generic
         /// Cases are tested in order, and only the first match runs. Default matches anything, so a
         /// Default placed before other cases hides them.
         /// </summary>
-        public static void Do(Type source, params CaseInfo[] cases)
+        public static void Do(object source, params CaseInfo[] cases)
         {
             foreach (CaseInfo entry in cases)
             {
                 // IsAssignableFrom also matches base classes and interfaces of source. IsDefault
                 // is checked first because a Default case has no Target.
-                if (entry.IsDefault || entry.Target.IsAssignableFrom(source))
+                if (entry.IsDefault || entry.Target.IsAssignableFrom(source.GetType()))
                 {
                     entry.Action(source);
 

@@ -16,6 +16,12 @@ namespace DRARITEC.IAP
     /// </summary>
     public class IAPManager : IPurchaseListener, IRestorePurchaseListener
     {
+        /// <summary>
+        /// The setting (environment variable) naming the SDK backend's base URL; unset, the SDK
+        /// keeps its own default.
+        /// </summary>
+        private const string ServerUrlSetting = "FENLENIX_SERVER_URL";
+
         private static IAPManager _instance;
 
         public static IAPManager Instance
@@ -37,10 +43,10 @@ namespace DRARITEC.IAP
         private readonly HashSet<string> _owned = new HashSet<string>();
         private Product _pending;
 
-        public bool Inited
-        {
-            get { return _store != null && _store.Inited; }
-        }
+        /// <summary>
+        /// True once the store has answered the last Init successfully.
+        /// </summary>
+        public bool Inited { get; private set; }
 
         /// <summary>
         /// True from LaunchPurchase until the purchase is cancelled or the store answers.
@@ -53,15 +59,23 @@ namespace DRARITEC.IAP
         public bool RestoreInProgress { get; private set; }
 
         /// <summary>
-        /// The SDK must have its app id already (Sdk.SetAppId). InitSucceeded or InitFailed follows
-        /// when the store has answered.
+        /// Starts the SDK for the app id, on the backend the setting names, and its in-app manager.
+        /// InitSucceeded or InitFailed follows when the store has answered.
         /// </summary>
         public void Init(string appId, DefaultTimeProvider timeProvider, ProductInfo[] products)
         {
+            Sdk.SetAppId(appId, Environment.GetEnvironmentVariable(ServerUrlSetting));
+            Inited = false;
             _products.Clear();
             _products.AddRange(products.Select(info => new Product(this, info)));
             _store = Sdk.GetInAppPurchaseManager();
-            _store.Init(null, this).NotifyWhenFinished(task => Raise(task.Success ? InitSucceeded : InitFailed));
+            _store.Init(null, this).NotifyWhenFinished(task =>
+            {
+                Inited = task.Success;
+                if (!task.Success)
+                    Debug.LogWarning("Store init failed: " + task.ErrorMessage);
+                Raise(task.Success ? InitSucceeded : InitFailed);
+            });
         }
 
         public IEnumerable<IProduct> GetProducts()
@@ -99,8 +113,17 @@ namespace DRARITEC.IAP
                 Finish(_pending.Id, PurchaseCanceled);
         }
 
+        /// <summary>
+        /// Fails at once when the store has not been inited.
+        /// </summary>
         public void RestorePurchases()
         {
+            if (!Inited)
+            {
+                Debug.LogWarning("Restore failed: the store is not inited");
+                Raise(RestoreFailed);
+                return;
+            }
             RestoreInProgress = true;
             _store.RestorePurchases(this);
         }
@@ -171,7 +194,7 @@ namespace DRARITEC.IAP
         private bool IsOwned(string productId)
         {
             return _owned.Contains(productId) ||
-                   (Inited && _store.GetPurchasedNonConsumables().Any(p => p.Identifier == productId));
+                   (_store != null && _store.GetPurchasedNonConsumables().Any(p => p.Identifier == productId));
         }
 
         private static void Raise(Action action)

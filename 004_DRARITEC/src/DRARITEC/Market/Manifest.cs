@@ -1,4 +1,5 @@
 using System.Collections;
+using Newtonsoft.Json;
 using UnityEngine;
 
 namespace DRARITEC.Market
@@ -19,7 +20,23 @@ namespace DRARITEC.Market
 
 		public IEnumerator Init()
 		{
-			yield break;
+			var root = UrlBuilder.CreateMarketRootFolderURL();
+			var www = new WWW(root + "/manifest.json");
+			yield return www;
+			if (!string.IsNullOrEmpty(www.error))
+			{
+				Debug.LogError("[Market] manifest not loaded: " + www.error);
+				yield break;
+			}
+
+			// The manifest names the market page relative to the root folder.
+			MarketURL = root + "/" + JsonConvert.DeserializeObject<ManifestData>(www.text).page;
+			Inited = true;
+		}
+
+		private class ManifestData
+		{
+			public string page;
 		}
 	}
 }

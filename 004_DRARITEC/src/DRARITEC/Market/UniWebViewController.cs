@@ -122,7 +122,7 @@ namespace DRARITEC.Market
 				_webView.OnWebViewShouldClose -= OnWebViewShouldClose;
 				_webView.OnReceivedMessage -= OnReceivedMessage;
 				_webView.Hide();
-				Destroy(_webView.gameObject);
+				DestroyImmediate(_webView.gameObject);
 				_webView = null;
 			}
 		}

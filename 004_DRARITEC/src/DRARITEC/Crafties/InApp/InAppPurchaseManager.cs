@@ -114,7 +114,7 @@ namespace DRARITEC.Crafties.InApp
             UnsubscribeInit();
             UnsubscribePurchase();
             UnsubscribeRestore();
-
+            IAPManager.Instance.NeedParentalControl -= NeedParentalControl;
         }
 
         public void Init()

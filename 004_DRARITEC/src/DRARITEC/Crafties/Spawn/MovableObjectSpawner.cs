@@ -45,7 +45,7 @@ namespace DRARITEC.Crafties.Spawn
         private MovableObject FindSpawnObject(string pname)
         {
             // The lookup matches prefab names exactly. An unknown name logs an error and returns
-            // null, and the caller then throws.
+            // null.
             for (var i=0; i< this._objects.Count; i++)
                 if (this._objects[i].name == pname)
                     return this._objects[i];
@@ -55,6 +55,8 @@ namespace DRARITEC.Crafties.Spawn
 
         private MovableObject InternalSpawn(MovableObject movableObjectPrefab, Vector3 pos, Ease ease, PhysicsSpawnState physicState, bool index)
         {
+            if (movableObjectPrefab == null)
+                return null;
             var movable = movableObjectPrefab.InstantiatePrefab<MovableObject>();
             if (index)
             {
@@ -98,6 +100,8 @@ namespace DRARITEC.Crafties.Spawn
         public MovableObject Spawn(string pname, Vector3 pos, Ease ease = Ease.OutQuint, PhysicsSpawnState physicState = PhysicsSpawnState.Disabled, SpawnReason reason = SpawnReason.User)
         {
             var movable = this.InternalSpawn(this.FindSpawnObject(pname), pos, ease, physicState, true);
+            if (movable == null)
+                return null;
             this.ObjectIndexer.OnSpawn(movable, reason);
             return movable;
         }

@@ -30,9 +30,17 @@ namespace DRARITEC.Crafties.State
             get { return _panelState; }
         }
 
+        /// <summary>
+        /// The indexed objects that still exist.
+        /// </summary>
+        public IEnumerable<MovableObject> Objects
+        {
+            get { return _objects.Where(movable => movable != null); }
+        }
+
         public IEnumerable<MovableObject> AllCharacters
         {
-            get { return _objects.OfType<CharacterMovableObject>().Cast<MovableObject>(); }
+            get { return Objects.OfType<CharacterMovableObject>().Cast<MovableObject>(); }
         }
 
         public CharInfo GetCharacterInfo(string id)
@@ -56,6 +64,19 @@ namespace DRARITEC.Crafties.State
             if (!_objects.Contains(movable))
             {
                 _objects.Add(movable);
+            }
+        }
+
+        /// <summary>
+        /// The indexer lives on the lasting "SceneController": on each load it forgets the old
+        /// scene's objects and indexes the new scene's, generating ids for those that have none.
+        /// </summary>
+        private void OnLevelWasLoaded(int level)
+        {
+            _objects.RemoveAll(movable => movable == null);
+            foreach (var movable in FindObjectsOfType<MovableObject>())
+            {
+                IndexMovableObject(movable, movable.UniqueId.Guid == null);
             }
         }
 

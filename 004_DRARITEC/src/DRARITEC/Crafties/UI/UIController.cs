@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DRARITEC.Crafties.InApp;
 using DRARITEC.Market;
+using DRARITEC.Multiresolution;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
@@ -84,6 +85,8 @@ namespace DRARITEC.Crafties.UI
             base.Awake();
             DontDestroyOnLoad(this);
             _uiCamera = GetComponentInChildren<UICamera>();
+            MultiresolutionManagerSingleton.Instance.Init(MultiresolutionData.Load());
+            MultiresolutionManagerSingleton.Instance.SetupCurrentResolution();
         }
 
         /// <summary>
@@ -413,14 +416,13 @@ namespace DRARITEC.Crafties.UI
 
         /// <summary>
         /// EnableUi runs first so the message can be tapped even while the UI is temporarily
-        /// disabled. FindObjectOfType assumes only one MessagePopup exists. The z of -100 puts it
-        /// in front of other popups.
+        /// disabled. The z of -100 puts it in front of other popups.
         /// </summary>
         public void ShowMessage(string title, string message, MessagePopup.MessagePopupButtonEnum button = MessagePopup.MessagePopupButtonEnum.OkButton)
         {
             EnableUi();
             ShowPopup(_messagePopupPrefab);
-            var messagePopup = FindObjectOfType<MessagePopup>();
+            var messagePopup = (MessagePopup)CurrentPopup;
             messagePopup.SetTitle(title);
             messagePopup.SetMessage(message);
             messagePopup.SetButton(button);

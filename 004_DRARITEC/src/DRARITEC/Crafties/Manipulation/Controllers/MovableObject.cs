@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DRARITEC.Crafties.Config;
 using DRARITEC.Crafties.Manipulation.Drop;
@@ -27,6 +28,7 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
         private UniqueId _uniqueId = new UniqueId();
 
         private ItemType? _itemCurrentFlags;
+        private string _savedSlot;
 
         [Dependency]
         public IItemsConfig ItemsConfig { private get; set; }
@@ -42,7 +44,36 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
             set { _uniqueId = value; }
         }
 
-        public string State { get; set; }
+        /// <summary>
+        /// Where the object is: "x;y;z", and for an object held in a slot also the slot, as
+        /// "guid|path" below the movable object with that guid, or "|path" from the scene root.
+        /// The object goes back into a restored slot in its next Update, once every object of the
+        /// restored scene exists.
+        /// </summary>
+        public string State
+        {
+            get
+            {
+                var p = transform.position;
+                var state = string.Join(";", new[] { p.x, p.y, p.z }.Select(f => f.ToString("R", CultureInfo.InvariantCulture)).ToArray());
+                var slot = transform.parent == null ? null : transform.parent.GetComponent<SlotDropDetector>();
+                if (slot != null && slot.AttachedMovableObject == this)
+                {
+                    var owner = slot.GetComponentInParent<MovableObject>();
+                    state += ";" + (owner == null ? "" : owner.UniqueId.Guid) + "|" + PathBelow(slot.transform, owner == null ? null : owner.transform);
+                }
+                return state;
+            }
+            set
+            {
+                var parts = value.Split(';');
+                transform.position = new Vector3(
+                    float.Parse(parts[0], CultureInfo.InvariantCulture),
+                    float.Parse(parts[1], CultureInfo.InvariantCulture),
+                    float.Parse(parts[2], CultureInfo.InvariantCulture));
+                _savedSlot = parts.Length > 3 ? parts[3] : null;
+            }
+        }
 
         /// <summary>
         /// When set, a drag on this object grabs that object instead.
@@ -118,6 +149,46 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
         {
             return new IStateSerializable[] { this }
                 .Concat(GetIOControllerChildrens<IStateSerializable>().Where(c => c != (IStateSerializable)this));
+        }
+
+        private void Update()
+        {
+            if (_savedSlot == null)
+            {
+                return;
+            }
+
+            var reference = _savedSlot.Split('|');
+            _savedSlot = null;
+            GameObject slotObject;
+            if (reference[0].Length == 0)
+            {
+                slotObject = GameObject.Find("/" + reference[1]);
+            }
+            else
+            {
+                var owner = FindObjectsOfType<MovableObject>().FirstOrDefault(m => m.UniqueId.Guid == reference[0]);
+                var slotTransform = owner == null ? null : owner.transform.Find(reference[1]);
+                slotObject = slotTransform == null ? null : slotTransform.gameObject;
+            }
+
+            var slot = slotObject == null ? null : slotObject.GetComponent<SlotDropDetector>();
+            if (slot != null)
+            {
+                Vector3 position;
+                slot.Accept(this, out position, new AcceptInfo { AcceptType = AcceptType.ForceAccept });
+                transform.position = position;
+            }
+        }
+
+        private static string PathBelow(Transform transform, Transform root)
+        {
+            var path = transform.name;
+            for (var t = transform.parent; t != null && t != root; t = t.parent)
+            {
+                path = t.name + "/" + path;
+            }
+            return path;
         }
 
         public void OnDragStarted()

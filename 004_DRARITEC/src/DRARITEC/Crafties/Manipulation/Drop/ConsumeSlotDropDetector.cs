@@ -1,11 +1,19 @@
 using System;
+using System.Linq;
+using DRARITEC.Crafties.Audio;
+using DRARITEC.Crafties.Config;
 using DRARITEC.Crafties.Manipulation.Controllers;
+using DRARITEC.Crafties.Manipulation.Interfaces;
+using DRARITEC.Crafties.Manipulation.StatesContainers;
 
 namespace DRARITEC.Crafties.Manipulation.Drop
 {
     /// <summary>
     /// A slot that consumes what it holds when its owner's IConsumeDecision agrees (or always,
-    /// without one). AcceptEnabled closes it to new objects.
+    /// without one). AcceptEnabled closes it to new objects. Consuming applies the held item's
+    /// state change keyed by this slot's name (From: a current state of the item, or "" for an
+    /// item without states); an item the change does not keep (KeepSecond, DestroyBoth) is eaten
+    /// (IEatable) or despawned.
     /// </summary>
     public class ConsumeSlotDropDetector : SlotDropDetector
     {
@@ -27,12 +35,15 @@ namespace DRARITEC.Crafties.Manipulation.Drop
                 return SlotAcceptResult.DontAccept;
             }
 
-            var result = base.Accept(movableObject, out position, info);
-            if (result == SlotAcceptResult.Accept)
-            {
-                Consume();
-            }
-            return result;
+            return base.Accept(movableObject, out position, info);
+        }
+
+        /// <summary>
+        /// A new object is consumed at once, so Accepted reports it consumed.
+        /// </summary>
+        protected override void OnAttached()
+        {
+            Consume();
         }
 
         public void Consume()
@@ -52,9 +63,41 @@ namespace DRARITEC.Crafties.Manipulation.Drop
 
         protected virtual void ConsumeProcess()
         {
+            var movableObject = AttachedMovableObject;
+            var containers = movableObject.GetComponentsInChildren<StatesContainer>();
+            var change = movableObject.GetStateChangesWith(name).FirstOrDefault(sc => containers.Length == 0
+                ? string.IsNullOrEmpty(sc.From)
+                : containers.Any(c => c.CheckCondition(sc.From)));
+            if (change == null)
+            {
+                return;
+            }
+
+            foreach (var container in containers.Where(c => c.CheckCondition(change.From)))
+            {
+                if (string.IsNullOrEmpty(change.To) || container.IsPossibleState(change.To))
+                {
+                    container.ChangeState(change.To, true);
+                }
+            }
+            change.Sound.Play(transform);
+
             if (OnConsumed != null)
             {
-                OnConsumed(AttachedMovableObject);
+                OnConsumed(movableObject);
+            }
+
+            if (change.KeepStatus == StateChangeKeepStatus.KeepSecond || change.KeepStatus == StateChangeKeepStatus.DestroyBoth)
+            {
+                var eatable = movableObject.GetComponentInChildren<IEatable>();
+                if (eatable != null)
+                {
+                    eatable.OnEat();
+                }
+                else
+                {
+                    DestroyAttachedObject();
+                }
             }
         }
     }

@@ -1,5 +1,6 @@
 using System;
 using DRARITEC.Crafties.Manipulation.Controllers;
+using DRARITEC.Crafties.Spawn;
 using DRARITEC.Crafties.Statistics;
 using UnityDI;
 using UnityEngine;
@@ -14,6 +15,9 @@ namespace DRARITEC.Crafties.Manipulation.Drop
     {
         [Dependency]
         public StatsCollector Stats { private get; set; }
+
+        [Dependency]
+        public MovableObjectSpawner Spawner { private get; set; }
 
         public event Action<SlotDropDetector, MovableObject> OnSlotAcceptCallback;
 
@@ -56,9 +60,17 @@ namespace DRARITEC.Crafties.Manipulation.Drop
                 {
                     OnSlotAcceptCallback(this, movableObject);
                 }
+                OnAttached();
                 OnAccepted(movableObject);
             }
             return result;
+        }
+
+        /// <summary>
+        /// What the slot does with an object once it holds it, before Accepted is raised.
+        /// </summary>
+        protected virtual void OnAttached()
+        {
         }
 
         /// <summary>
@@ -92,11 +104,14 @@ namespace DRARITEC.Crafties.Manipulation.Drop
             AttachedMovableObject = null;
         }
 
+        /// <summary>
+        /// The held object is despawned, and the slot is free at once.
+        /// </summary>
         public void DestroyAttachedObject()
         {
             if (AttachedMovableObject != null)
             {
-                Destroy(AttachedMovableObject.gameObject);
+                Spawner.Despawn(AttachedMovableObject);
                 AttachedMovableObject = null;
             }
         }

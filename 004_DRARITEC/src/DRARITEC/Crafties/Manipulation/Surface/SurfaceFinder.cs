@@ -1,6 +1,23 @@
+using System.Linq;
+using DRARITEC.Crafties.Manipulation.Controllers;
+using UnityEngine;
+
 namespace DRARITEC.Crafties.Manipulation.Surface
 {
+    /// <summary>
+    /// A surface is any collider except the object's own ones and drop targets (slots, the "Put"
+    /// places of items).
+    /// </summary>
     public class SurfaceFinder : ISurfaceFinder
     {
+        public bool FindSurface(Ray ray, MovableObject movableObject, out Vector3 point)
+        {
+            var hits = Physics.RaycastAll(ray)
+                .Where(h => !h.transform.IsChildOf(movableObject.transform) && h.collider.GetComponent<InteractiveDropObject>() == null)
+                .OrderBy(h => h.distance)
+                .ToArray();
+            point = hits.Length > 0 ? hits[0].point : Vector3.zero;
+            return hits.Length > 0;
+        }
     }
 }

@@ -1,0 +1,194 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using DRARITEC.Crafties.InApp;
+using DRARITEC.Crafties.UI;
+using Example;
+using NodeCanvas.StateMachines;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+
+namespace Tests
+{
+    /// <summary>Runs a class's tests in the order of their names.</summary>
+    public class ByName : ITestCaseOrderer
+    {
+        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase =>
+            testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
+    }
+
+    /// <summary>Purchases through InAppPurchaseManager as GameMain starts it, on the SDK's standalone side. The host plays
+    /// the UI state machine's actions, the age check and the SDK's test-purchase dialog. The store keeps what was bought
+    /// for the whole process, so the full version is bought by the last test that needs a store without it.</summary>
+    [TestCaseOrderer("Tests.ByName", "Tests")]
+    public class PurchaseTests : IDisposable
+    {
+        readonly List<string> _unlocked = new List<string>();
+
+        static InAppPurchaseManager Iap => GameObject.Find("InAppPurchase").GetComponent<InAppPurchaseManager>();
+        static UIController Ui => GameObject.Find("UIController").GetComponent<UIController>();
+        static List<string> Fsm => GameObject.Find("UIController").GetComponent<FSMOwner>().SentEvents.Select(e => e.Name).ToList();
+        static string Message => ((MessagePopup)Ui.CurrentPopup).transform.Find("Message").GetComponent<UILabel>().text;
+        static List<string> Hits => GameObject.Find("GAv3").GetComponent<GoogleAnalyticsV3>().Hits;
+
+        public PurchaseTests()
+        {
+            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "PurchaseTests", Guid.NewGuid().ToString("N")));
+        }
+
+        public void Dispose()
+        {
+            EngineHost.Quit();
+            foreach (var name in new[] { "UNITY_PERSISTENT_DATA_PATH", "UNITY_INTERNET_REACHABILITY" })
+                Environment.SetEnvironmentVariable(name, null);
+        }
+
+        /// <summary>The boot scene (in a fresh engine unless the game restarts in the same process), with unlocks recorded
+        /// from before GameMain.Start inits the store; then frames until the store has answered.</summary>
+        void StartGame(bool freshEngine = true)
+        {
+            if (freshEngine) Boot.Start();
+            EngineHost.RegisterScene(BootScene.Name, BootScene.Build);
+            EngineHost.LoadScene(BootScene.Name);
+            var answered = false;
+            Iap.OnInited += () => answered = true;
+            Iap.OnPurchaseSuccess += (objects, effect) => _unlocked.Add(string.Join(",", objects) + (effect ? "!" : ""));
+            Frames.Until(() => answered);
+        }
+
+        /// <summary>Past the age check the state machine continues the transaction; the player answers the store's dialog.</summary>
+        static void Pay(string button = "Buy")
+        {
+            EngineHost.ClickGuiButton(button);
+            Iap.ContinueTransaction();
+            Frames.Until(() => !Iap.PurchaseInProgress);
+        }
+
+        [Fact]
+        public void BuyingALocationPassesTheAgeCheckAndTheStoreDialogWithItsStatistics()
+        {
+            StartGame();
+            new GameObject("WorldMap", typeof(WorldMapPopup));
+            var name = new[] { "LOC_RepairRoom", "LOC_Island" }.First(n => !Iap.GetProductByPurchaseName(n).IsPurchased);
+            var product = Iap.GetProductByPurchaseName(name);
+            _unlocked.Clear();
+            Iap.StartCoroutine(Iap.CheckPurchasePreconditions());
+            Frames.Until(() => Fsm.Contains("ProceedPurchase"));
+
+            Iap.Purchase(product);
+            Assert.DoesNotContain("PurchaseProductWithParentalControl", Fsm);
+            Iap.CanStartPurchase = true;
+            Assert.Contains("PurchaseProductWithParentalControl", Fsm);
+            ((ParentControlPopup)Ui.CurrentPopup).OnBackPressed();
+            Iap.CancelTransaction();
+            Assert.Contains("PurchaseCancel", Fsm);
+
+            Iap.Purchase(product);
+            ((ParentControlPopup)Ui.CurrentPopup).ConfirmAge();
+            Pay("Cancel");
+            Assert.Equal(2, Fsm.Count(e => e == "PurchaseCancel"));
+            Assert.Equal(2, Hits.Count(h => h.StartsWith("Event InApp/DENY_PURCHASE/product=" + product.Id)));
+
+            Iap.Purchase(product);
+            ((ParentControlPopup)Ui.CurrentPopup).ConfirmAge();
+            Pay();
+            Assert.Contains("PurchaseSuccess", Fsm);
+            Assert.Equal(new[] { name + "!" }, _unlocked);
+            Assert.True(product.IsPurchased);
+            var started = Regex.Match(Hits.Last(h => h.Contains("START_PURCHASE")), "purchaseStartTime=(\\d+)").Groups[1].Value;
+            Assert.Contains(Hits, h => h.StartsWith("Event InApp/SUCCESS_PURCHASE/product=" + product.Id + ", purchaseStartTime=" + started));
+        }
+
+        [Fact]
+        public void OwnershipFollowsFreeNamesAndTheStore()
+        {
+            StartGame();
+            Assert.True(Iap.IsPurchased("LOC_Forest"));
+            Assert.False(Iap.IsPurchased("LOC_AriRoom"));
+            Assert.False(Iap.IsEverythingUnlocked());
+            var location = Iap.RandomLockedInapp(InAppPurchaseManager.InAppObject.Location);
+            Assert.StartsWith("LOC_", location);
+            Assert.False(Iap.IsPurchased(location));
+            Assert.StartsWith("CHA_", Iap.RandomLockedInapp(InAppPurchaseManager.InAppObject.Character));
+
+            Iap.Purchase(Iap.GetProductByPurchaseName("LOC_AriRoom"));
+            Pay();
+            Assert.True(Iap.IsPurchased("LOC_AriRoom"));
+            Assert.Contains("LOC_AriRoom", Iap.GetPurchases());
+        }
+
+        [Fact]
+        public void RestoreReportsTrueAndReannouncesOwnedItems()
+        {
+            StartGame();
+            var garden = Iap.GetProductByPurchaseName("LOC_Garden");
+            if (!garden.IsPurchased) { Iap.Purchase(garden); Pay(); }
+            _unlocked.Clear();
+            bool? restored = null;
+            Iap.OnRestorePurchaseFinished += result => restored = result;
+            Iap.RestorePurchases();
+            Assert.True(Iap.RestoreInProgress);
+            Frames.Until(() => restored != null);
+            Assert.True(restored);
+            Assert.Contains("LOC_Garden", _unlocked);
+        }
+
+        [Fact]
+        public void StartLoadsTheProductsAndReannouncesOwnedOnesWithoutEffect()
+        {
+            StartGame();
+            Assert.Equal(7, Iap.GetProducts().Count(p => p.Currency == "USD" && p.LocalizedPrice != ""));
+            Iap.Purchase(Iap.GetProductByPurchaseName("CHA_Pack1"));
+            Pay();
+            EngineHost.Quit();
+
+            _unlocked.Clear();
+            StartGame(false);
+            // With the full version owned (bought by an earlier test), every other product instead.
+            Assert.Contains(Iap.IsPurchased("Full_version") ? "CHA_Pack2" : "CHA_Pack1", _unlocked);
+            Assert.DoesNotContain(_unlocked, u => u.EndsWith("!"));
+        }
+
+        [Fact]
+        public void TheFullVersionUnlocksEverything()
+        {
+            StartGame();
+            new GameObject("WorldMap", typeof(WorldMapPopup));
+            Assert.False(Iap.IsEverythingUnlocked());
+            Iap.GetFullVersion();
+            Frames.Until(() => Iap.PurchaseInProgress);
+            Pay();
+            Assert.Contains("PurchaseSuccess", Fsm);
+            Assert.Contains("CHA_Pack2!", _unlocked);
+            Assert.True(Iap.IsEverythingUnlocked());
+            Assert.True(Iap.IsPurchased("CHA_Pack2"));
+            Assert.Equal("", Iap.RandomLockedInapp(InAppPurchaseManager.InAppObject.Character));
+        }
+
+        [Fact]
+        public void WithoutInternetOrStoreAPurchaseShowsAMessageAndRestoreFails()
+        {
+            Environment.SetEnvironmentVariable("UNITY_INTERNET_REACHABILITY", "NotReachable");
+            StartGame();
+            Iap.GetFullVersion();
+            Assert.Equal("MESSAGE_NO_INTERNET", Message);
+            EngineHost.Quit();
+
+            Environment.SetEnvironmentVariable("UNITY_INTERNET_REACHABILITY", null);
+            Boot.Server.Stop();
+            try { StartGame(); }
+            finally { Boot.RestartServer(); }
+            Assert.False(Iap.Inited);
+            Iap.StartCoroutine(Iap.CheckPurchasePreconditions());
+            Assert.Equal("PURCHASE_FAILED", Message);
+            bool? restored = null;
+            Iap.OnRestorePurchaseFinished += result => restored = result;
+            Iap.RestorePurchases();
+            Assert.False(restored);
+        }
+    }
+}
