@@ -93,10 +93,12 @@ namespace Example
             return Camera.main.WorldToScreenPoint(world);
         }
 
-        /// <summary>A unit box standing on the object's position, in its "Collision" part.</summary>
+        /// <summary>A unit box standing on the object's position, in its "Collision" part; a MovableObject unless a
+        /// kind of it (CharacterMovableObject) is among the components.</summary>
         static MovableObject MakeMovable(string name, Transform parent, params Type[] components)
         {
-            var movable = (MovableObject)Make(name, parent, new[] { typeof(MovableObject) }.Concat(components).ToArray()).GetComponent(typeof(MovableObject));
+            var kind = components.Any(typeof(MovableObject).IsAssignableFrom) ? new Type[0] : new[] { typeof(MovableObject) };
+            var movable = (MovableObject)Make(name, parent, kind.Concat(components).ToArray()).GetComponent(typeof(MovableObject));
             var collision = Make("Collision", movable.transform, typeof(BoxCollider));
             collision.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             BootScene.Set(movable, "_collision", collision.transform);

@@ -8,7 +8,21 @@ namespace DRARITEC.Crafties.CharEditor
     /// </summary>
     public class EditorMain : MonoBehaviour
     {
-        public string CharName { get; set; }
+        private string _charName;
+
+        /// <summary>
+        /// Set by the UI state machine with the character chosen in the carousel; the editor then
+        /// paints that character.
+        /// </summary>
+        public string CharName
+        {
+            get { return _charName; }
+            set
+            {
+                _charName = value;
+                Controller.SetCharacter(value);
+            }
+        }
 
         public TextureEditor Controller
         {

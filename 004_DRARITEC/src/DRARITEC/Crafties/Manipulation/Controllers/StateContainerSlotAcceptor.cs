@@ -15,9 +15,9 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
 
         public SlotAcceptResult OnSlotAccept(MovableObject otherObject, SlotDropDetector slot)
         {
-            StatesContainer container = otherObject.GetComponentInChildren<StatesContainer>();
+            StatesContainer[] containers = otherObject.GetComponentsInChildren<StatesContainer>();
             // With an empty StateNames, Any is false, so nothing is accepted.
-            if (container != null && StateNames.Any(container.CheckCondition))
+            if (containers.Any(container => StateNames.Any(container.CheckCondition)))
             {
                 return SlotAcceptResult.Accept;
             }

@@ -64,7 +64,6 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
                             }
                             else if (sc.To == "Hold")
                             {
-                                SetEatable(true);
                                 result = TosterResult.Hold;
                                 break;
                             }
@@ -82,6 +81,10 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
             if (result == TosterResult.Cook)
             {
                 DRARITEC.Crafties.Audio.Sound.ToasterPush.Play(transform);
+            }
+            else if (result == TosterResult.Hold)
+            {
+                SetEatable(true);
             }
 
             return result;

@@ -64,7 +64,7 @@ namespace DRARITEC.Crafties.Manipulation.Drop
         protected virtual void ConsumeProcess()
         {
             var movableObject = AttachedMovableObject;
-            var containers = movableObject.GetComponentsInChildren<StatesContainer>();
+            var containers = movableObject.GetIOControllerChildrens<StatesContainer>().ToArray();
             var change = movableObject.GetStateChangesWith(name).FirstOrDefault(sc => containers.Length == 0
                 ? string.IsNullOrEmpty(sc.From)
                 : containers.Any(c => c.CheckCondition(sc.From)));

@@ -23,9 +23,18 @@ namespace DRARITEC.Crafties.Manipulation.Drop
 
         public MovableObject AttachedMovableObject { get; private set; }
 
+        /// <summary>
+        /// Looked up no higher than the movable object the slot is part of, so a seated character's
+        /// hand does not ask the seat's owner.
+        /// </summary>
         private ISlotAcceptor Acceptor
         {
-            get { return GetComponentInParent<ISlotAcceptor>(); }
+            get
+            {
+                var acceptor = GetComponentInParent<ISlotAcceptor>();
+                var owner = GetComponentInParent<MovableObject>();
+                return acceptor == null || owner == null || ((Component)acceptor).transform.IsChildOf(owner.transform) ? acceptor : null;
+            }
         }
 
         /// <summary>
