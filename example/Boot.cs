@@ -12,7 +12,7 @@ using UnityEngine;
 namespace Example
 {
     /// <summary>
-    /// The host's part of starting the program: the stand-in server, a fresh engine, the SDK.
+    /// The host's part of starting the program: the stand-in server, a fresh engine, the boot scene.
     /// The tests boot through this too.
     /// </summary>
     public static class Boot
@@ -30,7 +30,19 @@ namespace Example
             Server = Server ?? StandInServer.Start();
             NewProcess();
             EngineHost.Reset();
-            Sdk.SetAppId(AppId, Server.BaseUrl);
+            return Server;
+        }
+
+        /// <summary>
+        /// The SDK's backend host as the SDK names it; the proxy setting routes it to the stand-in server.
+        /// </summary>
+        public const string SdkUrl = "http://api-mobile.example";
+
+        /// <summary>Start, then the SDK alone, as the game's own start would set it up.</summary>
+        public static StandInServer StartSdk()
+        {
+            Start();
+            Sdk.SetAppId(AppId, SdkUrl);
             return Server;
         }
 

@@ -21,7 +21,7 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
             Boot.NewDevice();
-            Boot.Start();
+            Boot.StartSdk();
         }
 
         public void Dispose()
@@ -46,7 +46,7 @@ namespace Tests
             var unknownApp = Sdk.GetContentManager().RequestContentList();
             Frames.Until(() => unknownApp.Finished);
             Assert.False(unknownApp.Success);
-            Sdk.SetAppId(Boot.AppId, Boot.Server.BaseUrl);
+            Sdk.SetAppId(Boot.AppId, Boot.SdkUrl);
 
             EngineHost.Pause();
             EngineHost.Resume();

@@ -20,7 +20,8 @@ namespace Tests
         public SdkStandaloneTests()
         {
             Boot.NewDevice();
-            _serverUrl = Boot.Start().BaseUrl;
+            Boot.StartSdk();
+            _serverUrl = Boot.SdkUrl;
         }
 
         [Fact]

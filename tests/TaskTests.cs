@@ -14,7 +14,7 @@ namespace Tests
         public TaskTests()
         {
             Boot.NewDevice();
-            Boot.Start();
+            Boot.StartSdk();
         }
 
         [Fact]
