@@ -174,8 +174,9 @@ namespace Tests
                 var init = push.Init("sender", listener);
                 var subscribe = push.Subscribe("news");
                 var unsubscribe = push.Unsubscribe("news");
-                Frames.Until(() => init.Finished && subscribe.Finished && unsubscribe.Finished && listener.Message != null);
-                Assert.True(init.Success && subscribe.Success && unsubscribe.Success);
+                Frames.Until(() => init.Finished && subscribe.Finished && unsubscribe.Finished);
+                Assert.All(new[] { init, subscribe, unsubscribe }, t => Assert.True(t.Success, t.ErrorMessage));
+                Frames.Until(() => listener.Message != null);
                 Assert.Equal("garden", listener.Message["screen"]);
                 Assert.Equal("2", listener.Message["count"]);
             }

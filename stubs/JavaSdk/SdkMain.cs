@@ -70,7 +70,7 @@ namespace Stubs.JavaSdk
         }
 
         /// <summary>Work on a worker thread, so listeners are never called inside the caller's call.</summary>
-        internal static void Background(Action work) { ThreadPool.QueueUserWorkItem(_ => Run(work)); }
+        internal static void Background(Action work) { new Thread(() => Run(work)) { IsBackground = true }.Start(); }
 
         internal static HttpResponseMessage Send(HttpMethod method, string url)
         {

@@ -97,7 +97,8 @@ namespace Stubs.Server
                 while (true)
                 {
                     var client = _listener.AcceptTcpClient();
-                    Task.Run(() => Serve(client));
+                    // A thread per connection, so busy thread-pool work in the program never keeps the server waiting.
+                    new Thread(() => Serve(client)) { IsBackground = true }.Start();
                 }
             }
             catch (Exception) { } // listener stopped
