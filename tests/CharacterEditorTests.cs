@@ -13,6 +13,7 @@ using Example;
 using NodeCanvas.StateMachines;
 using Prime31;
 using Stubs.JavaSdk;
+using Stubs.MobileNativePopups;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using Xunit;
@@ -121,6 +122,14 @@ namespace Tests
             Assert.False(Opened("CHA_Pack2"));
             NGUIHost.Click(Entry("CHA_Pack1"));
             Assert.Equal(("OnCharSelected", (object)"CHA_Pack1"), Fsm.Last());
+
+            // A promo code entered from Settings opens the other one, with the effect too.
+            var ui = Resolve<UIController>();
+            ui.ShowPopup(UiScene.Prefab("SettingsPanelPopup"));
+            NGUIHost.Click(ui.CurrentPopup.transform.Find("ButtonPromocodes").gameObject);
+            UnityBridgeClass.HostEnterText("CHR789");
+            Frames.Until(() => GameObject.Find("UnlockCharFX(Clone)") != null, 20);
+            Frames.Until(() => Opened("CHA_Pack2"));
         }
 
         [Fact]

@@ -98,6 +98,12 @@ namespace Tests
 
             Resolve<SceneController>().ResetAllScenes();
             Assert.False(PlayerPrefs.HasKey(KitchenKey));
+
+            var panel = Resolve<ObjectIndexer>().PanelState;
+            panel.Characters["CHA_Fox"] = "LOC_Kitchen";
+            panel.OnCharacterSceneChanged("CHA_Fox");
+            Boot.StartGame();
+            Assert.Equal("LOC_Kitchen", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Fox"]);
         }
 
         [Fact]

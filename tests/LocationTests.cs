@@ -201,12 +201,22 @@ namespace Tests
             Assert.True(bread.Graphics.Transform.localScale.x < 1);
             Frames.Until(() => bread == null);
 
+            var crumbs = StaticObjectSpawner.Spawn(new GameObject("Crumbs", typeof(SceneObject)), new Vector3(0, 2, 0));
+            Assert.Equal(new Vector3(0, 2, 0), crumbs.transform.position);
+            Assert.Equal(Vector3.zero, crumbs.transform.localScale);
+            Frames.Until(() => crumbs.transform.localScale == Vector3.one);
+            StaticObjectSpawner.Despawn(crumbs);
+            Assert.Equal(LifeCycle.Destroying, crumbs.GetComponent<SceneObject>().LifeCycle);
+            Frames.Until(() => crumbs == null);
+
             var errors = new List<string>();
             Application.LogCallback record = (text, trace, type) => errors.Add(text);
             Application.logMessageReceived += record;
-            try { Assert.Null(spawner.Spawn("Cake", Vector3.zero)); }
+            var cake = new GroupState();
+            cake.Items[0] = new ComponentState { UniqueId = new UniqueId { Name = "Cake" } };
+            try { Assert.Null(spawner.Spawn("Cake", Vector3.zero)); Assert.Null(spawner.InitializeFromState(cake, SpawnReason.Restore)); }
             finally { Application.logMessageReceived -= record; }
-            Assert.Contains("Not found gameObject: Cake", errors);
+            Assert.Equal(2, errors.Count(e => e == "Not found gameObject: Cake"));
         }
 
         [Fact]

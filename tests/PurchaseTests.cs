@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DRARITEC.Crafties.InApp;
@@ -9,22 +8,11 @@ using Example;
 using NodeCanvas.StateMachines;
 using UnityEngine;
 using Xunit;
-using Xunit.Abstractions;
-using Xunit.Sdk;
 
 namespace Tests
 {
-    /// <summary>Runs a class's tests in the order of their names.</summary>
-    public class ByName : ITestCaseOrderer
-    {
-        public IEnumerable<T> OrderTestCases<T>(IEnumerable<T> testCases) where T : ITestCase =>
-            testCases.OrderBy(t => t.TestMethod.Method.Name, StringComparer.Ordinal);
-    }
-
     /// <summary>Purchases through InAppPurchaseManager as GameMain starts it, on the SDK's standalone side. The host plays
-    /// the UI state machine's actions, the age check and the SDK's test-purchase dialog. The store keeps what was bought
-    /// for the whole process, so the full version is bought by the last test that needs a store without it.</summary>
-    [TestCaseOrderer("Tests.ByName", "Tests")]
+    /// the UI state machine's actions, the age check and the SDK's test-purchase dialog.</summary>
     public class PurchaseTests : IDisposable
     {
         readonly List<string> _unlocked = new List<string>();
@@ -35,10 +23,7 @@ namespace Tests
         static string Message => ((MessagePopup)Ui.CurrentPopup).transform.Find("Message").GetComponent<UILabel>().text;
         static List<string> Hits => GameObject.Find("GAv3").GetComponent<GoogleAnalyticsV3>().Hits;
 
-        public PurchaseTests()
-        {
-            Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "PurchaseTests", Guid.NewGuid().ToString("N")));
-        }
+        public PurchaseTests() => Boot.NewDevice();
 
         public void Dispose()
         {
@@ -73,9 +58,7 @@ namespace Tests
         {
             StartGame();
             new GameObject("WorldMap", typeof(WorldMapPopup));
-            var name = new[] { "LOC_RepairRoom", "LOC_Island" }.First(n => !Iap.GetProductByPurchaseName(n).IsPurchased);
-            var product = Iap.GetProductByPurchaseName(name);
-            _unlocked.Clear();
+            var product = Iap.GetProductByPurchaseName("LOC_RepairRoom");
             Iap.StartCoroutine(Iap.CheckPurchasePreconditions());
             Frames.Until(() => Fsm.Contains("ProceedPurchase"));
 
@@ -97,7 +80,7 @@ namespace Tests
             ((ParentControlPopup)Ui.CurrentPopup).ConfirmAge();
             Pay();
             Assert.Contains("PurchaseSuccess", Fsm);
-            Assert.Equal(new[] { name + "!" }, _unlocked);
+            Assert.Equal(new[] { "LOC_RepairRoom!" }, _unlocked);
             Assert.True(product.IsPurchased);
             var started = Regex.Match(Hits.Last(h => h.Contains("START_PURCHASE")), "purchaseStartTime=(\\d+)").Groups[1].Value;
             Assert.Contains(Hits, h => h.StartsWith("Event InApp/SUCCESS_PURCHASE/product=" + product.Id + ", purchaseStartTime=" + started));
@@ -125,9 +108,8 @@ namespace Tests
         public void RestoreReportsTrueAndReannouncesOwnedItems()
         {
             StartGame();
-            var garden = Iap.GetProductByPurchaseName("LOC_Garden");
-            if (!garden.IsPurchased) { Iap.Purchase(garden); Pay(); }
-            _unlocked.Clear();
+            Iap.Purchase(Iap.GetProductByPurchaseName("LOC_Garden"));
+            Pay();
             bool? restored = null;
             Iap.OnRestorePurchaseFinished += result => restored = result;
             Iap.RestorePurchases();
@@ -148,8 +130,7 @@ namespace Tests
 
             _unlocked.Clear();
             StartGame(false);
-            // With the full version owned (bought by an earlier test), every other product instead.
-            Assert.Contains(Iap.IsPurchased("Full_version") ? "CHA_Pack2" : "CHA_Pack1", _unlocked);
+            Assert.Contains("CHA_Pack1", _unlocked);
             Assert.DoesNotContain(_unlocked, u => u.EndsWith("!"));
         }
 

@@ -228,6 +228,12 @@ namespace Tests
             EngineHost.RunFrame();
             Assert.Equal(1, confirmed);
             Assert.True(age == null);
+
+            // An object whose product the store does not sell.
+            BootScene.Set(iap, "_inAppInfos", new[] { new InAppInfo { PurchaseObj = "CHA_Pack3", PurchaseIdendificator = "com.fenbemex.papermates.char_pack3" } });
+            ui.ShowPurchasePopup(offer(), "CHA_Pack3");
+            Assert.Null(iap.CurrentProduct);
+            Assert.Equal("ERROR|PURCHASE_FAILED|CloseButton", Message());
         }
 
         [Fact]

@@ -112,6 +112,8 @@ namespace DRARITEC.Crafties.Spawn
             // restored below, and spawning at the origin without a tween suits state applied
             // straight afterwards.
             var movable = this.InternalSpawn(this.FindSpawnObject(group.Items[0].UniqueId.Name), Vector3.zero, Ease.Unset, PhysicsSpawnState.Disabled, false);
+            if (movable == null)
+                return null;
             var stateSerializableComponents = movable.IterateStateSerializable().ToArray();
 
             foreach (var state in group.Items)

@@ -36,6 +36,30 @@ namespace DRARITEC.Crafties.State
             get { return Container.Resolve<MovableObjectSpawner>(); }
         }
 
+        /// <summary>
+        /// Which scene each panel character is in is kept as JSON under SceneKey("Panel"): read
+        /// back here, written on each change.
+        /// </summary>
+        public override void Awake()
+        {
+            base.Awake();
+            var panel = ObjectIndexer.PanelState;
+            var saved = PlayerPrefs.GetString(PlayerPrefsStateSerializerHelper.SceneKey("Panel"), string.Empty);
+            if (!string.IsNullOrEmpty(saved))
+            {
+                foreach (var pair in JsonUtils.GetObjectFromJson<Dictionary<string, string>>(saved, TypeNameHandling.None))
+                {
+                    panel.Characters[pair.Key] = pair.Value;
+                }
+            }
+
+            panel.CharacterSceneChanged += character =>
+            {
+                PlayerPrefs.SetString(PlayerPrefsStateSerializerHelper.SceneKey("Panel"), JsonUtils.GetJsonString(panel.Characters, TypeNameHandling.None));
+                PlayerPrefs.Save();
+            };
+        }
+
         public void Init(List<string> gameplayScenes)
         {
             _gameplayScenes = gameplayScenes;
