@@ -7,6 +7,7 @@ using DRARITEC.Crafties.CharEditor;
 using DRARITEC.Crafties.Permissions;
 using DRARITEC.Crafties.UI;
 using UnityEngine;
+using static Example.BootScene;
 
 namespace Example
 {
@@ -37,7 +38,7 @@ namespace Example
         /// <summary>A prefab of the scene, e.g. the "PrintPanelPopup" the UI state machine shows.</summary>
         public static GameObject Prefab(string name)
         {
-            return _prefabs.transform.Find(name).gameObject;
+            return BootScene.Prefab(_prefabs, name);
         }
 
         public static void Build()
@@ -101,12 +102,12 @@ namespace Example
         /// <summary>A picture that is dragged, with the shaders it swaps while dragged.</summary>
         static GameObject Tile(string name, int width, int height, Texture picture, GameObject parent = null)
         {
-            var go = Make(name, parent ?? _prefabs, typeof(UITexture), Internal("TileShaderAssistant"));
+            var go = Make(name, parent ?? _prefabs, typeof(UITexture), Internal("CharEditor.TileShaderAssistant"));
             var texture = go.GetComponent<UITexture>();
             texture.width = width;
             texture.height = height;
             texture.mainTexture = picture;
-            var shaders = go.GetComponent(Internal("TileShaderAssistant"));
+            var shaders = go.GetComponent(Internal("CharEditor.TileShaderAssistant"));
             BootScene.Set(shaders, "_defaultShader", Shader.Find("Unlit/Transparent Colored"));
             BootScene.Set(shaders, "_dragShader", Shader.Find("Unlit/Transparent Colored Drag"));
             return go;
@@ -115,10 +116,10 @@ namespace Example
         /// <summary>The camera's preview, turned into a tile by the shot, and its two buttons.</summary>
         static GameObject PhotoCameraUi()
         {
-            var go = Make("PhotoCameraUI", _prefabs, Internal("PhotoCameraView"));
+            var go = Make("PhotoCameraUI", _prefabs, Internal("CharEditor.PhotoCameraView"));
             var photo = Tile("Photo", 128, 128, null, go);
-            photo.AddComponent(Internal("PhotoTexture"));
-            var view = (MonoBehaviour)go.GetComponent(Internal("PhotoCameraView"));
+            photo.AddComponent(Internal("CharEditor.PhotoTexture"));
+            var view = (MonoBehaviour)go.GetComponent(Internal("CharEditor.PhotoCameraView"));
             Button(go, "ShotButton", view, "OnShotButtonPressed");
             Button(go, "BackButton", view, "OnBackButtonPressed");
             return go;
@@ -195,8 +196,8 @@ namespace Example
         /// </summary>
         static void CharSelector()
         {
-            var go = new GameObject("CharSelector", Internal("CharSelector"));
-            var selector = go.GetComponent(Internal("CharSelector"));
+            var go = new GameObject("CharSelector", Internal("CharEditor.CharSelector"));
+            var selector = go.GetComponent(Internal("CharEditor.CharSelector"));
             var panel = Make("Panel", go, typeof(ButtonScrollView));
             var view = Make("ScrollView", panel, typeof(UIScrollView));
             var grid = Make("Grid", view, typeof(UIGrid), typeof(UICenterOnChild), typeof(UIWrapContent));
@@ -240,36 +241,6 @@ namespace Example
             var buttons = go.transform.Find("ButtonsPopup").gameObject;
             Button(buttons, "PrintButton", popup, "Print");
             Button(buttons, "SaveButton", popup, "Save");
-        }
-
-        static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method)
-        {
-            var go = Make(name, parent, typeof(UIButton));
-            go.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
-            return go;
-        }
-
-        static GameObject Make(string name, GameObject parent, params Type[] components)
-        {
-            return Make(name, parent, Vector2.zero, components);
-        }
-
-        static GameObject Make(string name, GameObject parent, Vector2 position, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            go.transform.localPosition = position;
-            foreach (var type in components)
-            {
-                go.AddComponent(type);
-            }
-            return go;
-        }
-
-        /// <summary>The game's internal components, which a scene holds like any other.</summary>
-        static Type Internal(string name)
-        {
-            return typeof(TextureEditor).Assembly.GetType("DRARITEC.Crafties.CharEditor." + name, true);
         }
     }
 }

@@ -9,6 +9,7 @@ using DRARITEC.Crafties.Manipulation.StatesContainers;
 using DRARITEC.Crafties.Spawn;
 using DRARITEC.Crafties.State;
 using UnityEngine;
+using static Example.BootScene;
 
 namespace Example
 {
@@ -30,7 +31,7 @@ namespace Example
             var rig = Make("Scroll Controller", null, typeof(ScrollController));
             rig.transform.position = new Vector3(0, 1, 0);
             BootScene.Set(rig.GetComponent<ScrollController>(), "_speedOnDragBorder", new AnimationCurve(new Keyframe(0, 3), new Keyframe(1, 0)));
-            var camera = Make("Main Camera", rig.transform, typeof(Camera), typeof(GestureController), typeof(AnimatedZoomHelper));
+            var camera = Make("Main Camera", rig, typeof(Camera), typeof(GestureController), typeof(AnimatedZoomHelper));
             camera.tag = "MainCamera";
             camera.transform.localPosition = new Vector3(0, 0, -10);
             BootScene.Set(Make("SCENE_SETTINGS", null, typeof(SceneConfig)).GetComponent<SceneConfig>(), "_bounds", Bounds);
@@ -41,13 +42,13 @@ namespace Example
             var holder = _prefabs = Make("Prefabs", null);
             holder.SetActive(false);
             var spawner = Make("MovableObjectSpawner", null, typeof(MovableObjectSpawner)).GetComponent<MovableObjectSpawner>();
-            BootScene.Set(spawner, "_objects", prefabs.Select(name => MakeMovable(name, holder.transform)).ToList());
+            BootScene.Set(spawner, "_objects", prefabs.Select(name => MakeMovable(name, holder)).ToList());
         }
 
         /// <summary>A prefab of the spawner, to give components to.</summary>
         public static GameObject Prefab(string name)
         {
-            return _prefabs.transform.Find(name).gameObject;
+            return BootScene.Prefab(_prefabs, name);
         }
 
         /// <summary>
@@ -72,7 +73,7 @@ namespace Example
         /// <summary>A slot (a unit box) on the owner; T is the slot's kind.</summary>
         public static T Slot<T>(GameObject owner, string name, Vector3 localPosition) where T : SlotDropDetector
         {
-            var slot = Make(name, owner.transform, typeof(T), typeof(BoxCollider));
+            var slot = Make(name, owner, typeof(T), typeof(BoxCollider));
             slot.transform.localPosition = localPosition;
             return slot.GetComponent<T>();
         }
@@ -95,26 +96,14 @@ namespace Example
 
         /// <summary>A unit box standing on the object's position, in its "Collision" part; a MovableObject unless a
         /// kind of it (CharacterMovableObject) is among the components.</summary>
-        static MovableObject MakeMovable(string name, Transform parent, params Type[] components)
+        static MovableObject MakeMovable(string name, GameObject parent, params Type[] components)
         {
             var kind = components.Any(typeof(MovableObject).IsAssignableFrom) ? new Type[0] : new[] { typeof(MovableObject) };
             var movable = (MovableObject)Make(name, parent, kind.Concat(components).ToArray()).GetComponent(typeof(MovableObject));
-            var collision = Make("Collision", movable.transform, typeof(BoxCollider));
+            var collision = Make("Collision", movable.gameObject, typeof(BoxCollider));
             collision.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             BootScene.Set(movable, "_collision", collision.transform);
             return movable;
-        }
-
-        /// <summary>The components are added once the object is in place, so none wakes under an inactive parent.</summary>
-        static GameObject Make(string name, Transform parent, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent, false);
-            foreach (var type in components)
-            {
-                go.AddComponent(type);
-            }
-            return go;
         }
     }
 }

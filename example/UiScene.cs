@@ -4,6 +4,7 @@ using DRARITEC.Crafties.Audio;
 using DRARITEC.Crafties.CharEditor;
 using DRARITEC.Crafties.UI;
 using UnityEngine;
+using static Example.BootScene;
 using Object = UnityEngine.Object;
 
 namespace Example
@@ -25,7 +26,7 @@ namespace Example
             var back = root.transform.Find("BackButton").gameObject;
             back.AddComponent<UIButton>();
             back.AddComponent<FSMClickSenderString>().SetEventName("OnBackPressed");
-            back.AddComponent(Internal("AndroidBackButtonHandler"));
+            back.AddComponent(Internal("UI.AndroidBackButtonHandler"));
 
             _prefabs = new GameObject("UiPrefabs");
             _prefabs.SetActive(false);
@@ -44,7 +45,7 @@ namespace Example
 
         public static GameObject Prefab(string name)
         {
-            return _prefabs.transform.Find(name).gameObject;
+            return BootScene.Prefab(_prefabs, name);
         }
 
         /// <summary>A location's hint manager, giving bubbles to the characters of the scene.</summary>
@@ -117,11 +118,10 @@ namespace Example
             BootScene.Set(popup, "_priceLabel", Make("Price", go, typeof(UILabel)).GetComponent<UILabel>());
             BootScene.Set(popup, "_titleLabel", Make("Title", go, typeof(UILabel)).GetComponent<UILabel>());
             BootScene.Set(popup, "_badgeLabel", Make("Badge", go, typeof(UILabel)).GetComponent<UILabel>());
-            var products = new[] { "unlock_garden", "unlock_island", "unlock_repairroom", "unlock_ariroom", "char_pack1", "char_pack2", "full_version" };
-            BootScene.Set(popup, "_entries", Array.ConvertAll(products, p => new PurchasePopup.Entry
+            BootScene.Set(popup, "_entries", Array.ConvertAll(BootScene.Products, p => new PurchasePopup.Entry
             {
-                ProductId = "com.fenbemex.papermates." + p, SpriteName = "GUI_Purchase_" + p,
-                TitleKey = "INAPP_TITLE_" + p.ToUpperInvariant(), BadgeKey = "INAPP_BADGE_" + p.ToUpperInvariant(),
+                ProductId = BootScene.ProductPrefix + p.Product, SpriteName = "GUI_Purchase_" + p.Product,
+                TitleKey = "INAPP_TITLE_" + p.Product.ToUpperInvariant(), BadgeKey = "INAPP_BADGE_" + p.Product.ToUpperInvariant(),
             }));
             Button(go, "BuyButton", popup, "OnBuyPressed");
             Button(go, "CloseButton", popup, "OnBackPressed", true);
@@ -139,9 +139,9 @@ namespace Example
             Button(go, "ButtonUserAgreement", popup, "ShowUserAgreementButtonPressed");
             Button(go, "ButtonPromocodes", popup, "ShowPromotionalCodesButtonPressed");
             Button(go, "CloseButton", popup, "OnBackPressed", true);
-            Make("Version", go, typeof(UILabel), Internal("VersionLabel"));
+            Make("Version", go, typeof(UILabel), Internal("UI.VersionLabel"));
             var platform = Make("Platform", go);
-            var specific = platform.AddComponent(Internal("UiPlatformSpecific"));
+            var specific = platform.AddComponent(Internal("UI.UiPlatformSpecific"));
             BootScene.Set(specific, "_iosAndroid", Make("IosAndroid", platform));
             BootScene.Set(specific, "_windowsPhone", Make("WindowsPhone", platform));
         }
@@ -208,34 +208,6 @@ namespace Example
             BootScene.Set(hint, "_sprite", sprite.GetComponent<UISprite>());
             hint.SpriteHint = sprite;
             go.GetComponent<UIButton>().onClick.Add(new EventDelegate(hint, "SetCurrentCharacterName"));
-        }
-
-        static GameObject Button(GameObject parent, string name, MonoBehaviour target, string method, bool androidBack = false)
-        {
-            var go = Make(name, parent, typeof(UIButton));
-            go.GetComponent<UIButton>().onClick.Add(new EventDelegate(target, method));
-            if (androidBack)
-            {
-                go.AddComponent(Internal("AndroidBackButtonHandler"));
-            }
-            return go;
-        }
-
-        static GameObject Make(string name, GameObject parent, params Type[] components)
-        {
-            var go = new GameObject(name);
-            go.transform.SetParent(parent.transform, false);
-            foreach (var type in components)
-            {
-                go.AddComponent(type);
-            }
-            return go;
-        }
-
-        /// <summary>The game's internal components, which a scene holds like any other.</summary>
-        static Type Internal(string name)
-        {
-            return typeof(UIController).Assembly.GetType("DRARITEC.Crafties.UI." + name, true);
         }
     }
 }

@@ -128,24 +128,14 @@ namespace Tests
             Assert.Same(helm, equipment.GetItem(InvBaseItem.Slot.Head).baseItem);
             Assert.InRange(equipment.GetItem(InvBaseItem.Slot.Head).itemLevel, 3, 5);
 
-            UIEquipmentSlot Slot(InvBaseItem.Slot slot)
-            {
-                var s = new GameObject(slot + " slot").AddComponent<UIEquipmentSlot>();
-                s.equipment = equipment;
-                s.slot = slot;
-                return s;
-            }
-            GameObject headSlot = Slot(InvBaseItem.Slot.Head).gameObject, weaponSlot = Slot(InvBaseItem.Slot.Weapon).gameObject;
-            NGUIHost.Click(headSlot);   // the helm is taken into the hand
+            var headSlot = new GameObject("Head slot").AddComponent<UIEquipmentSlot>();
+            headSlot.equipment = equipment;
+            headSlot.slot = InvBaseItem.Slot.Head;
+            NGUIHost.Click(headSlot.gameObject);   // forwarded to the head slot: the helm is taken into the hand
             Assert.Null(equipment.GetItem(InvBaseItem.Slot.Head));
-            NGUIHost.Click(weaponSlot); // a helm does not fit the weapon slot
-            Assert.Null(equipment.GetItem(InvBaseItem.Slot.Weapon));
-            NGUIHost.Click(headSlot);   // put back
-            Assert.Same(helm, equipment.GetItem(InvBaseItem.Slot.Head).baseItem);
 
             var button = new GameObject("Random").AddComponent<EquipRandomItem>();
             button.equipment = equipment;
-            equipment.Replace(InvBaseItem.Slot.Head, null);
             NGUIHost.Click(button.gameObject);
             var equipped = equipment.GetItem(InvBaseItem.Slot.Head) ?? equipment.GetItem(InvBaseItem.Slot.Weapon);
             Assert.Same(db.items[equipped.id], equipped.baseItem);

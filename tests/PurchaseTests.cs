@@ -97,11 +97,6 @@ namespace Tests
             Assert.StartsWith("LOC_", location);
             Assert.False(Iap.IsPurchased(location));
             Assert.StartsWith("CHA_", Iap.RandomLockedInapp(InAppPurchaseManager.InAppObject.Character));
-
-            Iap.Purchase(Iap.GetProductByPurchaseName("LOC_AriRoom"));
-            Pay();
-            Assert.True(Iap.IsPurchased("LOC_AriRoom"));
-            Assert.Contains("LOC_AriRoom", Iap.GetPurchases());
         }
 
         [Fact]

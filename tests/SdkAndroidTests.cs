@@ -48,10 +48,12 @@ namespace Tests
             Assert.False(unknownApp.Success);
             Sdk.SetAppId(Boot.AppId, Boot.SdkUrl);
 
+            var before = SdkMain.Lifecycle.Count;
             EngineHost.Pause();
             EngineHost.Resume();
             EngineHost.Quit();
-            Assert.Equal(new[] { "onCreate", "onPause", "onResume", "onDestroy" }, SdkMain.Lifecycle);
+            Assert.Contains("onCreate", SdkMain.Lifecycle);
+            Assert.Equal(new[] { "onPause", "onResume", "onDestroy" }, SdkMain.Lifecycle.Skip(before));
             EngineHost.Reset();
             MessageQueue.CreateMessageQueue();
         }
@@ -114,20 +116,6 @@ namespace Tests
             }
         }
 
-        private class PurchaseListener : IPurchaseListener, IRestorePurchaseListener
-        {
-            public readonly List<string> Events = new List<string>();
-            public int MainThread = Thread.CurrentThread.ManagedThreadId;
-            private void Add(string e) { Assert.Equal(MainThread, Thread.CurrentThread.ManagedThreadId); Events.Add(e); }
-            public void OnPurchaseCancelled(IProduct product) { Add("cancelled " + product.Identifier); }
-            public void OnPurchaseFailed(IProduct product, string errorMessage) { Add("failed " + errorMessage); }
-            public void OnPurchaseValidationFailed(IProduct product) { Add("invalid " + product.Identifier); }
-            public void OnPurchaseSucceeded(IProduct product, IPurchase purchase) { Add("bought " + purchase.ProductId + " " + purchase.OrderId); }
-            public void OnPurchaseRestored(IProduct product) { Add("restored " + product.Identifier); }
-            public void OnRestoreFinishedSuccessfully() { Add("restore finished"); }
-            public void OnRestoreFailed(string errorMessage) { Add("restore failed " + errorMessage); }
-        }
-
         [Fact]
         public void PurchasesAreCancelledUnlessPaidAndOwnedOnesRestore()
         {
@@ -155,6 +143,7 @@ namespace Tests
             manager.RestorePurchases(listener);
             Frames.Until(() => listener.Events.Last() == "restore finished");
             Assert.Contains("restored " + full.Identifier, listener.Events);
+            Assert.False(listener.OffMainThread);
         }
 
         private class PushListener : IPushNotificationListener

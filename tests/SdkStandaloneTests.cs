@@ -12,6 +12,22 @@ using Xunit;
 
 namespace Tests
 {
+    /// <summary>Records the purchase callbacks, and whether any came off the thread that made it.</summary>
+    internal class PurchaseListener : IPurchaseListener, IRestorePurchaseListener
+    {
+        public readonly List<string> Events = new List<string>();
+        public bool OffMainThread;
+        private readonly int _mainThread = Thread.CurrentThread.ManagedThreadId;
+        private void Add(string e) { OffMainThread |= Thread.CurrentThread.ManagedThreadId != _mainThread; Events.Add(e); }
+        public void OnPurchaseCancelled(IProduct product) { Add("cancelled " + product.Identifier); }
+        public void OnPurchaseFailed(IProduct product, string errorMessage) { Add("failed " + errorMessage); }
+        public void OnPurchaseValidationFailed(IProduct product) { Add("invalid " + product.Identifier); }
+        public void OnPurchaseSucceeded(IProduct product, IPurchase purchase) { Add("bought " + purchase.ProductId + " " + purchase.OrderId); }
+        public void OnPurchaseRestored(IProduct product) { Add("restored " + product.Identifier); }
+        public void OnRestoreFinishedSuccessfully() { Add("restore finished"); }
+        public void OnRestoreFailed(string errorMessage) { Add("restore failed " + errorMessage); }
+    }
+
     /// <summary>The SDK's standalone side, started through the facade on the Editor platform.</summary>
     public class SdkStandaloneTests
     {
@@ -115,18 +131,6 @@ namespace Tests
             }
         }
 
-        private class PurchaseListener : IPurchaseListener, IRestorePurchaseListener
-        {
-            public readonly List<string> Events = new List<string>();
-            public void OnPurchaseCancelled(IProduct product) { Events.Add("cancelled " + product.Identifier); }
-            public void OnPurchaseFailed(IProduct product, string errorMessage) { Events.Add("failed " + errorMessage); }
-            public void OnPurchaseValidationFailed(IProduct product) { Events.Add("invalid " + product.Identifier); }
-            public void OnPurchaseSucceeded(IProduct product, IPurchase purchase) { Events.Add("bought " + purchase.ProductId); }
-            public void OnPurchaseRestored(IProduct product) { Events.Add("restored " + product.Identifier); }
-            public void OnRestoreFinishedSuccessfully() { Events.Add("restore finished"); }
-            public void OnRestoreFailed(string errorMessage) { Events.Add("restore failed " + errorMessage); }
-        }
-
         [Fact]
         public void PurchasesGoThroughTheTestPurchaseMenu()
         {
@@ -152,7 +156,7 @@ namespace Tests
                 manager.LaunchPurchaseFlow(garden);
                 EngineHost.ClickGuiButton("Buy");
                 Frames.Until(() => listener.Events.Count == 2);
-                Assert.Equal("bought " + garden.Identifier, listener.Events[1]);
+                Assert.StartsWith("bought " + garden.Identifier + " ", listener.Events[1]);
                 Assert.Null(GameObject.Find("FenleNix.PurchaseMenu"));
             }
             Assert.Contains(manager.GetPurchasedNonConsumables(), p => p.Identifier == garden.Identifier);

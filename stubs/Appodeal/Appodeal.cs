@@ -1,4 +1,4 @@
-// Stand-in for the Appodeal Unity plug-in's static API (AppodealAds.Unity.Api): no network and no real ads; an initialised type is loaded, a show raises Shown on the next frame, then Finished (videos) and Closed after HostShowFrames frames.
+// Stand-in for the Appodeal Unity plug-in's static API (AppodealAds.Unity.Api): no network and no real ads; an initialised type is loaded, a show raises Shown on the next frame, then Finished (videos) and Closed after ShowFrames frames.
 using System.Collections;
 using AppodealAds.Unity.Common;
 using Stubs.Plugins;
@@ -18,10 +18,8 @@ namespace AppodealAds.Unity.Api
         static ISkippableVideoAdListener skippableListener;
         static INonSkippableVideoAdListener nonSkippableListener;
 
-        /// <summary>Host side: whether the ad network has ads to give (false: nothing loads).</summary>
-        public static bool HostAdsAvailable { get; set; } = true;
-        /// <summary>Host side: how many frames an ad stays on screen before it closes.</summary>
-        public static int HostShowFrames { get; set; } = 30;
+        /// <summary>How many frames an ad stays on screen before it closes.</summary>
+        const int ShowFrames = 30;
         static int showingType;
         static PluginRunner showingOn;
 
@@ -41,7 +39,7 @@ namespace AppodealAds.Unity.Api
         public static void setSkippableVideoCallbacks(ISkippableVideoAdListener listener) { skippableListener = listener; }
         public static void setNonSkippableVideoCallbacks(INonSkippableVideoAdListener listener) { nonSkippableListener = listener; }
 
-        /// <summary>True when one of the types is initialised (a skippable video also confirmed) and ads are available.</summary>
+        /// <summary>True when one of the types is initialised (a skippable video also confirmed) </summary>
         public static bool isLoaded(int adTypes) { return Loaded(adTypes) != 0; }
 
         /// <summary>Shows the first loaded of interstitial, skippable video, non-skippable video among the types; false when none is loaded or an ad is on screen.</summary>
@@ -57,7 +55,6 @@ namespace AppodealAds.Unity.Api
 
         static int Loaded(int adTypes)
         {
-            if (!HostAdsAvailable) return 0;
             int loaded = adTypes & initialized & (INTERSTITIAL | NON_SKIPPABLE_VIDEO | (confirmed & SKIPPABLE_VIDEO));
             return loaded & -loaded;
         }
@@ -68,7 +65,7 @@ namespace AppodealAds.Unity.Api
             if (type == INTERSTITIAL) interstitialListener?.onInterstitialShown();
             else if (type == SKIPPABLE_VIDEO) skippableListener?.onSkippableVideoShown();
             else nonSkippableListener?.onNonSkippableVideoShown();
-            for (int i = 0; i < HostShowFrames; i++) yield return null;
+            for (int i = 0; i < ShowFrames; i++) yield return null;
             showingOn = null;
             if (type == INTERSTITIAL) interstitialListener?.onInterstitialClosed();
             else if (type == SKIPPABLE_VIDEO) { skippableListener?.onSkippableVideoFinished(); skippableListener?.onSkippableVideoClosed(); }

@@ -37,13 +37,13 @@ namespace Stubs.JavaSdk
                 {
                     json = Java.GetString(SdkMain.ApiUrl("remote_resources"));
                     _list = Parse(json);
+                    File.WriteAllText(ListFile, json);
                 }
                 catch (Exception e)
                 {
                     listener.JavaCall("onDownloadFailed", e.Message);
                     return;
                 }
-                File.WriteAllText(ListFile, json);
                 listener.JavaCall("onDownloadSucceeded");
             });
         }
@@ -108,7 +108,7 @@ namespace Stubs.JavaSdk
 
         void Fetch(AndroidJavaProxy listener)
         {
-            var part = _path + ".part";
+            var part = _path + "." + Guid.NewGuid().ToString("N") + ".part";
             using (var response = Java.Send(HttpMethod.Get, _url).EnsureSuccessStatusCode())
             using (var from = response.Content.ReadAsStream())
             using (var to = File.Create(part))

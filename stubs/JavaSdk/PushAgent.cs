@@ -1,5 +1,4 @@
 // Stands in for the SDK's Java push agent (com.valrevik.push): registration and channels with the SDK's backend.
-using System.Collections.Generic;
 using UnityEngine;
 
 namespace Stubs.JavaSdk
@@ -8,9 +7,6 @@ namespace Stubs.JavaSdk
     {
         /// <summary>Test hook: the push message (JSON object text) the app was launched with; null when not started by a push.</summary>
         public static volatile string LaunchPayload;
-
-        /// <summary>The channels subscribed to.</summary>
-        public readonly HashSet<string> Channels = new HashSet<string>();
 
         /// <summary>Succeeds when the SDK's backend answers, else onTaskFailed(message).</summary>
         public void init(string senderId, AndroidJavaProxy listener)
@@ -22,13 +18,13 @@ namespace Stubs.JavaSdk
             });
         }
 
-        public void subscribe(string channel, AndroidJavaProxy listener) { Operate(channel, listener, true); }
-        public void unsubscribe(string channel, AndroidJavaProxy listener) { Operate(channel, listener, false); }
+        public void subscribe(string channel, AndroidJavaProxy listener) { Operate(channel, listener); }
+        public void unsubscribe(string channel, AndroidJavaProxy listener) { Operate(channel, listener); }
 
         public string getPushNotificationMessage() { return LaunchPayload; }
         public bool wasStartedByPush() { return LaunchPayload != null; }
 
-        void Operate(string channel, AndroidJavaProxy listener, bool subscribe)
+        void Operate(string channel, AndroidJavaProxy listener)
         {
             Java.Background(() =>
             {
@@ -36,11 +32,6 @@ namespace Stubs.JavaSdk
                 {
                     listener.JavaCall("onOperationFailed", channel, "SDK server not reachable");
                     return;
-                }
-                lock (Channels)
-                {
-                    if (subscribe) Channels.Add(channel);
-                    else Channels.Remove(channel);
                 }
                 listener.JavaCall("onOperationSucceeded", channel);
             });

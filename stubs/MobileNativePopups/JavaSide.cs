@@ -7,9 +7,8 @@ namespace Stubs.MobileNativePopups
     /// <summary>A dialog on screen, as the host sees it.</summary>
     public sealed class NativeDialog
     {
-        public string Title, Message, Placeholder;
+        public string Title, Message;
         public string[] Buttons;
-        public bool SecuredText, Autocapitalization;
         public int TextLimit;
     }
 
@@ -51,8 +50,7 @@ namespace Stubs.MobileNativePopups
             Debug.Log("[NativePopups] " + title + ": " + message + " [text field, " + buttonTitle + "]");
             TextField = new NativeDialog
             {
-                Title = title, Message = message, Buttons = new[] { buttonTitle }, Placeholder = placeHolder,
-                SecuredText = securedText, TextLimit = textLimit, Autocapitalization = autocapitalization
+                Title = title, Message = message, Buttons = new[] { buttonTitle }, TextLimit = textLimit
             };
         }
 

@@ -17,8 +17,6 @@ public class MNP_EditorUIController : MonoBehaviour
     public bool IsShown { get; private set; }
     /// <summary>Host side: the text field's settings, InputButton null when the popup has no text field.</summary>
     public string InputButton { get; private set; }
-    public string InputPlaceholder { get; private set; }
-    public bool InputSecured { get; private set; }
     public int InputLimit { get; private set; }
 
     public void SetTitle(string title) { Title = title; }
@@ -36,8 +34,6 @@ public class MNP_EditorUIController : MonoBehaviour
         actions = new Dictionary<string, MNPopup.MNPopupAction>();
         dismiss = null;
         InputButton = positiveButtonTitle;
-        InputSecured = securedText;
-        InputPlaceholder = placeholder;
         InputLimit = textLimit;
     }
 

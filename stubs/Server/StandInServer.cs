@@ -37,7 +37,7 @@ namespace Stubs.Server
             ["google.com"] = _ => ServerResponse.Bytes(new byte[0], "text/html"),
             ["www.google.com"] = _ => ServerResponse.Bytes(new byte[0], "text/html"),
             ["ad.banners.example"] = BannerApi.Handle,
-            ["cdn.studio.example"] = AdConfigCdn.Handle,
+            ["cdn.studio.example"] = req => WebPages.Handle(req, "adconfig"),
             ["promo.example"] = PromoServer.Handle,
             ["cdn.market-cdn.example"] = WebPages.Handle,
             ["policies.example"] = WebPages.Handle,

@@ -20,11 +20,8 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
         public static RuntimePlatform platform { get; private set; }
-        public static bool isEditor => platform == RuntimePlatform.LinuxEditor || platform == RuntimePlatform.WindowsEditor || platform == RuntimePlatform.OSXEditor;
-        public static bool isMobilePlatform => platform == RuntimePlatform.Android || platform == RuntimePlatform.IPhonePlayer;
         public static string persistentDataPath { get; private set; }
         public static string temporaryCachePath { get; private set; }
-        public static string dataPath => Path.Combine(AppContext.BaseDirectory, "Assets");
         public static string streamingAssetsPath => AppContext.BaseDirectory + "StreamingAssets";
         public static NetworkReachability internetReachability { get; private set; }
         public static SystemLanguage systemLanguage { get; private set; }
@@ -33,9 +30,7 @@ namespace UnityEngine
         public static string productName { get; private set; }
         public static string companyName { get; private set; }
         public static string version { get; private set; }
-        public static string unityVersion => "5.6.0f3";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool runInBackground { get; set; }
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
         public static event LogCallback logMessageReceived;
 

@@ -35,15 +35,6 @@ namespace UnityEngine
                 .Select(f => Asset(f, systemTypeInstance)).FirstOrDefault(a => a != null && systemTypeInstance.IsInstanceOfType(a));
         }
 
-        public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path, Type systemTypeInstance)
-        {
-            var dir = Path.Combine(Root, path);
-            if (!Directory.Exists(dir)) return Load(path, systemTypeInstance) is Object one ? new[] { one } : new Object[0];
-            return Directory.GetFiles(dir, "*", SearchOption.AllDirectories).OrderBy(f => f, StringComparer.Ordinal)
-                .Select(f => Asset(f, systemTypeInstance)).Where(a => a != null && systemTypeInstance.IsInstanceOfType(a)).ToArray();
-        }
-
         /// <summary>Every object of the type, in the scene (also inactive) or loaded from Resources, as an array of that type.</summary>
         public static Object[] FindObjectsOfTypeAll(Type type)
         {

@@ -73,7 +73,6 @@ namespace UnityEngine
             EngineHost.ChangeHierarchy(go, () => { parentT?.children.Remove(this); parentT = p; p?.children.Add(this); });
             if (worldPositionStays) KeepWorld(world.position, world.rotation, world.lossyScale);
         }
-        public void DetachChildren() { foreach (var c in children.ToArray()) c.SetParent(null); }
 
         public Transform Find(string path)
         {
@@ -84,14 +83,11 @@ namespace UnityEngine
         }
         public Transform FindChild(string path) => Find(path);
 
-        public int GetSiblingIndex() => parentT?.children.IndexOf(this) ?? 0;
         public void SetSiblingIndex(int index)
         {
             if (parentT == null) return;
             parentT.children.Remove(this);
             parentT.children.Insert(Math.Max(0, Math.Min(index, parentT.children.Count)), this);
         }
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
     }
 }

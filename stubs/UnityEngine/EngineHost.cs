@@ -10,7 +10,7 @@ namespace UnityEngine
 {
     public static partial class EngineHost
     {
-        internal sealed class InvokeEntry { public MonoBehaviour target; public string method; public double due; public float rate; }
+        internal sealed class InvokeEntry { public MonoBehaviour target; public string method; public double due; }
 
         internal static readonly List<GameObject> Objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
@@ -24,7 +24,6 @@ namespace UnityEngine
         const float DefaultDeltaTime = 1f / 30f;
 
         public static float DeltaTime { get; set; } = DefaultDeltaTime;
-        public static int FrameCount => Time.frameCount;
         public static bool QuitRequested { get; internal set; }
         public static bool Paused { get; private set; }
         public static string ActiveScene { get; private set; }
@@ -94,7 +93,6 @@ namespace UnityEngine
         {
             foreach (var g in Objects.Where(g => g.transform.parentT == null && !g.dontDestroyOnLoad).ToArray()) DestroyNow(g);
             ActiveScene = name;
-            Time.levelStart = Time.t;
             if (SceneBuilders.TryGetValue(name, out var build))
             {
                 buildingScene = true;
@@ -288,10 +286,10 @@ namespace UnityEngine
             }
         }
 
-        internal static void AddInvoke(MonoBehaviour mb, string method, float time, float rate)
+        internal static void AddInvoke(MonoBehaviour mb, string method, float time)
         {
             if (Methods(mb.GetType(), method).Length == 0) { Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + method + " couldn't be called."); return; }
-            Invokes.Add(new InvokeEntry { target = mb, method = method, due = Time.t + time, rate = rate });
+            Invokes.Add(new InvokeEntry { target = mb, method = method, due = Time.t + time });
         }
 
         static void RunInvokes()
@@ -299,7 +297,7 @@ namespace UnityEngine
             foreach (var i in Invokes.ToArray())
             {
                 if (!Invokes.Contains(i) || i.due > Time.t + 1e-6) continue;
-                if (i.rate > 0) i.due += i.rate; else Invokes.Remove(i);
+                Invokes.Remove(i);
                 if (!i.target.destroyed) Send(i.target, i.method);
             }
         }

@@ -26,13 +26,9 @@ namespace UnityEngine
                 Input.touchList.Add(n);
             }
         }
-        public static void SetMousePosition(Vector3 position) => Input.mousePosition = position;
-        public static void PressMouseButton(int button) => PressKey(KeyCode.Mouse0 + button);
-        public static void ReleaseMouseButton(int button) => ReleaseKey(KeyCode.Mouse0 + button);
         public static void PressKey(KeyCode key) { if (Input.held.Add(key)) Input.down.Add(key); }
-        public static void ReleaseKey(KeyCode key) { if (Input.held.Remove(key)) Input.up.Add(key); }
+        public static void ReleaseKey(KeyCode key) { Input.held.Remove(key); }
         public static void SetGyroAttitude(Quaternion attitude) => Input.gyro.attitudeSet = attitude;
-        public static void SetAcceleration(Vector3 acceleration) => Input.acceleration = acceleration;
 
         // ---- Animator ----
         public static AnimatorStateInfo MakeAnimatorState(string fullPath, float normalizedTime = 0f, string tag = "", float length = 1f, bool loop = false) =>
@@ -69,7 +65,7 @@ namespace UnityEngine
                     if (b is Animator a) a.Advance(Time.deltaTime);
                     else if (b is AudioSource s) s.Advance(Time.deltaTime);
                 }
-            Input.down.Clear(); Input.up.Clear();
+            Input.down.Clear();
             Input.touchList.RemoveAll(t => t.phase == TouchPhase.Ended || t.phase == TouchPhase.Canceled);
             for (int i = 0; i < Input.touchList.Count; i++)
                 Input.touchList[i] = new Touch { fingerId = Input.touchList[i].fingerId, position = Input.touchList[i].position, phase = TouchPhase.Stationary };
@@ -81,8 +77,8 @@ namespace UnityEngine
         static void ResetDevices()
         {
             lock (operations) operations.Clear();
-            Input.touchList.Clear(); Input.held.Clear(); Input.down.Clear(); Input.up.Clear();
-            Input.mousePosition = Input.acceleration = Vector3.zero;
+            Input.touchList.Clear(); Input.held.Clear(); Input.down.Clear();
+            Input.mousePosition = Vector3.zero;
             Input.multiTouchEnabled = true;
             Input.gyro.enabled = false; Input.gyro.attitudeSet = default(Quaternion);
             WebCamDevices.Clear();

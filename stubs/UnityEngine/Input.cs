@@ -1,4 +1,4 @@
-// Stand-in for Unity's Input (touches, mouse, keys, gyro, acceleration): holds what the host set for the next frame (EngineHost.SetTouches, PressKey, ...).
+// Stand-in for Unity's Input (touches, mouse, keys, gyro): holds what the host set for the next frame (EngineHost.SetTouches, PressKey, ...).
 using System.Collections.Generic;
 using System.Linq;
 
@@ -30,21 +30,18 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly List<Touch> touchList = new List<Touch>();
-        internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+        internal static readonly HashSet<KeyCode> held = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
 
         public static bool multiTouchEnabled { get; set; } = true;
         public static Touch[] touches => touchList.Take(multiTouchEnabled ? int.MaxValue : 1).ToArray();
         public static int touchCount => touches.Length;
         public static Touch GetTouch(int index) => touches[index];
         public static Vector3 mousePosition { get; internal set; }
-        public static Vector3 acceleration { get; internal set; }
         public static Gyroscope gyro { get; } = new Gyroscope();
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
     }
 }

@@ -23,11 +23,7 @@ namespace UnityEngine
         public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(c => c.owner == this && c.methodName == methodName);
         public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.owner == this);
 
-        public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time, -1f);
-        public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.AddInvoke(this, methodName, time, repeatRate);
-        public void CancelInvoke() => EngineHost.Invokes.RemoveAll(i => i.target == this);
-        public void CancelInvoke(string methodName) => EngineHost.Invokes.RemoveAll(i => i.target == this && i.method == methodName);
-        public bool IsInvoking() => EngineHost.Invokes.Exists(i => i.target == this);
+        public void Invoke(string methodName, float time) => EngineHost.AddInvoke(this, methodName, time);
         public bool IsInvoking(string methodName) => EngineHost.Invokes.Exists(i => i.target == this && i.method == methodName);
     }
 }

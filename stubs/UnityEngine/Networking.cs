@@ -1,10 +1,8 @@
-// Stand-in for Unity's UnityEngine.Networking.UnityWebRequest and its handlers: real requests through WWW's HttpClient
+// Stand-in for Unity's UnityEngine.Networking.UnityWebRequest and its handlers: real requests through the HttpClient it shares with WWW
 // (https sent as plain http when a proxy is set), file:// reads the file; the operation completes on the main thread at a frame's end.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
 
@@ -36,7 +34,6 @@ namespace UnityEngine.Networking
         public string error { get; private set; }
         public bool isDone => done;
         public bool isNetworkError { get; private set; }
-        public bool isHttpError => responseCode >= 400;
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
         public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out var v) ? v : null;
@@ -48,41 +45,29 @@ namespace UnityEngine.Networking
             if (sent) throw new InvalidOperationException("UnityWebRequest has already been sent; its request cannot be changed anymore");
             sent = true;
             var op = new UnityWebRequestAsyncOperation(this);
-            if (url != null && url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) ReadFile(url.Substring(7));
+            if (Transfer.IsFile(url))
+            {
+                try { downloadHandler?.Receive(Transfer.ReadFile(url)); responseCode = 200; }
+                catch (Exception e) { isNetworkError = true; error = "Cannot connect to destination host"; Debug.Log(e.Message); }
+                done = true;
+            }
             else Task.Run(Fetch);
             EngineHost.AddOperation(() => done, op.Complete);
             return op;
-        }
-
-        void ReadFile(string path)
-        {
-            if (!File.Exists(path)) path = Uri.UnescapeDataString(path);
-            try { downloadHandler?.Receive(File.ReadAllBytes(path)); responseCode = 200; }
-            catch (Exception e) { isNetworkError = true; error = "Cannot connect to destination host"; Debug.Log(e.Message); }
-            done = true;
         }
 
         async Task Fetch()
         {
             try
             {
-                var target = WWW.ProxySet && url.StartsWith("https://", StringComparison.OrdinalIgnoreCase) ? "http://" + url.Substring(8) : url;
-                using (var req = new HttpRequestMessage(new HttpMethod(method), target))
+                var (resp, body) = await Transfer.Send(method, url, uploadHandler?.data,
+                    GetRequestHeader("Content-Type") ?? uploadHandler?.contentType ?? "application/octet-stream",
+                    requestHeaders.Where(h => !h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)));
+                using (resp)
                 {
-                    if (uploadHandler?.data != null)
-                    {
-                        req.Content = new ByteArrayContent(uploadHandler.data);
-                        req.Content.Headers.TryAddWithoutValidation("Content-Type", GetRequestHeader("Content-Type") ?? uploadHandler.contentType ?? "application/octet-stream");
-                    }
-                    foreach (var h in requestHeaders.Where(h => !h.Key.Equals("Content-Type", StringComparison.OrdinalIgnoreCase)))
-                        if (!req.Headers.TryAddWithoutValidation(h.Key, h.Value)) req.Content?.Headers.TryAddWithoutValidation(h.Key, h.Value);
-                    using (var resp = await WWW.Http.SendAsync(req))
-                    {
-                        var body = await resp.Content.ReadAsByteArrayAsync();
-                        responseCode = (int)resp.StatusCode;
-                        if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
-                        downloadHandler?.Receive(body);
-                    }
+                    responseCode = (int)resp.StatusCode;
+                    if (responseCode >= 400) error = "HTTP/1.1 " + responseCode + " " + resp.ReasonPhrase;
+                    downloadHandler?.Receive(body);
                 }
             }
             catch (Exception e) { isNetworkError = true; error = e.GetBaseException().Message; }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Texture and Texture2D: real RGBA pixels (origin bottom-left), PNG/JPG through StbImageSharp/StbImageWriteSharp.
+// Stand-in for Unity's Texture and Texture2D: real RGBA pixels (origin bottom-left), PNG/JPG read through StbImageSharp, PNG written through StbImageWriteSharp.
 using System;
 using System.IO;
 using StbImageSharp;
@@ -7,16 +7,13 @@ using StbImageWriteSharp;
 namespace UnityEngine
 {
     public enum TextureFormat { Alpha8 = 1, ARGB4444 = 2, RGB24 = 3, RGBA32 = 4, ARGB32 = 5, RGB565 = 7, BGRA32 = 14, ETC_RGB4 = 34, ETC2_RGBA8 = 47 }
-    public enum FilterMode { Point, Bilinear, Trilinear }
     public enum TextureWrapMode { Repeat, Clamp, Mirror, MirrorOnce }
 
     public partial class Texture : Object
     {
         public virtual int width => 0;
         public virtual int height => 0;
-        public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-        public int anisoLevel { get; set; } = 1;
     }
 
     public partial class Texture2D : Texture
@@ -34,7 +31,6 @@ namespace UnityEngine
         public override int height => h;
         public TextureFormat format { get; private set; }
         public bool isReadable { get; private set; } = true;
-        public int mipmapCount => 1;
 
         internal override Object Clone(Transform parent)
         {
@@ -60,7 +56,6 @@ namespace UnityEngine
         }
         public Color32[] GetPixels32() { CheckReadable(); return (Color32[])pixels.Clone(); }
 
-        public void SetPixel(int x, int y, Color color) { CheckReadable(); pixels[Index(x, y)] = Store(color); }
         public void SetPixels(Color[] colors) => SetPixels(0, 0, w, h, colors);
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
@@ -78,9 +73,6 @@ namespace UnityEngine
         public void Apply() => Apply(true, false);
         public void Apply(bool updateMipmaps) => Apply(updateMipmaps, false);
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { if (makeNoLongerReadable) isReadable = false; }
-
-        public bool Resize(int width, int height) { Init(width, height, format); return true; }
-        public bool Resize(int width, int height, TextureFormat format, bool hasMipMap) { Init(width, height, format); return true; }
 
         public bool LoadImage(byte[] data) => LoadImage(data, false);
         public bool LoadImage(byte[] data, bool markNonReadable)
@@ -100,17 +92,16 @@ namespace UnityEngine
             return true;
         }
 
-        byte[] TopDownBytes(int channels)
+        byte[] TopDownBytes()
         {
             CheckReadable();
-            var bytes = new byte[w * h * channels];
+            var bytes = new byte[w * h * 4];
             for (int y = 0; y < h; y++)
                 for (int x = 0; x < w; x++)
                 {
                     var c = pixels[(h - 1 - y) * w + x];
-                    int d = (y * w + x) * channels;
-                    bytes[d] = c.r; bytes[d + 1] = c.g; bytes[d + 2] = c.b;
-                    if (channels == 4) bytes[d + 3] = c.a;
+                    int d = (y * w + x) * 4;
+                    bytes[d] = c.r; bytes[d + 1] = c.g; bytes[d + 2] = c.b; bytes[d + 3] = c.a;
                 }
             return bytes;
         }
@@ -119,17 +110,7 @@ namespace UnityEngine
         {
             using (var s = new MemoryStream())
             {
-                new ImageWriter().WritePng(TopDownBytes(4), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, s);
-                return s.ToArray();
-            }
-        }
-
-        public byte[] EncodeToJPG() => EncodeToJPG(75);
-        public byte[] EncodeToJPG(int quality)
-        {
-            using (var s = new MemoryStream())
-            {
-                new ImageWriter().WriteJpg(TopDownBytes(3), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlue, s, quality);
+                new ImageWriter().WritePng(TopDownBytes(), w, h, StbImageWriteSharp.ColorComponents.RedGreenBlueAlpha, s);
                 return s.ToArray();
             }
         }

@@ -3,21 +3,18 @@ namespace UnityEngine
 {
     public static partial class Time
     {
-        internal static double t, unscaled, levelStart;
+        internal static double t, unscaled;
 
         public static float time => (float)t;
-        public static float unscaledTime => (float)unscaled;
         public static float realtimeSinceStartup => (float)unscaled;
-        public static float timeSinceLevelLoad => (float)(t - levelStart);
         public static float deltaTime => EngineHost.DeltaTime * timeScale;
         public static float unscaledDeltaTime => EngineHost.DeltaTime;
-        public static float smoothDeltaTime => deltaTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1f;
         public static int frameCount { get; private set; }
 
         internal static void Advance() { frameCount++; t += deltaTime; unscaled += unscaledDeltaTime; }
-        internal static void ResetClock() { t = unscaled = levelStart = 0; frameCount = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
+        internal static void ResetClock() { t = unscaled = 0; frameCount = 0; timeScale = 1f; fixedDeltaTime = 0.02f; }
     }
 
     public static partial class Screen

@@ -28,16 +28,12 @@ namespace UnityEngine
         public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
         static Vector3 Inv(Vector3 s) => new Vector3(s.x == 0 ? 0 : 1 / s.x, s.y == 0 ? 0 : 1 / s.y, s.z == 0 ? 0 : 1 / s.z);
 
-        public void Translate(Vector3 translation) => position += TransformDirection(translation);
-        public void Rotate(Vector3 eulers) => lr = lr * Quaternion.Euler(eulers);
         public void RotateAround(Vector3 point, Vector3 axis, float angle)
         {
             var q = Quaternion.AngleAxis(angle, axis);
             position = point + q * (position - point);
             rotation = q * rotation;
         }
-        public void LookAt(Transform target) => LookAt(target.position);
-        public void LookAt(Vector3 worldPosition) => rotation = Quaternion.LookRotation(worldPosition - position, Vector3.up);
 
         public Matrix4x4 localToWorldMatrix => Matrix4x4.FromColumns(TransformVector(Vector3.right), TransformVector(Vector3.up), TransformVector(Vector3.forward), position);
 

@@ -91,7 +91,7 @@ namespace QuaroLor
         return false;
       }
 
-      var banner = _storage.HasVideoOrBannerToShow() ? _storage.GetVideoOrBannerToShow() : null;
+      var banner = _storage.GetVideoOrBannerToShow();
       if (banner != null && banner.IsPictureInCache())
       {
         banner.Closed += OnBannerClosed;

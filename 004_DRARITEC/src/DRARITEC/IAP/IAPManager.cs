@@ -74,6 +74,12 @@ namespace DRARITEC.IAP
                 Inited = task.Success;
                 if (!task.Success)
                     Debug.LogWarning("Store init failed: " + task.ErrorMessage);
+                else
+                {
+                    foreach (var product in _products)
+                        product.StoreProduct = _store.GetProductById(product.Id);
+                    ReadOwned();
+                }
                 Raise(task.Success ? InitSucceeded : InitFailed);
             });
         }
@@ -147,6 +153,7 @@ namespace DRARITEC.IAP
         void IPurchaseListener.OnPurchaseSucceeded(SdkProduct product, IPurchase purchase)
         {
             _owned.Add(product.Identifier);
+            ReadOwned();
             Finish(product.Identifier, PurchaseSucceeded);
         }
 
@@ -158,6 +165,7 @@ namespace DRARITEC.IAP
         void IRestorePurchaseListener.OnRestoreFinishedSuccessfully()
         {
             RestoreInProgress = false;
+            ReadOwned();
             Raise(RestoreSucceeded);
         }
 
@@ -185,16 +193,18 @@ namespace DRARITEC.IAP
             {
                 var storeProduct = _store == null ? null : _store.GetProductById(productId);
                 var type = storeProduct != null && storeProduct.IsConsumable ? ProductType.Consumable : ProductType.NonConsumable;
-                product = new Product(this, new ProductInfo(productId, type));
+                product = new Product(this, new ProductInfo(productId, type)) { StoreProduct = storeProduct };
                 _products.Add(product);
             }
             return product;
         }
 
-        private bool IsOwned(string productId)
+        /// <summary>
+        /// Adds the store's purchased non-consumables to the owned set.
+        /// </summary>
+        private void ReadOwned()
         {
-            return _owned.Contains(productId) ||
-                   (_store != null && _store.GetPurchasedNonConsumables().Any(p => p.Identifier == productId));
+            _owned.UnionWith(_store.GetPurchasedNonConsumables().Select(p => p.Identifier));
         }
 
         private static void Raise(Action action)
@@ -219,15 +229,15 @@ namespace DRARITEC.IAP
 
             public string Id { get { return _info.Id; } }
             public ProductType ProductType { get { return _info.ProductType; } }
-            public bool IsPurchased { get { return _manager.IsOwned(Id); } }
+            public bool IsPurchased { get { return _manager._owned.Contains(Id); } }
             public string LocalizedPrice { get { return StoreProduct == null ? string.Empty : StoreProduct.LocalPrice; } }
             public float Price { get { return StoreProduct == null ? 0 : StoreProduct.Price; } }
             public string Currency { get { return StoreProduct == null ? string.Empty : StoreProduct.Currency; } }
 
-            public SdkProduct StoreProduct
-            {
-                get { return _manager._store == null ? null : _manager._store.GetProductById(Id); }
-            }
+            /// <summary>
+            /// The store's entry, kept when the store's init finishes.
+            /// </summary>
+            public SdkProduct StoreProduct { get; set; }
 
             public override string ToString()
             {

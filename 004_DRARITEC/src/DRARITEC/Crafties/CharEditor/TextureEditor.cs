@@ -55,6 +55,7 @@ namespace DRARITEC.Crafties.CharEditor
         private readonly List<ITextureEditorTool> _tools = new List<ITextureEditorTool>();
         private ITextureEditorTool _tool;
         private Texture2D _outline;
+        private Color[] _outlinePixels;
         private Texture2D _texture;
         private bool _modified;
         private bool _colorDragged;
@@ -119,6 +120,7 @@ namespace DRARITEC.Crafties.CharEditor
         public void SetCharacter(string charName)
         {
             _outline = _outlines.First(o => o.name == charName);
+            _outlinePixels = _outline.GetPixels();
             _texture = new Texture2D(_outline.width, _outline.height);
             _character.mainTexture = _texture;
             _modified = true;
@@ -235,7 +237,7 @@ namespace DRARITEC.Crafties.CharEditor
                     Draw(widget, pixels, width, height, area);
             }
 
-            var outline = _outline.GetPixels();
+            var outline = _outlinePixels;
             for (int i = 0; i < pixels.Length; i++)
                 pixels[i] = Color.Lerp(pixels[i], outline[i], outline[i].a);
             target.SetPixels(pixels);

@@ -19,6 +19,7 @@ namespace DRARITEC.Crafties.Manipulation
 
         private Vector3 _zoomOutPosition;
         private MovableObject _zoomed;
+        private Tweener _tween;
 
         [Dependency]
         public CraftiesConfig Config { private get; set; }
@@ -34,14 +35,18 @@ namespace DRARITEC.Crafties.Manipulation
 
         public void ZoomIn(MovableObject movableObject)
         {
+            // The camera's resting place is kept only while it is neither zoomed nor on its way back.
+            if (_zoomed == null && (_tween == null || _tween.IsComplete()))
+            {
+                _zoomOutPosition = transform.position;
+            }
             _zoomed = movableObject;
-            _zoomOutPosition = transform.position;
             if (ZoomInStartedCallback != null)
             {
                 ZoomInStartedCallback(movableObject);
             }
             var target = movableObject.transform.position - transform.forward * Config.ClosestObjectDistance;
-            transform.DOMove(target, _zoomTime).OnComplete(() =>
+            Move(target).OnComplete(() =>
             {
                 if (ZoomInFinishedCallback != null)
                 {
@@ -54,13 +59,25 @@ namespace DRARITEC.Crafties.Manipulation
         {
             var movableObject = _zoomed;
             _zoomed = null;
-            transform.DOMove(_zoomOutPosition, _zoomTime).OnComplete(() =>
+            Move(_zoomOutPosition).OnComplete(() =>
             {
                 if (ZoomOutFinishedCallback != null)
                 {
                     ZoomOutFinishedCallback(movableObject);
                 }
             });
+        }
+
+        /// <summary>
+        /// Stops the running zoom, so its finished callback never fires, and starts the new one.
+        /// </summary>
+        private Tweener Move(Vector3 target)
+        {
+            if (_tween != null)
+            {
+                _tween.Kill();
+            }
+            return _tween = transform.DOMove(target, _zoomTime);
         }
     }
 }

@@ -68,9 +68,7 @@ namespace DRARITEC.Crafties.Manipulation
             var movableObject = MovableObjectSelected;
             var ray = Camera.ScreenPointToRay(screenPosition);
             var dropInfo = new DropInfo { Type = DropTargetType.Scene };
-            var slot = Physics.RaycastAll(ray)
-                .Where(h => !h.transform.IsChildOf(movableObject.transform))
-                .OrderBy(h => h.distance)
+            var slot = Surface.SurfaceFinder.Hits(ray, movableObject)
                 .Select(h => h.collider.GetComponent<SlotDropDetector>())
                 .FirstOrDefault(s => s != null && (s.AttachedMovableObject == null || s == _startSlot));
 

@@ -5,6 +5,7 @@ using DG.Tweening;
 using DRARITEC.Crafties.Config;
 using DRARITEC.Crafties.Spawn;
 using Newtonsoft.Json;
+using QuaroLor;
 using UnityDI;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
@@ -82,7 +83,7 @@ namespace DRARITEC.Crafties.State
             }).ToList();
 
             PlayerPrefs.SetString(PlayerPrefsStateSerializerHelper.SceneKey(scene), JsonUtils.GetJsonString(groups, TypeNameHandling.None));
-            PlayerPrefs.SetInt(SaveDateKey, (int)(DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds);
+            PlayerPrefs.SetInt(SaveDateKey, DateTime.UtcNow.ToUnixTimestamp());
             PlayerPrefs.Save();
         }
 

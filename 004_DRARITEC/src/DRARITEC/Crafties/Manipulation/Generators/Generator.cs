@@ -49,7 +49,7 @@ namespace DRARITEC.Crafties.Manipulation.Generators
 
             _time = 0;
             var generated = Spawner.SpawnRandom(_objects, transform.position);
-            if (OnGeneratedCallback != null)
+            if (generated != null && OnGeneratedCallback != null)
             {
                 OnGeneratedCallback(generated);
             }

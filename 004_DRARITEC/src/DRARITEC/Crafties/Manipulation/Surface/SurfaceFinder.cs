@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using DRARITEC.Crafties.Manipulation.Controllers;
 using UnityEngine;
@@ -12,12 +13,21 @@ namespace DRARITEC.Crafties.Manipulation.Surface
     {
         public bool FindSurface(Ray ray, MovableObject movableObject, out Vector3 point)
         {
-            var hits = Physics.RaycastAll(ray)
-                .Where(h => !h.transform.IsChildOf(movableObject.transform) && h.collider.GetComponent<InteractiveDropObject>() == null)
-                .OrderBy(h => h.distance)
+            var hits = Hits(ray, movableObject)
+                .Where(h => h.collider.GetComponent<InteractiveDropObject>() == null)
                 .ToArray();
             point = hits.Length > 0 ? hits[0].point : Vector3.zero;
             return hits.Length > 0;
+        }
+
+        /// <summary>
+        /// The ray's hits, nearest first, without the object's own colliders.
+        /// </summary>
+        public static IEnumerable<RaycastHit> Hits(Ray ray, MovableObject movableObject)
+        {
+            return Physics.RaycastAll(ray)
+                .Where(h => !h.transform.IsChildOf(movableObject.transform))
+                .OrderBy(h => h.distance);
         }
     }
 }
