@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Threading;
+using Example;
 using UnityEngine;
 using Xunit;
 
@@ -20,6 +21,20 @@ namespace Tests
                 Assert.True(clock.Elapsed.TotalSeconds < seconds, "Timed out waiting for the condition");
                 EngineHost.RunFrame();
                 Thread.Sleep(1);
+            }
+        }
+
+        /// <summary>Runs the steps with the stand-in server (and so every host it stands in for) unreachable.</summary>
+        public static void WhileServerDown(Action steps)
+        {
+            Boot.Server.Stop();
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                Boot.RestartServer();
             }
         }
     }

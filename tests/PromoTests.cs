@@ -73,9 +73,7 @@ namespace Tests
             Assert.Equal("PROMOCODES_ERROR_NOT_FOUND", Enter("AB-12"));
             Assert.Equal("PROMOCODES_ERROR_NOT_FOUND", Enter("NOPE00"));
             Assert.Equal("PROMOCODES_ERROR_ALREADY_ACTIVATED", Enter("USED42"));
-            Boot.Server.Stop();
-            try { Assert.Equal("PROMOCODES_DEFAULT_ERROR", Enter("ISL456")); }
-            finally { Boot.RestartServer(); }
+            Frames.WhileServerDown(() => { Assert.Equal("PROMOCODES_DEFAULT_ERROR", Enter("ISL456")); });
             Assert.Equal(5, failures);
 
             Environment.SetEnvironmentVariable("UNITY_INTERNET_REACHABILITY", "NotReachable");

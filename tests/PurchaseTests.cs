@@ -155,9 +155,7 @@ namespace Tests
             EngineHost.Quit();
 
             Environment.SetEnvironmentVariable("UNITY_INTERNET_REACHABILITY", null);
-            Boot.Server.Stop();
-            try { StartGame(); }
-            finally { Boot.RestartServer(); }
+            Frames.WhileServerDown(() => { StartGame(); });
             Assert.False(Iap.Inited);
             Iap.StartCoroutine(Iap.CheckPurchasePreconditions());
             Assert.Equal("PURCHASE_FAILED", Message);

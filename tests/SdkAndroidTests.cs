@@ -102,18 +102,13 @@ namespace Tests
             var missing = binary.ReadBinaryFromCache();
             Frames.Until(() => missing.Finished);
             Assert.Equal("File not found", missing.ErrorMessage);
-            Boot.Server.Stop();
-            try
+            Frames.WhileServerDown(() =>
             {
                 var failed = binary.DownloadAsBinary();
                 Frames.Until(() => failed.Finished);
                 Assert.False(failed.Success);
                 Assert.False(string.IsNullOrEmpty(failed.ErrorMessage));
-            }
-            finally
-            {
-                Boot.RestartServer();
-            }
+            });
         }
 
         [Fact]
@@ -174,18 +169,13 @@ namespace Tests
                 PushAgent.LaunchPayload = null;
             }
 
-            Boot.Server.Stop();
-            try
+            Frames.WhileServerDown(() =>
             {
                 var offline = push.Subscribe("news");
                 Frames.Until(() => offline.Finished);
                 Assert.False(offline.Success);
                 Assert.False(string.IsNullOrEmpty(offline.ErrorMessage));
-            }
-            finally
-            {
-                Boot.RestartServer();
-            }
+            });
         }
 
         [Fact]
@@ -194,15 +184,10 @@ namespace Tests
             Assert.True(SdkUtilsAndroid.IsNetworkAvailable());
             SdkUtilsAndroid.OpenFacebookPage("page");
             Assert.EndsWith("/page", EngineHost.OpenedUrls.Last());
-            Boot.Server.Stop();
-            try
+            Frames.WhileServerDown(() =>
             {
                 Assert.False(SdkUtilsAndroid.IsHostReachable("ignored"));
-            }
-            finally
-            {
-                Boot.RestartServer();
-            }
+            });
         }
     }
 }

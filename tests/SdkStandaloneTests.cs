@@ -114,8 +114,7 @@ namespace Tests
             Frames.Until(() => listTask.Finished);
             var item = listTask.Result.First(c => c.Type == ContentType.Binary);
             manager.ClearCache();
-            Boot.Server.Stop();
-            try
+            Frames.WhileServerDown(() =>
             {
                 var download = item.DownloadAsBinary();
                 Frames.Until(() => download.Finished);
@@ -124,11 +123,7 @@ namespace Tests
                 var list = manager.RequestContentList();
                 Frames.Until(() => list.Finished);
                 Assert.False(list.Success);
-            }
-            finally
-            {
-                Boot.RestartServer();
-            }
+            });
         }
 
         [Fact]
@@ -179,17 +174,12 @@ namespace Tests
             Frames.Until(() => tasks.All(t => t.Finished));
             Assert.All(tasks, t => Assert.True(t.Success, t.ErrorMessage));
 
-            Boot.Server.Stop();
-            try
+            Frames.WhileServerDown(() =>
             {
                 var offline = push.Subscribe("news");
                 Frames.Until(() => offline.Finished);
                 Assert.Equal("Network not available", offline.ErrorMessage);
-            }
-            finally
-            {
-                Boot.RestartServer();
-            }
+            });
         }
 
         [Fact]
