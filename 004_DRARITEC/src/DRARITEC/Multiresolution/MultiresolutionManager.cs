@@ -209,18 +209,16 @@ namespace DRARITEC.Multiresolution
 		/// </summary>
 		private int GetFixedHeight()
 		{
-			// Falls back to the first override's ManualHeight when nothing matches, and to the
-			// authoring height when there are no overrides. Requires Init with data.
+			// Falls back to the first override's ManualHeight when nothing matches. Requires Init
+			// with data and at least one ManualHeightOverrides entry, otherwise this throws.
 			DraritecTuple<int, int> screenSize = MultiresolutionManager.GetScreenSize();
 			int first = screenSize.First;
 			int second = screenSize.Second;
 			int overrideIndex = MultiresolutionData.ManualHeightOverride.FindOverrideIndex(this._data.ManualHeightOverrides, first, second);
 			if (overrideIndex != -1)
 				return this._data.ManualHeightOverrides[overrideIndex].ManualHeight;
-			else if (this._data.ManualHeightOverrides.Length > 0)
-				return this._data.ManualHeightOverrides[0].ManualHeight;
 			else
-				return this._data.AuthoringHeight;
+				return this._data.ManualHeightOverrides[0].ManualHeight;
 		}
 
 		/// <summary>
