@@ -24,6 +24,22 @@ namespace Tests
             }
         }
 
+        /// <summary>Runs the steps with the process's local time zone set to <paramref name="zone"/>.</summary>
+        public static void InTimeZone(string zone, Action steps)
+        {
+            Environment.SetEnvironmentVariable("TZ", zone);
+            TimeZoneInfo.ClearCachedData();
+            try
+            {
+                steps();
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("TZ", null);
+                TimeZoneInfo.ClearCachedData();
+            }
+        }
+
         /// <summary>Runs the steps with the stand-in server (and so every host it stands in for) unreachable.</summary>
         public static void WhileServerDown(Action steps)
         {

@@ -112,6 +112,17 @@ namespace Tests
         }
 
         [Fact]
+        public void ContentDatesAreUtcInAnyTimeZone()
+        {
+            Frames.InTimeZone("America/Los_Angeles", () =>
+            {
+                var list = Sdk.GetContentManager().RequestContentList();
+                Frames.Until(() => list.Finished);
+                Assert.Equal(new DateTime(2016, 5, 1, 10, 0, 0, DateTimeKind.Utc), list.Result.First(c => c.Identifier == "icon").Updated);
+            });
+        }
+
+        [Fact]
         public void PurchasesAreCancelledUnlessPaidAndOwnedOnesRestore()
         {
             var manager = Sdk.GetInAppPurchaseManager();

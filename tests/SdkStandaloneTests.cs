@@ -107,6 +107,29 @@ namespace Tests
         }
 
         [Fact]
+        public void ContentDatesAreUtcAndTheCacheHoldsInAnyTimeZone()
+        {
+            Frames.InTimeZone("America/Los_Angeles", () =>
+            {
+                var manager = Sdk.GetContentManager();
+                manager.ClearCache();
+                var list = manager.RequestContentList();
+                Frames.Until(() => list.Finished);
+                var icon = list.Result.First(c => c.Identifier == "icon");
+                Assert.Equal(new System.DateTime(2016, 5, 1, 10, 0, 0, System.DateTimeKind.Utc), icon.Updated);
+                var download = icon.DownloadAsBinary();
+                Frames.Until(() => download.Finished);
+                Assert.True(icon.LatestInCache);
+                Frames.WhileServerDown(() =>
+                {
+                    var again = icon.DownloadAsBinary();
+                    Frames.Until(() => again.Finished);
+                    Assert.True(again.Success, again.ErrorMessage);
+                });
+            });
+        }
+
+        [Fact]
         public void ContentDownloadFailsWithItsMessageWhenTheServerIsDown()
         {
             var manager = Sdk.GetContentManager();
@@ -161,9 +184,10 @@ namespace Tests
             Assert.StartsWith("failed ", listener.Events.Single());
             Assert.Contains("already purchased", listener.Events.Single());
 
+            listener.Events.Clear();
             manager.RestorePurchases(listener);
             Frames.Until(() => listener.Events.Count == 2);
-            Assert.Equal("restore finished", listener.Events[1]);
+            Assert.Equal(new[] { "restored " + garden.Identifier, "restore finished" }, listener.Events);
         }
 
         [Fact]

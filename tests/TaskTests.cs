@@ -83,6 +83,18 @@ namespace Tests
         }
 
         [Fact]
+        public void RetryOnAnAutoRetryTaskStartsTheWrappedTask()
+        {
+            EngineHost.DeltaTime = 1f;
+            var runs = new List<int>();
+            var retried = FailingTask(0, runs).RetryIfFailed(2);
+            retried.Retry();
+            EngineHost.RunFrames(40);
+            Assert.Single(runs);
+            Assert.True(retried.Finished && retried.Success);
+        }
+
+        [Fact]
         public void NoFailTaskFinishesOnlyOnSuccess()
         {
             EngineHost.DeltaTime = 1f;

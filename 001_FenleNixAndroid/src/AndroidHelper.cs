@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace FenleNix.Android
@@ -11,9 +12,7 @@ namespace FenleNix.Android
         public static DateTime ConvertDateTime(AndroidJavaObject o)
         {
             String gmt = o.Call<String>("toGMTString");
-            DateTime parsed = DateTime.Parse(gmt);
-            DateTime utime = new DateTime(parsed.Ticks, DateTimeKind.Utc);
-            return utime;
+            return DateTime.Parse(gmt, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
         }
 
         public static List<T> ConvertArray<T> (AndroidJavaObject androidArray, Func<AndroidJavaObject, T> converter) 

@@ -80,6 +80,7 @@ namespace FenleNix
         /// </summary>
         public void Retry()
         {
+            _task.Retry();
         }
 
         /// <summary>

@@ -70,6 +70,7 @@ namespace FenleNix
         /// </summary>
         public void Retry()
         {
+            _task.Retry();
         }
 
         /// <summary>

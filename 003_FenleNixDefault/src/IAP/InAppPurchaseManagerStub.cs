@@ -91,8 +91,12 @@ namespace FenleNix.Default.IAP
 
 		public void RestorePurchases(IRestorePurchaseListener listener) 
 		{
-			Log.W ("Sorry, this functional not yet supported in Editor");
-			MessageQueue.Instance.PostAction(() => listener.OnRestoreFinishedSuccessfully());
+			IProduct[] restored = GetPurchasedNonConsumables();
+			MessageQueue.Instance.PostAction(() => {
+				foreach (IProduct product in restored)
+					listener.OnPurchaseRestored(product);
+				listener.OnRestoreFinishedSuccessfully();
+			});
 		}
 
 		#endregion

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Text;
 using UnityEngine;
@@ -21,7 +22,7 @@ namespace FenleNix.Default.RemoteContent {
 		{
 			get {
 				if (!File.Exists(FilePath)) return false;
-				return File.GetLastWriteTime(FilePath) >= Updated;
+				return File.GetLastWriteTimeUtc(FilePath) >= Updated;
 			}
 		}
 
@@ -46,11 +47,9 @@ namespace FenleNix.Default.RemoteContent {
 		}
 
 		public static IContent FromJson(IDictionary<string, object> json) {
-			// The parsed time's ticks are relabelled as UTC without any conversion, so a local
-			// timestamp keeps its clock value and only changes its kind.
-			DateTime updated = DateTime.Parse(json["updated_at"].ToString());
-			// timestamp sends in local timezone maybe have problem
-			var updatedUtc = new DateTime(updated.Ticks, DateTimeKind.Utc);
+			// The server's time is UTC; it is parsed as UTC whatever the local time zone.
+			var updatedUtc = DateTime.Parse(json["updated_at"].ToString(), CultureInfo.InvariantCulture,
+				DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal);
 			var identifier = json["title"].ToString();
 			// The identifier becomes a file name under the cache directory, so names such as
 			// "../x" or absolute paths are rejected before any file is touched.

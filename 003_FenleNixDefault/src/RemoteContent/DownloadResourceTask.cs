@@ -50,7 +50,7 @@ namespace FenleNix.Default.RemoteContent {
 					MessageQueue.Instance.PostAction(FireProgressChanged);
 					// The write time is stamped with the server's update time, so LatestInCache
 					// compares like with like.
-					File.SetLastWriteTime(_content.FilePath, _serverTimeStamp);
+					File.SetLastWriteTimeUtc(_content.FilePath, _serverTimeStamp);
 				} catch (Exception ex) {
 					Log.E("Can't download content file: " + _content.Identifier, ex);
 					// Unlike the other failures this Finish call is not posted through
