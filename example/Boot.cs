@@ -67,7 +67,8 @@ namespace Example
         /// <summary>
         /// A start is a new process: the static state of the game and of the SDK's and plug-ins' native sides
         /// starts anew, as a new process makes it. The first start records the value each static field starts
-        /// with; later starts put them back and empty the collections that started empty.
+        /// with; later starts put them back and empty the collections that started empty. The store's account
+        /// is not the process's: its purchases stay in their file (InAppManager.ClearAccount).
         /// </summary>
         static void NewProcess()
         {
@@ -98,7 +99,8 @@ namespace Example
         static Dictionary<FieldInfo, object> _initialStatics;
         static List<ICollection> _emptyCollections;
 
-        /// <summary>A new device: empty persistent data (PlayerPrefs), used from the next start on. Each test starts on one.</summary>
+        /// <summary>A new device: empty persistent data (PlayerPrefs), used from the next start on, on the same store account.
+        /// Each test starts on one.</summary>
         public static void NewDevice()
         {
             Environment.SetEnvironmentVariable("UNITY_PERSISTENT_DATA_PATH", Path.Combine(Path.GetTempPath(), "UnityStandIn", "Devices", Guid.NewGuid().ToString("N")));

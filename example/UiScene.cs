@@ -92,6 +92,8 @@ namespace Example
         {
             var go = Make("ParentControlPopup", _prefabs, typeof(ParentControlPopup));
             var popup = go.GetComponent<ParentControlPopup>();
+            BootScene.Set(popup, "_questionLabel", Make("Question", go, typeof(UILabel)).GetComponent<UILabel>());
+            BootScene.Set(popup, "_answerInput", Make("Answer", go, typeof(UIInput)).GetComponent<UIInput>());
             Button(go, "ConfirmButton", popup, "ConfirmAge");
             Button(go, "CloseButton", popup, "OnBackPressed", true);
             return go;

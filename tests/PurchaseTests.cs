@@ -6,6 +6,7 @@ using DRARITEC.Crafties.InApp;
 using DRARITEC.Crafties.UI;
 using Example;
 using NodeCanvas.StateMachines;
+using Stubs.JavaSdk;
 using UnityEngine;
 using Xunit;
 
@@ -28,15 +29,16 @@ namespace Tests
         public void Dispose()
         {
             EngineHost.Quit();
-            foreach (var name in new[] { "UNITY_PERSISTENT_DATA_PATH", "UNITY_INTERNET_REACHABILITY" })
+            InAppManager.ClearAccount();
+            foreach (var name in new[] { "UNITY_PERSISTENT_DATA_PATH", "UNITY_INTERNET_REACHABILITY", "UNITY_PLATFORM" })
                 Environment.SetEnvironmentVariable(name, null);
         }
 
-        /// <summary>The boot scene (in a fresh engine unless the game restarts in the same process), with unlocks recorded
-        /// from before GameMain.Start inits the store; then frames until the store has answered.</summary>
-        void StartGame(bool freshEngine = true)
+        /// <summary>A new process with the boot scene, with unlocks recorded from before GameMain.Start inits the store;
+        /// then frames until the store has answered.</summary>
+        void StartGame()
         {
-            if (freshEngine) Boot.Start();
+            Boot.Start();
             EngineHost.RegisterScene(BootScene.Name, BootScene.Build);
             EngineHost.LoadScene(BootScene.Name);
             var answered = false;
@@ -48,9 +50,17 @@ namespace Tests
         /// <summary>Past the age check the state machine continues the transaction; the player answers the store's dialog.</summary>
         static void Pay(string button = "Buy")
         {
-            EngineHost.ClickGuiButton(button);
             Iap.ContinueTransaction();
+            EngineHost.ClickGuiButton(button);
             Frames.Until(() => !Iap.PurchaseInProgress);
+        }
+
+        /// <summary>The player types the sum the age check asks, off by the given amount, and confirms.</summary>
+        static void Answer(int off = 0)
+        {
+            var age = Ui.CurrentPopup.transform;
+            NGUIHost.Type(age.Find("Answer").gameObject, (Regex.Matches(age.Find("Question").GetComponent<UILabel>().text, "\\d+").Sum(m => int.Parse(m.Value)) + off).ToString());
+            NGUIHost.Click(age.Find("ConfirmButton").gameObject);
         }
 
         [Fact]
@@ -71,13 +81,15 @@ namespace Tests
             Assert.Contains("PurchaseCancel", Fsm);
 
             Iap.Purchase(product);
-            ((ParentControlPopup)Ui.CurrentPopup).ConfirmAge();
+            Answer();
             Pay("Cancel");
             Assert.Equal(2, Fsm.Count(e => e == "PurchaseCancel"));
             Assert.Equal(2, Hits.Count(h => h.StartsWith("Event InApp/DENY_PURCHASE/product=" + product.Id)));
 
             Iap.Purchase(product);
-            ((ParentControlPopup)Ui.CurrentPopup).ConfirmAge();
+            Answer(1);
+            Assert.IsType<ParentControlPopup>(Ui.CurrentPopup);
+            Answer();
             Pay();
             Assert.Contains("PurchaseSuccess", Fsm);
             Assert.Equal(new[] { "LOC_RepairRoom!" }, _unlocked);
@@ -100,11 +112,18 @@ namespace Tests
         }
 
         [Fact]
-        public void RestoreReportsTrueAndReannouncesOwnedItems()
+        public void AnAndroidRestoreOnANewDeviceReannouncesTheAccountsItems()
         {
+            Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
+            InAppManager.ClearAccount();
             StartGame();
             Iap.Purchase(Iap.GetProductByPurchaseName("LOC_Garden"));
+            InAppManager.NextPurchasePaid = true;
             Pay();
+            EngineHost.Quit();
+
+            Boot.NewDevice();
+            StartGame();
             bool? restored = null;
             Iap.OnRestorePurchaseFinished += result => restored = result;
             Iap.RestorePurchases();
@@ -119,13 +138,13 @@ namespace Tests
         {
             StartGame();
             Assert.Equal(7, Iap.GetProducts().Count(p => p.Currency == "USD" && p.LocalizedPrice != ""));
-            Iap.Purchase(Iap.GetProductByPurchaseName("CHA_Pack1"));
+            Iap.Purchase(Iap.GetProductByPurchaseName("LOC_Island"));
             Pay();
             EngineHost.Quit();
 
             _unlocked.Clear();
-            StartGame(false);
-            Assert.Contains("CHA_Pack1", _unlocked);
+            StartGame();
+            Assert.Contains("LOC_Island", _unlocked);
             Assert.DoesNotContain(_unlocked, u => u.EndsWith("!"));
         }
 

@@ -21,11 +21,13 @@ namespace Tests
         {
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", "Android");
             Boot.NewDevice();
+            InAppManager.ClearAccount();
             Boot.StartSdk();
         }
 
         public void Dispose()
         {
+            InAppManager.ClearAccount();
             Environment.SetEnvironmentVariable("UNITY_PLATFORM", null);
             EngineHost.Reset();
         }

@@ -1,6 +1,9 @@
 // Stands in for the SDK's Java in-app classes (com.valrevik.inapp) over a store that answers unpaid unless a test says otherwise.
+// The store keeps the purchases with the stand-in account, in a file outside the app's data.
+using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using System.Text.Json;
 using System.Threading;
@@ -13,7 +16,16 @@ namespace Stubs.JavaSdk
         /// <summary>Test hook: the store takes payment for the next purchase it charges (then false again); unpaid, a purchase is cancelled.</summary>
         public static volatile bool NextPurchasePaid;
 
-        readonly List<Product> _owned = new List<Product>();
+        /// <summary>The account's non-consumables, one product id a line: the setting STORE_ACCOUNT_FILE, or a file under the temp folder.</summary>
+        static string AccountFile =>
+            Environment.GetEnvironmentVariable("STORE_ACCOUNT_FILE") ?? Path.Combine(Path.GetTempPath(), "UnityStandIn", "StoreAccount.txt");
+        static readonly object Account = new object();
+
+        /// <summary>Test hook: the account's purchases are forgotten.</summary>
+        public static void ClearAccount() { lock (Account) if (File.Exists(AccountFile)) File.Delete(AccountFile); }
+
+        static List<string> Owned() => File.Exists(AccountFile) ? File.ReadAllLines(AccountFile).ToList() : new List<string>();
+
         volatile Product[] _products;
         AndroidJavaProxy _purchaseListener;
         int _orders;
@@ -41,7 +53,13 @@ namespace Stubs.JavaSdk
         /// <summary>Null until init has loaded the catalogue.</summary>
         public Product[] getProducts() { return _products; }
 
-        public Product[] getPurchasedNonConsumables() { lock (_owned) return _owned.ToArray(); }
+        /// <summary>The account's purchases among the catalogue init loaded.</summary>
+        public Product[] getPurchasedNonConsumables()
+        {
+            List<string> owned;
+            lock (Account) owned = Owned();
+            return (_products ?? new Product[0]).Where(p => owned.Contains(p.getProductId())).ToArray();
+        }
 
         public void launchPurchaseFlow(Product product, string developerPayload)
         {
@@ -49,13 +67,17 @@ namespace Stubs.JavaSdk
             Java.Background(() =>
             {
                 bool owned, paid = false;
-                lock (_owned)
+                lock (Account)
                 {
-                    owned = _owned.Any(p => p.getProductId() == product.getProductId());
+                    owned = Owned().Contains(product.getProductId());
                     if (!owned && (paid = NextPurchasePaid))
                     {
                         NextPurchasePaid = false;
-                        if (!product.isConsumable()) _owned.Add(product);
+                        if (!product.isConsumable())
+                        {
+                            Directory.CreateDirectory(Path.GetDirectoryName(AccountFile));
+                            File.AppendAllLines(AccountFile, new[] { product.getProductId() });
+                        }
                     }
                 }
                 if (owned) listener.JavaCall("onPurchaseFailed", product, "Item already owned");

@@ -1,4 +1,4 @@
-// Stand-in for NGUI's input side (EventDelegate, UIEventListener, UICamera), plus NGUIHost, through which the host clicks, presses and drags.
+// Stand-in for NGUI's input side (EventDelegate, UIEventListener, UICamera), plus NGUIHost, through which the host clicks, presses, drags and types.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -100,6 +100,14 @@ public static class NGUIHost
     {
         if (!Begin(go, go)) return false;
         go.SendMessage("OnClick", SendMessageOptions.DontRequireReceiver);
+        return true;
+    }
+
+    /// <summary>Types text into the object's UIInput, in place of what it held.</summary>
+    public static bool Type(GameObject go, string text)
+    {
+        if (!Begin(go, go)) return false;
+        go.GetComponent<UIInput>().value = text;
         return true;
     }
 

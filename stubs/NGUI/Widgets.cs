@@ -1,4 +1,4 @@
-// Stand-in for NGUI's widgets and controls (UIWidget with anchors, UISprite, UILabel, UITexture, UIRoot, UIAtlas, UIFont, UIButton, UIToggle, UIProgressBar, UISlider): they hold their values; nothing is drawn.
+// Stand-in for NGUI's widgets and controls (UIWidget with anchors, UISprite, UILabel, UITexture, UIRoot, UIAtlas, UIFont, UIButton, UIToggle, UIInput, UIProgressBar, UISlider): they hold their values; nothing is drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -167,6 +167,14 @@ public class UIToggle : MonoBehaviour
     }
 
     void OnClick() { if (enabled) value = !value; }
+}
+
+/// <summary>A text field; the host types into it with NGUIHost.Type.</summary>
+public class UIInput : MonoBehaviour
+{
+    [SerializeField] string mValue = "";
+
+    public string value { get { return mValue; } set { mValue = value ?? ""; } }
 }
 
 /// <summary>A 0..1 value; a change runs onChange.</summary>

@@ -62,6 +62,7 @@ namespace UnityEngine
             SendToEnabled("LateUpdate", true);
             GuiTexts.Clear();
             SendToEnabled("OnGUI", false);
+            lock (clicks) clicks.Clear();
             ResumeCoroutines(true);
             ProcessDestroys();
             FinishFrame();
@@ -78,6 +79,7 @@ namespace UnityEngine
             pendingDestroys.Clear(); Coroutines.Clear(); Invokes.Clear();
         }
 
+        /// <summary>A click on the button with that caption in the next OnGUI pass; a click no button takes is lost.</summary>
         public static void ClickGuiButton(string caption) { lock (clicks) clicks.Add(caption); }
         internal static bool TakeClick(string caption) { lock (clicks) return clicks.Remove(caption); }
 
@@ -87,11 +89,11 @@ namespace UnityEngine
             if (!SceneNames.Contains(name)) SceneNames.Add(name);
         }
 
-        /// <summary>Destroys the objects not marked DontDestroyOnLoad, runs the scene's builder (none: empty scene), wakes the
+        /// <summary>Destroys the objects not marked DontDestroyOnLoad nor DontSave (as HideAndDontSave), runs the scene's builder (none: empty scene), wakes the
         /// new objects (Awake/OnEnable in creation order, once the whole scene exists, as Unity does), sends OnLevelWasLoaded.</summary>
         public static void LoadScene(string name)
         {
-            foreach (var g in Objects.Where(g => g.transform.parentT == null && !g.dontDestroyOnLoad).ToArray()) DestroyNow(g);
+            foreach (var g in Objects.Where(g => g.transform.parentT == null && !g.dontDestroyOnLoad && (g.hideFlags & HideFlags.DontSave) != HideFlags.DontSave).ToArray()) DestroyNow(g);
             ActiveScene = name;
             if (SceneBuilders.TryGetValue(name, out var build))
             {

@@ -12,7 +12,8 @@ namespace DRARITEC.IAP
     /// The game's in-app layer over the SDK's in-app manager (Sdk.GetInAppPurchaseManager()). The
     /// products are the ones named at Init; the store gives their prices. A purchase first asks
     /// for the parental gate (NeedParentalControl) and goes to the store only on
-    /// ContinueTransaction.
+    /// ContinueTransaction. The ids the store reports as owned are kept in PlayerPrefs, so they are
+    /// known from Init on after a restart.
     /// </summary>
     public class IAPManager : IPurchaseListener, IRestorePurchaseListener
     {
@@ -21,6 +22,11 @@ namespace DRARITEC.IAP
         /// keeps its own default.
         /// </summary>
         private const string ServerUrlSetting = "FENLENIX_SERVER_URL";
+
+        /// <summary>
+        /// The PlayerPrefs key of the owned ids, comma-separated.
+        /// </summary>
+        private const string OwnedKey = "DRARITEC.IAP.Owned";
 
         private static IAPManager _instance;
 
@@ -68,6 +74,7 @@ namespace DRARITEC.IAP
             Inited = false;
             _products.Clear();
             _products.AddRange(products.Select(info => new Product(this, info)));
+            _owned.UnionWith(PlayerPrefs.GetString(OwnedKey, string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries));
             _store = Sdk.GetInAppPurchaseManager();
             _store.Init(null, this).NotifyWhenFinished(task =>
             {
@@ -200,11 +207,13 @@ namespace DRARITEC.IAP
         }
 
         /// <summary>
-        /// Adds the store's purchased non-consumables to the owned set.
+        /// Adds the store's purchased non-consumables to the owned set and keeps the set.
         /// </summary>
         private void ReadOwned()
         {
             _owned.UnionWith(_store.GetPurchasedNonConsumables().Select(p => p.Identifier));
+            PlayerPrefs.SetString(OwnedKey, string.Join(",", _owned.ToArray()));
+            PlayerPrefs.Save();
         }
 
         private static void Raise(Action action)
