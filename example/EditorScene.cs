@@ -24,8 +24,9 @@ namespace Example
     {
         public const string Name = "CharEditor";
 
-        /// <summary>The characters of the carousel, named as the purchase table names them.</summary>
-        static readonly string[] Characters = { "CHA_Bear", "CHA_Fox", "CHA_Pack1", "CHA_Pack2" };
+        /// <summary>The characters of the carousel, named as the purchase table names them, in the scene's own order (by name);
+        /// CharSelector sorts them as the boot scene lists them.</summary>
+        static readonly string[] Characters = { "CHA_Bear", "CHA_Catohare", "CHA_Fox", "CHA_Frog", "CHA_Mole", "CHA_Pack1", "CHA_Pack2" };
 
         /// <summary>The palette's swatches.</summary>
         static readonly Dictionary<ColorType, Color> Paints = new Dictionary<ColorType, Color>
@@ -201,6 +202,7 @@ namespace Example
             var panel = Make("Panel", go, typeof(ButtonScrollView));
             var view = Make("ScrollView", panel, typeof(UIScrollView));
             var grid = Make("Grid", view, typeof(UIGrid), typeof(UICenterOnChild), typeof(UIWrapContent));
+            grid.GetComponent<UIGrid>().sorting = UIGrid.Sorting.Custom;
             grid.GetComponent<UIWrapContent>().itemSize = 300;
             foreach (var character in Characters)
             {

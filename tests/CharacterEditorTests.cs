@@ -44,10 +44,9 @@ namespace Tests
         static Transform Canvas => Part("Canvas").transform;
         static string Gallery => Path.Combine(Application.persistentDataPath, "Gallery");
 
-        /// <summary>The game's characters, the editor scene switched to, then the character chosen (as the state machine does).</summary>
+        /// <summary>The editor scene switched to, then the character chosen (as the state machine does).</summary>
         static void Open(string character = "CHA_Bear")
         {
-            BootScene.Set(Resolve<ObjectIndexer>(), "_charsInfo", new[] { "CHA_Bear", "CHA_Pack1", "CHA_Pack2" }.Select(n => new CharInfo { Name = n }).ToList());
             EngineHost.RegisterScene(EditorScene.Name, EditorScene.Build);
             Resolve<SceneNavigationHelper>().SwitchScene(EditorScene.Name);
             Frames.Until(() => !Resolve<SceneController>()._levelLoading);
@@ -90,7 +89,8 @@ namespace Tests
             var center = grid.GetComponent<UICenterOnChild>();
             GameObject Entry(string name) => grid.transform.Find(name).gameObject;
             bool Opened(string name) => Entry(name).transform.Find("Opened").gameObject.activeSelf;
-            Assert.Equal(new[] { "CHA_Bear", "CHA_Pack1", "CHA_Pack2" }, grid.GetComponent<UIGrid>().GetChildList().Select(t => t.name));
+            var names = Resolve<ObjectIndexer>().CharsInfo.Select(c => c.Name).ToList();
+            Assert.Equal(names, grid.GetComponent<UIGrid>().GetChildList().Select(t => t.name));
             Assert.True(Opened("CHA_Bear"));
             Assert.False(Opened("CHA_Pack1"));
             Assert.True(Entry("CHA_Pack1").transform.Find("Locked").gameObject.activeSelf);
@@ -99,10 +99,12 @@ namespace Tests
             NGUIHost.Click(Entry("CHA_Bear"));
             Assert.Equal(("OnCharSelected", (object)"CHA_Bear"), Fsm.Last());
 
-            Assert.Equal("CHA_Bear", center.centeredObject.name);
-            NGUIHost.Click(GameObject.Find("CharSelector/Panel/RightButton"));
-            NGUIHost.Click(GameObject.Find("CharSelector/Panel/RightButton"));
-            Assert.Equal("CHA_Pack2", center.centeredObject.name);
+            // The arrows step through the boot scene's list in its order, not the scene's.
+            foreach (var name in names)
+            {
+                Assert.Equal(name, center.centeredObject.name);
+                NGUIHost.Click(GameObject.Find("CharSelector/Panel/RightButton"));
+            }
             NGUIHost.Click(GameObject.Find("CharSelector/Panel/LeftButton"));
             Assert.Equal("CHA_Pack1", center.centeredObject.name);
             center.CenterOn(Entry("CHA_Bear").transform);
@@ -294,6 +296,7 @@ namespace Tests
             Fingers(TouchPhase.Moved, new Vector2(30, 0));
             Release();
             Near(new Vector2(30, 0), (Vector2)photo.localPosition);
+            Assert.Equal(Color.blue, At(80, 0));
 
             NGUIHost.Click(Part("Pen"));
             NGUIHost.Click(Part("PhotoCamera"));
@@ -306,6 +309,15 @@ namespace Tests
             Assert.True(ui == null);
             Assert.False(preview.isPlaying);
             Assert.Single(Hits("EDITOR_PHOTO"));
+
+            // With no camera the shot's tile has no image and draws nothing.
+            EngineHost.WebCamDevices.Clear();
+            NGUIHost.Click(Part("Pen"));
+            NGUIHost.Click(Part("PhotoCamera"));
+            EngineHost.RunFrame();
+            NGUIHost.Click(GameObject.Find("UI Root/PhotoCameraUI(Clone)/ShotButton"));
+            EngineHost.RunFrame();
+            Assert.Equal(Color.blue, At(0, 0));
         }
 
         [Fact]
@@ -324,6 +336,12 @@ namespace Tests
             Assert.Equal(Color.red, At(90, 40));
             Assert.Equal(Color.white, At(0, 60));
             Assert.Single(Hits("EDITOR_PHOTO_LIB"));
+            // Turned a quarter by two fingers, it is drawn upright.
+            Fingers(TouchPhase.Began, new Vector2(-10, 0), new Vector2(10, 0));
+            Fingers(TouchPhase.Moved, new Vector2(0, -10), new Vector2(0, 10));
+            Release();
+            Assert.Equal(Color.red, At(0, 60));
+            Assert.Equal(Color.white, At(90, 40));
 
             EtceteraAndroid.HostPickedFile = null;
             NGUIHost.Click(Part("Pen"));

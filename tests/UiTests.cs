@@ -272,42 +272,39 @@ namespace Tests
         [Fact]
         public void CharacterPanelListsOtherScenesCharactersAndHandsThemToTheScene()
         {
+            // Every location holds the boot scene's characters; those of other places wait off screen.
+            var indexer = Resolve<ObjectIndexer>();
             Location("LOC_Garden", () =>
             {
-                Character("CHA_Bear", 0);
-                Character("CHA_Fox", -1000);
-                Character("CHA_Pack2", -1000);
-            });
-            var indexer = Resolve<ObjectIndexer>();
-            BootScene.Set(indexer, "_charsInfo", new List<CharInfo>
-            {
-                new CharInfo { Name = "CHA_Bear", OriginalScene = "LOC_Garden" }, new CharInfo { Name = "CHA_Fox", OriginalScene = "LOC_Kitchen" },
-                new CharInfo { Name = "CHA_Pack2", OriginalScene = "LOC_Kitchen" },
+                foreach (var info in indexer.CharsInfo)
+                    Character(info.Name, info.OriginalScene == "LOC_Garden" ? 0 : -1000);
             });
             var ui = Ui;
             ui.ShowPopup(UiScene.Prefab("CharacterPanelPopup"));
             var panel = (CharacterPanelPopup)ui.CurrentPopup;
             var grid = panel.GetComponentInChildren<UIGrid>();
-            Assert.Equal(new[] { "CharacterPanelIcon(Clone)", "CharacterPanelLockedIcon(Clone)" }, grid.GetChildList().Select(t => t.name));
             var icons = grid.GetComponentsInChildren<CharacterPanelIcon>();
-            Assert.Equal("GUI_CharPortraits_Fox", icons[0].transform.Find("Character").GetComponent<UISprite>().spriteName);
+            var pack = icons.Last();
+            Assert.Equal(indexer.CharsInfo.Where(c => c.OriginalScene != "LOC_Garden").Select(c => c.Name), icons.Select(i => i.MovableObject.name));
+            Assert.Equal("CharacterPanelLockedIcon(Clone)", pack.name);
+            Assert.Equal("GUI_CharPortraits_Bear", icons[0].transform.Find("Character").GetComponent<UISprite>().spriteName);
 
-            NGUIHost.DragStart(icons[1].gameObject);
+            NGUIHost.DragStart(pack.gameObject);
             Assert.Contains(("OnLaunchPurchaseCharacter", (object)"CHA_Pack2"), Fsm.SentEvents);
             Fsm.currentStateName = "Playing";
             NGUIHost.DragStart(icons[0].gameObject);
             NGUIHost.Drag(icons[0].gameObject, new Vector2(0, 300), GameObject.Find("Main Camera"));
-            Assert.Equal("CHA_Fox", Resolve<GestureController>().GetManipulator().MovableObjectSelected.name);
-            Assert.Equal("LOC_Garden", indexer.PanelState.Characters["CHA_Fox"]);
+            Assert.Equal("CHA_Bear", Resolve<GestureController>().GetManipulator().MovableObjectSelected.name);
+            Assert.Equal("LOC_Garden", indexer.PanelState.Characters["CHA_Bear"]);
             EngineHost.RunFrame();
             Assert.True(icons[0] == null);
 
             // A promo code's reward unlocks the pack; the activation's event runs the panel's unlock.
             RewardStore.CreateRewardStoreFromSave().RewardsAdd(new Reward("char_pack2", true));
             panel.StartCoroutine(panel.UnlockCharacter(new[] { "CHA_Pack2" }, true));
-            Frames.Until(() => icons[1] == null);
+            Frames.Until(() => pack == null);
             RewardStore.DeleteRewards();
-            Assert.Equal("CharacterPanelIcon(Clone)", grid.GetChildList().Single().name);
+            Assert.Equal("CharacterPanelIcon(Clone)", grid.GetChildList().Last().name);
         }
 
         [Fact]

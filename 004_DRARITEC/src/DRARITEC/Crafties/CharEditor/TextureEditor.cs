@@ -135,12 +135,16 @@ namespace DRARITEC.Crafties.CharEditor
                 _colorDragged = false;
             if (_tool != null && !_colorDragged)
             {
+                // A tool reports its strokes and new tiles, not a tile it moves, turns or scales: that shows as a
+                // changed place.
+                var places = Places();
                 _tool.Interact(touches.Select(t => new Touch3D
                 {
                     Touch = t,
                     From = ScreenToWorld(t.Position - t.DeltaPosition),
                     To = ScreenToWorld(t.Position)
                 }).ToArray());
+                _modified |= !places.SequenceEqual(Places());
             }
 
             if (_modified && _texture != null)
@@ -214,6 +218,11 @@ namespace DRARITEC.Crafties.CharEditor
                 StatsCollector.EditorPhotoLibUsed();
         }
 
+        private Matrix4x4[] Places()
+        {
+            return _attachRoot.GetComponentsInChildren<Transform>().Select(t => t.localToWorldMatrix).ToArray();
+        }
+
         private Vector3 ScreenToWorld(Vector2 position)
         {
             var ray = Camera.ScreenPointToRay(position);
@@ -246,7 +255,11 @@ namespace DRARITEC.Crafties.CharEditor
 
         private void Draw(UIWidget widget, Color[] pixels, int width, int height, UIWidget area)
         {
-            var texture = widget is UITexture ? ((UITexture)widget).mainTexture as Texture2D : null;
+            var uiTexture = widget as UITexture;
+            // NGUI draws nothing for a texture widget without an image, such as a photo shot with no camera.
+            if (uiTexture != null && uiTexture.mainTexture == null)
+                return;
+            var texture = uiTexture != null ? uiTexture.mainTexture as Texture2D : null;
             // Points of the area in the widget's space: origin plus x and y steps of one pixel.
             var origin = ToWidget(widget, -area.width / 2f, -area.height / 2f);
             var stepX = ToWidget(widget, -area.width / 2f + (float)area.width / width, -area.height / 2f) - origin;
