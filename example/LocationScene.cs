@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
+using DRARITEC.Crafties.Animation;
 using DRARITEC.Crafties.CameraControllers;
 using DRARITEC.Crafties.Config;
 using DRARITEC.Crafties.Manipulation;
 using DRARITEC.Crafties.Manipulation.Controllers;
+using DRARITEC.Crafties.Manipulation.Controllers.PaintedObjects;
 using DRARITEC.Crafties.Manipulation.Drop;
 using DRARITEC.Crafties.Manipulation.StatesContainers;
 using DRARITEC.Crafties.Spawn;
@@ -86,6 +88,35 @@ namespace Example
             BootScene.Set(container, "_states", states.ToList());
             BootScene.Set(container, "_currentState", current);
             return container;
+        }
+
+        /// <summary>A spell's effect object: its Animator with the effect's state, which lasts the seconds.</summary>
+        public static GameObject Effect(string name, float seconds)
+        {
+            var effect = Make(name, null, typeof(Animator), typeof(AnimatorEffect));
+            EngineHost.SetAnimatorState(effect.GetComponent<Animator>(), 0, EngineHost.MakeAnimatorState("Base Layer.Cast", length: seconds));
+            BootScene.Set(effect.GetComponent<AnimatorEffect>(), "_state", "Cast");
+            return effect;
+        }
+
+        /// <summary>A paint item carrying its colour.</summary>
+        public static MovableObject Paint(string name, Vector3 position, Color color)
+        {
+            var paint = Movable(name, position, typeof(PaintColor));
+            BootScene.Set(paint.GetComponent<PaintColor>(), "_color", color);
+            return paint;
+        }
+
+        /// <summary>Points of a path placed in the scene under "Path", for SplineWalkers to go along.</summary>
+        public static Transform[] Path(params Vector3[] points)
+        {
+            var path = Make("Path", null);
+            return points.Select((point, i) =>
+            {
+                var t = Make("Point" + i, path).transform;
+                t.position = point;
+                return t;
+            }).ToArray();
         }
 
         /// <summary>Where a point of the scene is on the screen of the location's camera.</summary>

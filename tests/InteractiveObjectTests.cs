@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using Assets.Scripts.Manipulation.Controllers;
@@ -24,20 +23,6 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>A spell's effect as its prefab has it: it plays for a second.</summary>
-    public class SecondLongEffect : MonoBehaviour, IEffect
-    {
-        public void Play(Action onFinished) => StartCoroutine(After(onFinished));
-        IEnumerator After(Action onFinished) { yield return new WaitForSeconds(1); onFinished(); }
-    }
-
-    /// <summary>A paint pot's colour, as its prefab has it.</summary>
-    public class PaintColor : MonoBehaviour, IColor
-    {
-        public Color color;
-        public Color Color => color;
-    }
-
     /// <summary>The interactive objects of a location, built as a scene holds them, with items dropped through the manipulator.</summary>
     public class InteractiveObjectTests
     {
@@ -53,7 +38,12 @@ namespace Tests
             Boot.StartGame();
             Resolve<SceneController>().ResetAllScenes();
             EngineHost.RegisterScene("LOC_Kitchen", build);
-            Resolve<SceneNavigationHelper>().SwitchScene("LOC_Kitchen");
+            SwitchTo("LOC_Kitchen");
+        }
+
+        static void SwitchTo(string scene)
+        {
+            Resolve<SceneNavigationHelper>().SwitchScene(scene);
             Frames.Until(() => !Resolve<SceneController>()._levelLoading);
         }
 
@@ -187,7 +177,7 @@ namespace Tests
                 tank = LocationScene.Slot<SpellTankController>(cauldron, "SpellTank", Vector3.up);
                 Set(tank, "_bubblesFx", bubbles = new GameObject("Bubbles"));
                 Set(tank, "_soundFx", new GameObject("BubblesSound"));
-                var spell = new SpellContainer { Name = "Potion", SpellFx = new GameObject("Sparkles", typeof(SecondLongEffect)), CameraPlaneFxPrefab = new GameObject("Rain"), Sound = Sound.PaintMix, DisableBubbles = true };
+                var spell = new SpellContainer { Name = "Potion", SpellFx = LocationScene.Effect("Sparkles", 1), CameraPlaneFxPrefab = new GameObject("Rain"), Sound = Sound.PaintMix, DisableBubbles = true };
                 Set(tank, "_spells", new[] { spell });
                 potion = LocationScene.Movable("Potion", new Vector3(-3, 0, 0));
                 second = LocationScene.Movable("Potion", new Vector3(-5, 0, 0));
@@ -221,11 +211,14 @@ namespace Tests
                 var railroad = road.GetComponent<RailroadController>();
                 Set(railroad, "_openClose", toggle = LocationScene.Static("Switch", new Vector3(-8, 0, 0), typeof(Animator), typeof(AnimationOpenCloseSwitch)).GetComponent<AnimationOpenCloseSwitch>());
                 var fields = new[] { "_trainSlot", "_firstWagonSlot", "_secondWagonSlot" };
+                var path = LocationScene.Path(new Vector3(-4, -1, 1), new Vector3(4, -1, 1), new Vector3(4, -1, 0), new Vector3(-4, -1, 0));
                 for (var i = 0; i < 3; i++)
                 {
                     var walker = new GameObject("Walker" + i, typeof(SplineWalker), typeof(AlignHelper));
                     walker.transform.SetParent(road.transform, false);
                     walker.transform.localPosition = new Vector3(2 * i, 0, 0);
+                    Set(walker.GetComponent<SplineWalker>(), "_points", path);
+                    Set(walker.GetComponent<SplineWalker>(), "_distance", 13f - 2 * i);
                     Set(railroad, fields[i], slots[i] = LocationScene.Slot<TrainSlotDropDetector>(walker, "Slot", Vector3.up));
                     cars[i] = LocationScene.Movable(i == 0 ? "Engine" : "Wagon", new Vector3(-2 - 2 * i, 0, 0), typeof(Animator), typeof(SingleActionAnimationController));
                 }
@@ -249,8 +242,14 @@ namespace Tests
             Assert.Null(slots[2].AttachedMovableObject);
             Near(slots[1].transform.position, cars[2].transform.position);
 
+            EngineHost.RunFrames(179);
+            var engine = slots[0].SplineWalker.transform;
+            Near(new Vector3(-3, -1, 1), engine.position);
+            Near(Vector3.right, engine.forward);
             toggle.Toggle();
             Assert.False(slots[0].SplineWalker.Speed == 1 || cars[0].GetComponent<Animator>().GetBool("Play"));
+            EngineHost.RunFrame();
+            Near(new Vector3(-3, -1, 1), engine.position);
         }
 
         static StaticPaintedController Painted(string name, float x, PaintedObjectEnum kind, bool mixer = false)
@@ -268,7 +267,7 @@ namespace Tests
         static MovableObject Item(string name, float x, params Type[] components) => LocationScene.Movable(name, new Vector3(x, 2, 0), components);
 
         [Fact]
-        public void PaintColoursMixesAndRollsOntoSurfacesSolventClearsAndTheWallTakesWallpaper()
+        public void PaintColoursMixesAndRollsOntoSurfacesSolventClearsTheWallTakesWallpaperAndTheRollerKeepsItsColour()
         {
             StaticPaintedController wall = null, mixer = null, tray = null;
             MovableObject blue = null, yellow = null, roller = null, solvent = null, wallpaper = null;
@@ -281,10 +280,8 @@ namespace Tests
                 LocationScene.States(wall.gameObject, "Wallpaper", "", "Flowers");
                 mixer = Painted("Mixer", 4, PaintedObjectEnum.Surface, true);
                 tray = Painted("Tray", 6, PaintedObjectEnum.Roller);
-                blue = Item("BluePaint", -2, typeof(PaintColor));
-                blue.GetComponent<PaintColor>().color = Color.blue;
-                yellow = Item("YellowPaint", -4, typeof(PaintColor));
-                yellow.GetComponent<PaintColor>().color = Color.yellow;
+                blue = LocationScene.Paint("BluePaint", new Vector3(-2, 2, 0), Color.blue);
+                yellow = LocationScene.Paint("YellowPaint", new Vector3(-4, 2, 0), Color.yellow);
                 roller = Item("Roller", -6, typeof(ColorContainer), typeof(RollerController));
                 Set(roller.GetComponent<RollerController>(), "_colorContainer", roller.GetComponent<ColorContainer>());
                 Set(roller.GetComponent<RollerController>(), "_stateContainer", LocationScene.States(roller.gameObject, "Color", "", "WithColor"));
@@ -317,6 +314,12 @@ namespace Tests
             Assert.True(wallStates[0].IsEmptyOrDefault);
             Put(wallpaper, wall.transform.Find("Slot"));
             Assert.Equal("Flowers", wallStates[1].CurrentState);
+
+            SwitchTo("Map");
+            SwitchTo("LOC_Kitchen");
+            Assert.Equal(Color.blue, roller.GetComponent<ColorContainer>().Color);
+            Put(roller, wall.transform.Find("Slot"));
+            Assert.Equal(Color.blue, color(wall));
         }
 
         [Fact]

@@ -1,4 +1,4 @@
-// Stand-in for Unity's Animator, AnimatorStateInfo, AnimationCurve and Keyframe: parameters and the state the code or host sets (EngineHost.SetAnimatorState); state time advances with frames.
+// Stand-in for Unity's Animator, AnimatorStateInfo, AnimationCurve and Keyframe: parameters and the state the code (Play) or host sets (EngineHost.SetAnimatorState); state time advances with frames.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -38,6 +38,16 @@ namespace UnityEngine
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => layers[layerIndex].current;
         public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => layers[layerIndex].next ?? default(AnimatorStateInfo);
         public bool IsInTransition(int layerIndex) => layers[layerIndex].next != null;
+        /// <summary>Enters the state ("Layer.State", or a state of the layer) at normalizedTime; the state the layer is in keeps its length, tag and loop, another lasts 1 s.</summary>
+        public void Play(string stateName, int layer, float normalizedTime)
+        {
+            var l = layers[Math.Max(layer, 0)];
+            var path = stateName.Contains(".") ? stateName : l.name + "." + stateName;
+            var state = l.current.fullPath == path ? l.current : new AnimatorStateInfo(path, "", 1f, false);
+            state.normalizedTime = normalizedTime;
+            l.current = state;
+            l.next = null;
+        }
 
         internal void Advance(float dt)
         {

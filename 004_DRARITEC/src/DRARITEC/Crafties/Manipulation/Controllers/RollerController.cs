@@ -14,22 +14,13 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
         [SerializeField] private StatesContainer _stateContainer;
         [SerializeField] private ColorContainer _colorContainer;
 
-        public bool isColored { get; set; }
-
-        public override void Awake()
-        {
-            base.Awake();
-            
-            _stateContainer.StateChanged += StateContainerOnStateChanged;
-        }
-
         /// <summary>
-        /// Keeps isColored in step with state changes made from outside this class, such as
-        /// clearing.
+        /// Read from the state, which clearing changes from outside this class and a restore sets
+        /// without StateChanged.
         /// </summary>
-        private void StateContainerOnStateChanged()
+        public bool isColored
         {
-            isColored = _stateContainer.CurrentState == "WithColor";
+            get { return _stateContainer.CurrentState == "WithColor"; }
         }
 
         public Color Color
@@ -46,8 +37,6 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
             {
                 _stateContainer.ChangeState("WithColor", true);
             }
-
-            isColored = true;
 
             // ApplyColor replaces the roller's colour; it does not mix it.
             _colorContainer.ApplyColor(color);
