@@ -90,11 +90,11 @@ namespace Example
             return container;
         }
 
-        /// <summary>A spell's effect object: its Animator with the effect's state, which lasts the seconds.</summary>
+        /// <summary>A spell's effect object: its Animator at the end of the effect's state, which lasts the seconds.</summary>
         public static GameObject Effect(string name, float seconds)
         {
             var effect = Make(name, null, typeof(Animator), typeof(AnimatorEffect));
-            EngineHost.SetAnimatorState(effect.GetComponent<Animator>(), 0, EngineHost.MakeAnimatorState("Base Layer.Cast", length: seconds));
+            EngineHost.SetAnimatorState(effect.GetComponent<Animator>(), 0, EngineHost.MakeAnimatorState("Base Layer.Cast", 1, length: seconds));
             BootScene.Set(effect.GetComponent<AnimatorEffect>(), "_state", "Cast");
             return effect;
         }
