@@ -94,8 +94,8 @@ namespace Example
             return Camera.main.WorldToScreenPoint(world);
         }
 
-        /// <summary>A unit box standing on the object's position, in its "Collision" part; a MovableObject unless a
-        /// kind of it (CharacterMovableObject) is among the components.</summary>
+        /// <summary>A unit box standing on the object's position, in its "Collision" part, and the same box as its "Put" place
+        /// (InteractionDrop) for items dropped on it; a MovableObject unless a kind of it (CharacterMovableObject) is among the components.</summary>
         static MovableObject MakeMovable(string name, GameObject parent, params Type[] components)
         {
             var kind = components.Any(typeof(MovableObject).IsAssignableFrom) ? new Type[0] : new[] { typeof(MovableObject) };
@@ -103,6 +103,9 @@ namespace Example
             var collision = Make("Collision", movable.gameObject, typeof(BoxCollider));
             collision.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
             BootScene.Set(movable, "_collision", collision.transform);
+            var put = Make("Put", movable.gameObject, typeof(InteractiveDropObject), typeof(BoxCollider));
+            put.GetComponent<BoxCollider>().center = new Vector3(0, 0.5f, 0);
+            BootScene.Set(movable, "_interactionDrop", put.GetComponent<InteractiveDropObject>());
             return movable;
         }
     }

@@ -155,6 +155,10 @@ namespace Example
             tween.duration = 0.3f;
             tween.enabled = false;
             BootScene.Set(go.GetComponent<CharacterPanelTweener>(), "_tweener", tween);
+            // The panel's strip, below the screen until the panel opens; its collider takes NGUI's events.
+            var strip = Make("Background", go, new Vector2(0, -460), typeof(UISprite), typeof(BoxCollider)).GetComponent<UISprite>();
+            strip.width = 1280;
+            strip.height = 200;
             var popup = go.GetComponent<CharacterPanelPopup>();
             var view = Make("ScrollView", go, typeof(UIScrollView));
             Make("Grid", view, typeof(UIGrid));

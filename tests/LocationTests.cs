@@ -12,6 +12,7 @@ using DRARITEC.Crafties.Manipulation.StatesContainers;
 using DRARITEC.Crafties.NodeCanvasHelper;
 using DRARITEC.Crafties.Spawn;
 using DRARITEC.Crafties.State;
+using DRARITEC.Crafties.UI;
 using Example;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
@@ -245,6 +246,52 @@ namespace Tests
             EngineHost.RunFrames(60);
             var halfWidth = 10 * Mathf.Tan(30 * Mathf.Deg2Rad) * 1280 / 720;
             Assert.Equal(LocationScene.Bounds.xMax - halfWidth, rig.position.x, 3);
+        }
+
+        [Fact]
+        public void AKnifeDroppedOnBreadCutsTwoSlicesAndIsKeptOnAnItemWithoutInteractionItIsOnlyPut()
+        {
+            Open(() =>
+            {
+                LocationScene.Build("BreadSlice");
+                LocationScene.Movable("Bread", Vector3.zero);
+                LocationScene.Movable("Knife", new Vector3(-3, 0, 0));
+                LocationScene.Movable("Apple", new Vector3(3, 0, 0));
+            });
+            var bread = Find<MovableObject>("Bread");
+            var knife = Find<MovableObject>("Knife");
+            InteractiveObject other = null;
+            knife.InteractionComplete += o => other = o;
+            Func<int> slices = () => UnityEngine.Object.FindObjectsOfType<MovableObject>().Count(m => m.name == "BreadSlice");
+            NGUIHost.Click(GameObject.Find("UIController/UI Root/HomeSprite"));
+
+            Drag(new Vector3(-3, 0, 0), new Vector3(3, 0.5f, 0));
+            Assert.Equal(0, slices());
+            Assert.True(knife.transform.position.x > 2);
+
+            Drag(knife.transform.position, new Vector3(0, 0.5f, 0));
+            Assert.Equal(2, slices());
+            Assert.Same(bread, other);
+            Assert.Equal(LifeCycle.Destroying, bread.LifeCycle);
+            Assert.Equal(LifeCycle.Alive, knife.LifeCycle);
+            Assert.Equal(2, GoogleAnalyticsV3.getInstance().Hits.Count(h => h.Contains("/CRAFT_ITEM/item=BreadSlice")));
+        }
+
+        [Fact]
+        public void ACharacterOfTheSceneDroppedOnTheOpenPanelGoesToThePanel()
+        {
+            Open(() => { LocationScene.Build(); LocationScene.Movable("CHA_Fox", Vector3.zero, typeof(CharacterMovableObject)); });
+            BootScene.Set(Resolve<ObjectIndexer>(), "_charsInfo", new List<CharInfo> { new CharInfo { Name = "CHA_Fox", OriginalScene = "LOC_Kitchen" } });
+            var ui = Resolve<UIController>();
+            ui.ShowPopup(UiScene.Prefab("CharacterPanelPopup"));
+            ui.CurrentPopup.GetComponent<CharacterPanelTweener>().ToggleState();
+            EngineHost.RunFrames(20);
+
+            Finger(new Vector3(0, 0.5f, 0), TouchPhase.Began);
+            Finger(new Vector2(640, 100), TouchPhase.Moved);
+            Release();
+            Assert.Same(Find<MovableObject>("CHA_Fox"), ui.CurrentPopup.GetComponentInChildren<CharacterPanelIcon>().MovableObject);
+            Assert.Equal("LOC_Panel", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Fox"]);
         }
 
         [Fact]

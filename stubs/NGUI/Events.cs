@@ -72,7 +72,8 @@ public class UIEventListener : MonoBehaviour
     }
 }
 
-/// <summary>The camera that takes UI input. Disabling every UICamera in the scene stops UI input. The statics describe the current touch.</summary>
+/// <summary>The camera that takes UI input. Disabling every UICamera in the scene stops UI input. The statics describe the current touch;
+/// each frame they follow the touch (or the held mouse) as NGUI does, and keep the last one's once it has lifted.</summary>
 public class UICamera : MonoBehaviour
 {
     public class MouseOrTouch
@@ -89,6 +90,31 @@ public class UICamera : MonoBehaviour
     internal static int inputSources;
 
     public static int CountInputSources() { return inputSources; }
+
+    /// <summary>hoveredObject becomes the top widget under the touch that takes events (one with a collider, below the UIRoot), else the
+    /// scene's main camera. UI units are screen pixels from the screen's centre, scaled as UIRoot scales them.</summary>
+    void Update()
+    {
+        if (Input.touchCount > 0) lastTouchPosition = Input.GetTouch(0).position;
+        else if (Input.GetMouseButton(0)) lastTouchPosition = Input.mousePosition;
+        else return;
+        currentCamera = GetComponent<Camera>();
+        var root = GetComponentInParent<UIRoot>();
+        float units = root != null ? root.activeHeight / (float)Screen.height : 1f;
+        var p = new Vector2((lastTouchPosition.x - Screen.width / 2f) * units, (lastTouchPosition.y - Screen.height / 2f) * units);
+        var widget = FindObjectsOfType<UIWidget>()
+            .Where(w => w.isActiveAndEnabled && w.GetComponent<Collider>() != null && root != null && w.transform.IsChildOf(root.transform))
+            .Where(w => Contains(root.transform, w, p)).OrderByDescending(w => w.depth).FirstOrDefault();
+        var scene = Camera.main;
+        hoveredObject = widget != null ? widget.gameObject : scene != null ? scene.gameObject : null;
+    }
+
+    static bool Contains(Transform root, UIWidget w, Vector2 p)
+    {
+        var a = root.InverseTransformPoint(w.transform.TransformPoint(new Vector3(-w.width / 2f, -w.height / 2f, 0f)));
+        var b = root.InverseTransformPoint(w.transform.TransformPoint(new Vector3(w.width / 2f, w.height / 2f, 0f)));
+        return p.x >= Mathf.Min(a.x, b.x) && p.x <= Mathf.Max(a.x, b.x) && p.y >= Mathf.Min(a.y, b.y) && p.y <= Mathf.Max(a.y, b.y);
+    }
 }
 
 /// <summary>Host side: the touches a player makes on NGUI objects, sent as the messages NGUI sends (OnClick, OnPress, OnDragStart, OnDrag, OnDragEnd, OnDrop).
