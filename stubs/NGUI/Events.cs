@@ -100,19 +100,19 @@ public class UICamera : MonoBehaviour
         else return;
         currentCamera = GetComponent<Camera>();
         var root = GetComponentInParent<UIRoot>();
-        float units = root != null ? root.activeHeight / (float)Screen.height : 1f;
-        var p = new Vector2((lastTouchPosition.x - Screen.width / 2f) * units, (lastTouchPosition.y - Screen.height / 2f) * units);
-        var widget = FindObjectsOfType<UIWidget>()
-            .Where(w => w.isActiveAndEnabled && w.GetComponent<Collider>() != null && root != null && w.transform.IsChildOf(root.transform))
-            .Where(w => Contains(root.transform, w, p)).OrderByDescending(w => w.depth).FirstOrDefault();
+        var widget = root == null ? null : FindObjectsOfType<UIWidget>()
+            .Where(w => w.isActiveAndEnabled && w.GetComponent<Collider>() != null && w.transform.IsChildOf(root.transform) && Contains(root, w))
+            .OrderByDescending(w => w.depth).FirstOrDefault();
         var scene = Camera.main;
         hoveredObject = widget != null ? widget.gameObject : scene != null ? scene.gameObject : null;
     }
 
-    static bool Contains(Transform root, UIWidget w, Vector2 p)
+    static bool Contains(UIRoot root, UIWidget w)
     {
-        var a = root.InverseTransformPoint(w.transform.TransformPoint(new Vector3(-w.width / 2f, -w.height / 2f, 0f)));
-        var b = root.InverseTransformPoint(w.transform.TransformPoint(new Vector3(w.width / 2f, w.height / 2f, 0f)));
+        float units = root.activeHeight / (float)Screen.height;
+        var p = new Vector2((lastTouchPosition.x - Screen.width / 2f) * units, (lastTouchPosition.y - Screen.height / 2f) * units);
+        var a = root.transform.InverseTransformPoint(w.transform.TransformPoint(new Vector3(-w.width / 2f, -w.height / 2f, 0f)));
+        var b = root.transform.InverseTransformPoint(w.transform.TransformPoint(new Vector3(w.width / 2f, w.height / 2f, 0f)));
         return p.x >= Mathf.Min(a.x, b.x) && p.x <= Mathf.Max(a.x, b.x) && p.y >= Mathf.Min(a.y, b.y) && p.y <= Mathf.Max(a.y, b.y);
     }
 }

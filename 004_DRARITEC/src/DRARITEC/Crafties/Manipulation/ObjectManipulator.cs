@@ -135,7 +135,8 @@ namespace DRARITEC.Crafties.Manipulation
             {
                 movableObject.OnPlaced();
             }
-            // A character still in the scene, not taken back by its panel icon's handler above.
+            // Over the character panel, a character that its panel icon's handler (if any) has not
+            // taken back is still in the scene, and goes to the panel.
             else if (dropInfo.Type == DropTargetType.OutOfScene && movableObject.transform.parent == null)
             {
                 var panel = UICamera.hoveredObject.GetComponentInParent<CharacterPanelPopup>();
