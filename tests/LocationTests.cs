@@ -280,8 +280,13 @@ namespace Tests
         [Fact]
         public void ACharacterOfTheSceneDroppedOnTheOpenPanelGoesToThePanel()
         {
-            Open(() => { LocationScene.Build(); LocationScene.Movable("CHA_Fox", Vector3.zero, typeof(CharacterMovableObject)); });
-            BootScene.Set(Resolve<ObjectIndexer>(), "_charsInfo", new List<CharInfo> { new CharInfo { Name = "CHA_Fox", OriginalScene = "LOC_Kitchen" } });
+            // The boot scene's characters; the kitchen's own (Bear) stands in it, the others wait off screen.
+            Open(() =>
+            {
+                LocationScene.Build();
+                foreach (var info in Resolve<ObjectIndexer>().CharsInfo)
+                    LocationScene.Movable(info.Name, new Vector3(info.OriginalScene == "LOC_Kitchen" ? 0 : -1000, 0, 0), typeof(CharacterMovableObject));
+            });
             var ui = Resolve<UIController>();
             ui.ShowPopup(UiScene.Prefab("CharacterPanelPopup"));
             ui.CurrentPopup.GetComponent<CharacterPanelTweener>().ToggleState();
@@ -290,8 +295,8 @@ namespace Tests
             Finger(new Vector3(0, 0.5f, 0), TouchPhase.Began);
             Finger(new Vector2(640, 100), TouchPhase.Moved);
             Release();
-            Assert.Same(Find<MovableObject>("CHA_Fox"), ui.CurrentPopup.GetComponentInChildren<CharacterPanelIcon>().MovableObject);
-            Assert.Equal("LOC_Panel", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Fox"]);
+            Assert.Contains(ui.CurrentPopup.GetComponentsInChildren<CharacterPanelIcon>(), i => i.MovableObject == Find<MovableObject>("CHA_Bear"));
+            Assert.Equal("LOC_Panel", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Bear"]);
         }
 
         [Fact]
