@@ -171,8 +171,8 @@ namespace Tests
             Frames.Until(() => iap.Inited);
             iap.GetFullVersion();
             Frames.Until(() => iap.PurchaseInProgress);
-            EngineHost.ClickGuiButton("Buy");
             iap.ContinueTransaction();
+            EngineHost.ClickGuiButton("Buy");
             Frames.Until(() => !iap.PurchaseInProgress);
             system.ShowBannerIfPossible();
             Assert.Equal(Appodeal.INTERSTITIAL, Appodeal.HostShowing);

@@ -113,8 +113,8 @@ namespace Tests
             var iap = Resolve<InAppPurchaseManager>();
             Frames.Until(() => iap.Inited);
             iap.Purchase(iap.GetProductByPurchaseName("CHA_Pack1"));
-            EngineHost.ClickGuiButton("Buy");
             iap.ContinueTransaction();
+            EngineHost.ClickGuiButton("Buy");
             Frames.Until(() => GameObject.Find("UnlockCharFX(Clone)") != null);
             Assert.False(Opened("CHA_Pack1"));
             Frames.Until(() => Opened("CHA_Pack1"));
