@@ -32,20 +32,8 @@ namespace Tests
         static void Set(object target, string field, object value) => BootScene.Set(target, field, value);
         static ObjectManipulator Hand => GameObject.Find("Main Camera").GetComponent<GestureController>().GetManipulator();
 
-        /// <summary>The game started; the kitchen built by build is loaded as the map loads it.</summary>
-        static void Open(Action build)
-        {
-            Boot.StartGame();
-            Resolve<SceneController>().ResetAllScenes();
-            EngineHost.RegisterScene("LOC_Kitchen", build);
-            SwitchTo("LOC_Kitchen");
-        }
-
-        static void SwitchTo(string scene)
-        {
-            Resolve<SceneNavigationHelper>().SwitchScene(scene);
-            Frames.Until(() => !Resolve<SceneController>()._levelLoading);
-        }
+        static void Open(Action build) => LocationTests.Open(build);
+        static void SwitchTo(string scene) => LocationTests.SwitchTo(scene);
 
         /// <summary>The player takes the item and lets it go over a place of the scene (a slot's place: on the slot).</summary>
         static void Put(MovableObject item, Vector3 at)

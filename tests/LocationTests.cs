@@ -32,7 +32,7 @@ namespace Tests
         static T Find<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
         /// <summary>The game started with no saved locations; the kitchen built by the scene builder is loaded as the map's action loads it.</summary>
-        static void Open(Action build)
+        internal static void Open(Action build)
         {
             Boot.StartGame();
             Resolve<SceneController>().ResetAllScenes();
@@ -40,7 +40,7 @@ namespace Tests
             SwitchTo("LOC_Kitchen");
         }
 
-        static void SwitchTo(string scene)
+        internal static void SwitchTo(string scene)
         {
             Resolve<SceneNavigationHelper>().SwitchScene(scene);
             Frames.Until(() => !Resolve<SceneController>()._levelLoading);
