@@ -56,9 +56,10 @@ namespace Tests
         }
 
         /// <summary>The player types the sum the age check asks, off by the given amount, and confirms.</summary>
-        static void Answer(int off = 0)
+        static void Answer(int off = 0) => Answer(Ui.CurrentPopup.transform, off);
+
+        internal static void Answer(Transform age, int off = 0)
         {
-            var age = Ui.CurrentPopup.transform;
             NGUIHost.Type(age.Find("Answer").gameObject, (Regex.Matches(age.Find("Question").GetComponent<UILabel>().text, "\\d+").Sum(m => int.Parse(m.Value)) + off).ToString());
             NGUIHost.Click(age.Find("ConfirmButton").gameObject);
         }

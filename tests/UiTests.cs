@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Text.RegularExpressions;
 using DRARITEC.Bears.Banner;
 using DRARITEC.CameraTools;
 using DRARITEC.Config;
@@ -225,8 +224,7 @@ namespace Tests
             var confirmed = 0;
             age.AgeConfirmed += p => confirmed++;
             Frames.Until(() => banner == null);
-            NGUIHost.Type(Child(age, "Answer"), Regex.Matches(Text(age, "Question"), "\\d+").Sum(m => int.Parse(m.Value)).ToString());
-            NGUIHost.Click(Child(age, "ConfirmButton"));
+            PurchaseTests.Answer(age.transform);
             EngineHost.RunFrame();
             Assert.Equal(1, confirmed);
             Assert.True(age == null);
