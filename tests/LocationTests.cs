@@ -14,6 +14,7 @@ using DRARITEC.Crafties.Spawn;
 using DRARITEC.Crafties.State;
 using DRARITEC.Crafties.UI;
 using Example;
+using NodeCanvas.StateMachines;
 using UnityDI.SceneObjectBinding;
 using UnityEngine;
 using Xunit;
@@ -295,7 +296,34 @@ namespace Tests
             Finger(new Vector3(0, 0.5f, 0), TouchPhase.Began);
             Finger(new Vector2(640, 100), TouchPhase.Moved);
             Release();
-            Assert.Contains(ui.CurrentPopup.GetComponentsInChildren<CharacterPanelIcon>(), i => i.MovableObject == Find<MovableObject>("CHA_Bear"));
+            var bear = Find<MovableObject>("CHA_Bear");
+            CharacterPanelIcon[] icons() => ui.CurrentPopup.GetComponentsInChildren<CharacterPanelIcon>().Where(i => i.MovableObject == bear).ToArray();
+            Assert.Single(icons());
+            Assert.Equal("LOC_Panel", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Bear"]);
+
+            // Out of the panel onto the ground, later dragged back onto the panel: it goes back, parked off screen.
+            Resolve<FSMOwner>("UiFsm").currentStateName = "Playing";
+            NGUIHost.DragStart(icons()[0].gameObject);
+            NGUIHost.Drag(icons()[0].gameObject, new Vector2(0, 300), GameObject.Find("Main Camera"));
+            Finger(new Vector3(2, 0, 0), TouchPhase.Began);
+            Finger(new Vector3(2, 0, 0));
+            Release();
+            Assert.Equal("LOC_Kitchen", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Bear"]);
+            Assert.Empty(icons());
+            Finger(bear.transform.position + new Vector3(0, 0.5f, 0), TouchPhase.Began);
+            Finger(new Vector2(640, 100), TouchPhase.Moved);
+            Release();
+            Assert.Single(icons());
+            Assert.Equal("LOC_Panel", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Bear"]);
+            Assert.True(bear.transform.position.x <= -6000, bear.transform.position.ToString());
+
+            // Out and back in the same drag, the icon's own handler takes it back: one icon.
+            NGUIHost.DragStart(icons()[0].gameObject);
+            NGUIHost.Drag(icons()[0].gameObject, new Vector2(0, 300), GameObject.Find("Main Camera"));
+            Finger(new Vector2(640, 100), TouchPhase.Began);
+            Finger(new Vector2(640, 100), TouchPhase.Moved);
+            Release();
+            Assert.Single(icons());
             Assert.Equal("LOC_Panel", Resolve<ObjectIndexer>().PanelState.Characters["CHA_Bear"]);
         }
 

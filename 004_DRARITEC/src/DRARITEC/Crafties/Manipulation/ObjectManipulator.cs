@@ -7,6 +7,7 @@ using DRARITEC.Crafties.Manipulation.Drop;
 using DRARITEC.Crafties.Manipulation.StatesContainers;
 using DRARITEC.Crafties.Manipulation.Surface;
 using DRARITEC.Crafties.Spawn;
+using DRARITEC.Crafties.State;
 using DRARITEC.Crafties.Statistics;
 using DRARITEC.Crafties.UI;
 using UnityDI;
@@ -41,6 +42,9 @@ namespace DRARITEC.Crafties.Manipulation
 
         [Dependency]
         public StatsCollector Stats { private get; set; }
+
+        [Dependency]
+        public ObjectIndexer ObjectIndexer { private get; set; }
 
         /// <summary>
         /// The object being dragged, or null.
@@ -131,13 +135,15 @@ namespace DRARITEC.Crafties.Manipulation
             // Listeners of the drag's end still see the object as the one selected.
             movableObject.OnDragFinished(dropInfo);
             MovableObjectSelected = null;
+            string sceneName;
             if (dropInfo.Type != DropTargetType.OutOfScene && movableObject.LifeCycle != LifeCycle.Destroying)
             {
                 movableObject.OnPlaced();
             }
             // Over the character panel, a character that its panel icon's handler (if any) has not
-            // taken back is still in the scene, and goes to the panel.
-            else if (dropInfo.Type == DropTargetType.OutOfScene && movableObject.transform.parent == null)
+            // taken back, so not recorded as in the panel, goes to the panel, wherever it is parented.
+            else if (dropInfo.Type == DropTargetType.OutOfScene
+                     && ObjectIndexer.PanelState.Characters.TryGetValue(movableObject.name, out sceneName) && sceneName != "LOC_Panel")
             {
                 var panel = UICamera.hoveredObject.GetComponentInParent<CharacterPanelPopup>();
                 if (panel != null && panel.TryToTransmitMovableObjectFromGame(movableObject))
