@@ -104,6 +104,15 @@ namespace Tests
             Assert.Equal(3, Closed);
             Frames.Until(() => Logged("b2 viewed"));
             Assert.False(Logged("b2 click"));
+
+            // A show time saved under an id that is no plain name is read back with the next metadata.
+            var campaigns = new CampaignStorage(new[] { new Campaign { Id = "c1", Priority = 1 } });
+            var storage = new BannerStorage();
+            storage.PutBannerMetadata(new[] { new BannerInfo { Id = "b-3", CampaignId = "c1" } }, campaigns);
+            storage.GetBannerToShow();
+            var again = new BannerInfo { Id = "b-3", CampaignId = "c1" };
+            new BannerStorage().PutBannerMetadata(new[] { again }, campaigns);
+            Assert.True(again.ShowTimestamp > 0);
         }
 
         [Fact]

@@ -205,6 +205,9 @@ namespace Tests
         public void ChoosingAToolSlidesItOutTintsItPlaysItsSoundAndIsCounted()
         {
             Open();
+            var panel = GameObject.Find("CharacterEditor").GetComponent<PanelTools>();
+            panel.enabled = false;
+            panel.enabled = true;
             var pen = Part("Pen").GetComponent<PanelToolContainer>();
             var eraser = Part("Eraser").GetComponent<PanelToolContainer>();
             Color Marker(PanelToolContainer tool) => tool.transform.Find("Active").GetComponent<UISprite>().color;
@@ -235,6 +238,9 @@ namespace Tests
         public void ATileIsPulledOutMovedScaledAndTurnedAndAShortTapHandsBackToThePreviousOne()
         {
             Open();
+            var panel = GameObject.Find("CharacterEditor").GetComponent<PanelTiles>();
+            panel.enabled = false;
+            panel.enabled = true;
             EngineHost.PlayedClips.Clear();
             NGUIHost.Press(Part("Tile0"), true);
             Assert.Equal(new[] { "TextureApply" }, EngineHost.PlayedClips);

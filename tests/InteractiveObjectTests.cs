@@ -57,8 +57,8 @@ namespace Tests
         static MovableObject Bread(float x, string roasted = "", string color = null)
         {
             var bread = LocationScene.Movable("Bread", new Vector3(x, 0, 0));
-            LocationScene.States(bread.gameObject, "Roasted", roasted, "Roasted");
             if (color != null) LocationScene.States(bread.gameObject, "Color", color, "Red");
+            LocationScene.States(bread.gameObject, "Roasted", roasted, "Roasted");
             return bread;
         }
 
@@ -75,6 +75,7 @@ namespace Tests
         {
             MovableObject toaster = null, bread = null, painted = null, restored = null;
             SlotDropDetector slot = null, mouth = null;
+            string Roasted(MovableObject item) => item.GetComponents<StatesContainer>().Single(c => c.ContainerGroup == "Roasted").CurrentState;
             Open(() =>
             {
                 LocationScene.Build();
@@ -83,9 +84,9 @@ namespace Tests
                 Set(controller, "_slot", slot = LocationScene.Slot<SlotDropDetector>(toaster.gameObject, "Slot", Vector3.up));
                 Set(controller, "_putIn", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, -1)));
                 Set(controller, "_putOut", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
-                bread = Bread(-2);
+                bread = Bread(-2, "", "");
                 painted = Bread(-4, "Roasted", "Red");
-                restored = Bread(-6);
+                restored = Bread(-6, "", "");
                 mouth = LocationScene.Slot<ConsumeSlotDropDetector>(LocationScene.Static("CHA_Bear", new Vector3(3, 0, 0)), "Mouth", Vector3.up);
             });
 
@@ -99,9 +100,9 @@ namespace Tests
             Assert.Contains("ToasterPush", EngineHost.PlayedClips);
             EngineHost.RunFrames(15);
             Assert.True(slot.transform.localPosition.y < 0.9f);
-            Assert.Equal("", bread.GetComponent<StatesContainer>().CurrentState);
+            Assert.Equal("", Roasted(bread));
             Frames.Until(() => toaster.ItemCurrentFlags == ItemType.Food);
-            Assert.Equal("Roasted", bread.GetComponent<StatesContainer>().CurrentState);
+            Assert.Equal("Roasted", Roasted(bread));
             Assert.Equal(1f, slot.transform.localPosition.y, 3);
 
             Put(toaster, mouth);
@@ -112,7 +113,7 @@ namespace Tests
             restored.State = "0;0;0;Toaster-scene|Slot";
             EngineHost.RunFrame();
             Assert.Same(restored, slot.AttachedMovableObject);
-            Assert.Equal("Roasted", restored.GetComponent<StatesContainer>().CurrentState);
+            Assert.Equal("Roasted", Roasted(restored));
             Assert.Equal(ItemType.Food, toaster.ItemCurrentFlags);
         }
 

@@ -351,6 +351,14 @@ namespace Tests
             Assert.All(UnityEngine.Object.FindObjectsOfType<Hint>(), h => Assert.False(h.IsVisible));
             foreach (var id in new[] { "Apple", "Carrot", "Contrabass", "Dig", "Shower" })
                 Assert.True(Hit("HINT_DESIRE_SATISFACTION") && Hit("GUI_Hints_" + id), id);
+
+            // A shower hint let go of its owner no longer listens; with no shower in the scene one is not met.
+            var shower = GameObject.Find("Static/Shower").GetComponent<OpenCloseController>();
+            new UseShowerHintData { Owner = frog }.Owner = null;
+            shower.SetOpened(true);
+            UnityEngine.Object.DestroyImmediate(shower);
+            Assert.False(new UseShowerHintData { Owner = frog }.IsSatisfied);
+            frog.OnPlaced();
         }
 
         [Fact]

@@ -83,14 +83,26 @@ namespace Tests
             Assert.Equal((1, Device.Instance.Settings.TargetFPS), (QualitySettings.vSyncCount, Application.targetFrameRate));
             Assert.Equal("OnClosePressed", Ui.GetComponent<FSMOwner>().SentEvents.Last().Name);
             Frames.Until(() => busy.CurrentState == Fader.FaderStates.FadedOut);
+
+            // A page that fails to load closes the view as its close button does.
+            Frames.WhileServerDown(() =>
+            {
+                Ui.ShowPopup(PromoScene.HelpPopup);
+                Frames.Until(() => GameObject.Find("WebView").GetComponent<UniWebView>() == null, 20);
+            });
+            Assert.Equal(2, Ui.GetComponent<FSMOwner>().SentEvents.Count(e => e.Name == "OnClosePressed"));
+            Frames.Until(() => busy.CurrentState == Fader.FaderStates.FadedOut);
         }
 
         [Fact]
-        public void MarketOpensOnceItsManifestIsLoadedAndAnswersThePageLinks()
+        public void MarketOpensPastTheAgeCheckOnceItsManifestIsLoadedAndAnswersThePageLinks()
         {
             var button = GameObject.Find("UIController/UI Root").transform.Find("MarketButton").gameObject;
             Frames.Until(() => button.activeSelf, 20);
             Ui.ShowMarket();
+            EngineHost.RunFrames(10); // past the UI's short block against a double tap
+            Assert.Null(GameObject.Find("WebView"));
+            PurchaseTests.Answer(Assert.IsType<ParentControlPopup>(Ui.CurrentPopup).transform);
             var view = GameObject.Find("WebView").GetComponent<UniWebView>();
             Frames.Until(() => !view.Loading, 20);
             Assert.Equal("http://cdn.market-cdn.example/com.example.market/MarketV3/English/index.html", view.url);

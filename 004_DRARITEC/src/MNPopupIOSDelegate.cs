@@ -17,7 +17,8 @@ public class MNPopupIOSDelegate : MonoBehaviour
     // ReSharper disable once InconsistentNaming
     public void ReturnTextFrom_ISN_UIAlertWithText(string resultText)
     {
-        Debug.Log(("[MNPopupIOSDelegate]" + resultText));
+        // The text itself is not logged: the field may be a secured (password) one.
+        Debug.Log("[MNPopupIOSDelegate] text field result returned");
         if (OnReturnResultFromInputField != null)
             OnReturnResultFromInputField(resultText);
     }

@@ -241,7 +241,7 @@ namespace QuaroLor
 
         /// <summary>
         /// Rewrites the whole entry from the current lists only, so ids not in them are dropped.
-        /// The output is id:timestamp pairs inside braces, which LoadTimestamps parses as JSON.
+        /// The output is "id":timestamp pairs inside braces, which LoadTimestamps parses as JSON.
         /// </summary>
         private void SaveTimestamps(IList<BannerInfo> banners)
         {
@@ -249,7 +249,7 @@ namespace QuaroLor
             for (int i = 0; i < banners.Count; i++)
             {
                 if (i > 0) sb.Append(",");
-                sb.Append(banners[i].Id).Append(":").Append(banners[i].ShowTimestamp);
+                sb.Append(JsonConvert.ToString(banners[i].Id)).Append(":").Append(banners[i].ShowTimestamp);
             }
 
             sb.Append("}");

@@ -28,7 +28,7 @@ namespace DRARITEC.Market
 
 		public void ShowMarket()
 		{
-			TryToOpenMarket ();
+			ShowParentControl ();
 		}
 
 		void TryToOpenMarket()
@@ -56,8 +56,8 @@ namespace DRARITEC.Market
 			_manifest = gameObject.AddComponent<Manifest> ();
 			_uniWebViewController = gameObject.AddComponent<UniWebViewController> ();
 
-			// Manifest loads in the background; until it reports Inited, ShowMarket and
-			// OnParentalControlPassed only log and show nothing.
+			// Manifest loads in the background; until it reports Inited, a passed parental
+			// control (the gate ShowMarket raises) only logs and shows nothing.
 			StartCoroutine(_manifest.Init());
 
 			base.Awake ();

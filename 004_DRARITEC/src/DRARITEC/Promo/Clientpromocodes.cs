@@ -195,8 +195,10 @@ namespace DRARITEC.Promo {
                 return;
 
             foreach (ServerReward sr in requestObject.rewards) {
-                if (!requestObject.status)
-                    continue;
+                if (!requestObject.status) {
+                    OnComplete(ServerResponse.PromoNotFound);
+                    return;
+                }
 
                 // The server's reward string becomes the stored reward id.
                 var reward = new Reward(sr.reward, consumable);
@@ -235,11 +237,15 @@ namespace DRARITEC.Promo {
 
             yield return www.Send();
 
+            // Each step overwrites this shared body buffer just before its callback, or the 404
+            // check, reads it.
+            _requestJson = www.downloadHandler.text;
+
             // Any status other than 200 reports a result and stops. Action runs only on a 200.
             if (www.responseCode != 200)
             {
 
-                if (www.responseCode == 404 && !Request404())
+                if (www.responseCode == 404 && Request404())
                 {
 
                     OnComplete(ServerResponse.PromoNotFound);
@@ -256,9 +262,6 @@ namespace DRARITEC.Promo {
 
                 yield break;
             }
-
-            // Each step overwrites this shared body buffer just before its callback reads it.
-            _requestJson = www.downloadHandler.text;
 
             action();
         }

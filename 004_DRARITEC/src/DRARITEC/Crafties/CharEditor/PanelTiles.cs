@@ -12,12 +12,12 @@ namespace DRARITEC.Crafties.CharEditor
 
         public event Action<TileType, Transform> OnChangeTile;
 
-        public void Start()
+        public void OnEnable()
         {
             foreach (var tileGo in _tilesGoList)
             {
-                // Handlers go on in Start and off in OnDisable, so re-enabling without a new Start
-                // leaves tiles unsubscribed.
+                // Handlers go on in OnEnable and off in OnDisable, so a re-enabled panel applies
+                // tiles again.
                 UIEventListener.Get(tileGo).onPress += OnTilePressed;
             }
         }

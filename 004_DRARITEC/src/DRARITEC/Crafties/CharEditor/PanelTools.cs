@@ -27,14 +27,20 @@ namespace DRARITEC.Crafties.CharEditor
             foreach (var toolContainer in _tools)
             {
                 toolContainer.Init();
-                toolContainer.Activated += ActivatedEventHandler;
             }
         }
 
-        public void Start()
+        /// <summary>
+        /// Handlers go on in OnEnable and off in OnDisable, so a re-enabled panel selects tools again.
+        /// </summary>
+        public void OnEnable()
         {
             PanelPalette.OnDragColor += PanelPaletteOnDragColor;
             PanelPalette.OnChangeColor += PanelPaletteOnChangeColor;
+            foreach (var toolContainer in _tools)
+            {
+                toolContainer.Activated += ActivatedEventHandler;
+            }
         }
 
         public void OnDisable()

@@ -88,8 +88,8 @@ namespace DRARITEC.Crafties.CharEditor
                 return;
 
             // For an undragged copy the assistant is detached right away, so touches stop reaching
-            // it while it animates back. The lambda keeps its own reference to dispose it after
-            // the return tween.
+            // it while it animates back. The lambda keeps its own references to dispose it and
+            // destroy the copy after the return tween, even if the tile is activated again.
             if (! Dragged) {
                 // StartDrag switches to the drag shader for the return flight. Dispose in the
                 // callback then calls StopDrag, which restores the default shader.
@@ -99,6 +99,7 @@ namespace DRARITEC.Crafties.CharEditor
                     _startTweener.Kill();
 
                 TileDragAssistant assistant = _assistant;
+                GameObject instance = _instance;
                 _assistant.Drag -= OnDrag;
                 _assistant = null;
 
@@ -107,7 +108,7 @@ namespace DRARITEC.Crafties.CharEditor
                         assistant.Drag -= OnDrag;
                         assistant.Dispose();
 
-                        GameObject.Destroy(_instance);
+                        GameObject.Destroy(instance);
                     });
 
                 return;

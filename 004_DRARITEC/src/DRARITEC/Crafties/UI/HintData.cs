@@ -37,6 +37,7 @@ namespace DRARITEC.Crafties.UI
 				IntencityForScene = new Dictionary<string, float>(hintData.IntencityForScene);
 				Lifetime = hintData.Lifetime;
 				AppearDelay = hintData.AppearDelay;
+				PermanentOwnerName = hintData.PermanentOwnerName;
 				// Copies fields but not the owner or handlers, so a copy starts unattached.
 				IsSatisfied = hintData.IsSatisfied;
 			}

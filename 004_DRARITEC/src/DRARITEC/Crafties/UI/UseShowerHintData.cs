@@ -22,13 +22,22 @@ namespace DRARITEC.Crafties.UI
 			}
 			set
 			{
+				// The previous owner and shower are unsubscribed first, so a reassignment never
+				// leaves a handler behind.
+				if(Owner != null)
+				{
+					Owner.OnPlacedCallback -= OwnerOnOnPlacedCallback;
+				}
+				if(_shower != null)
+				{
+					_shower.OnOpen -= ShowerOnOpen;
+				}
+
 				base.Owner = value;
 
 
 				if(Owner != null)
 				{
-					// Subscribes on every assignment; reassigning the same owner adds another
-					// handler.
 					Owner.OnPlacedCallback += OwnerOnOnPlacedCallback;
 				}
 
@@ -66,8 +75,8 @@ namespace DRARITEC.Crafties.UI
 
 				var animator = Owner.GetComponentInParent<FloatingSlotAnimator>();
 
-				// Reads the shower found when Owner was assigned.
-				return _shower.IsOpened && animator != null;
+				// Reads the shower found when Owner was assigned; with none there is nothing to open.
+				return _shower != null && _shower.IsOpened && animator != null;
 			}
 
 			set
@@ -97,7 +106,7 @@ namespace DRARITEC.Crafties.UI
 
 			// Both handlers are detached before OnSatisfied, so it fires once per subscription
 			// pair.
-			if(animator != null && _shower.IsOpened)
+			if(animator != null && _shower != null && _shower.IsOpened)
 			{
 				_shower.OnOpen -= ShowerOnOpen;
 				Owner.OnPlacedCallback -= OwnerOnOnPlacedCallback;

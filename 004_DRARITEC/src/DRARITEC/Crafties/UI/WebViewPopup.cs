@@ -1,3 +1,4 @@
+using System.Collections;
 using DRARITEC.Unity.Extensions;
 using DRARITEC.Unity.Platform;
 using NodeCanvas.StateMachines;
@@ -15,6 +16,7 @@ namespace DRARITEC.Crafties.UI
         private const string Address = "http://manual.example/help/";
 
         private int _vSync;
+        private Coroutine _faderShowing;
 
         [Dependency("UiFsm")]
         public FSMOwner UiFsm { private get; set; }
@@ -25,7 +27,7 @@ namespace DRARITEC.Crafties.UI
             // to 0.
             _vSync = QualitySettings.vSyncCount;
 
-            StartCoroutine(UiController.ShowFader(2, isSwitchScene:false));
+            _faderShowing = StartCoroutine(UiController.ShowFader(2, isSwitchScene:false));
 
             GameObject webViewGameObject = GameObject.Find("WebView");
             if (webViewGameObject == null)
@@ -56,7 +58,19 @@ namespace DRARITEC.Crafties.UI
             {
                 webView.toolBarShow = false;
                 Debug.Log("Something wrong in webview loading: " + errorMessage);
+                StartCoroutine(CloseWhenFaded(webView));
             }
+        }
+
+        /// <summary>
+        /// A page that failed to load has nothing to show, so once the fader is up the view closes
+        /// as its close button would close it.
+        /// </summary>
+        private IEnumerator CloseWhenFaded(UniWebView webView)
+        {
+            yield return _faderShowing;
+            OnWebViewShouldClose(webView);
+            Destroy(webView);
         }
 
         private bool OnWebViewShouldClose(UniWebView webView)

@@ -1,3 +1,4 @@
+using System.Linq;
 using DRARITEC.Crafties.Audio;
 using DRARITEC.Crafties.Manipulation.Drop;
 using DRARITEC.Crafties.Manipulation.Interfaces;
@@ -120,7 +121,7 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
             if (cookingResult == TosterResult.Cook)
             {
                 // Forced accepts change state at once, without animation.
-                otherObject.GetComponent<StatesContainer>().ChangeState(_changeTo, true);
+                otherObject.GetComponents<StatesContainer>().First(c => c.ContainerGroup == "Roasted").ChangeState(_changeTo, true);
                 SetEatable(true);
             }
         }
@@ -136,7 +137,7 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
                 .SetRelative()
                 .OnComplete(() =>
                 {
-                    otherObject.GetComponent<StatesContainer>().ChangeState(_changeTo, true);
+                    otherObject.GetComponents<StatesContainer>().First(c => c.ContainerGroup == "Roasted").ChangeState(_changeTo, true);
                     _slot.transform
                         .DOLocalMoveY(1, 1)
                         .SetEase(_putOut)
