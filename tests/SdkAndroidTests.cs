@@ -107,6 +107,7 @@ namespace Tests
             Frames.WhileServerDown(() =>
             {
                 var failed = binary.DownloadAsBinary();
+                Assert.False(SpinWait.SpinUntil(() => failed.Finished, 1000), "finished off the main thread");
                 Frames.Until(() => failed.Finished);
                 Assert.False(failed.Success);
                 Assert.False(string.IsNullOrEmpty(failed.ErrorMessage));

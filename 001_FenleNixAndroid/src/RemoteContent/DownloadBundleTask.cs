@@ -12,9 +12,8 @@ namespace FenleNix.Android.RemoteContent
     {
         public override void OnDownloadSucceeded(String path)
         {
-            // No MessageQueue posting here, unlike the texture task; the load starts on the
-            // listener's calling thread.
-            WwwAsyncLoader.LoadFile(path, this);
+            // The load is posted to MessageQueue so WwwAsyncLoader starts from the queue's thread.
+            MessageQueue.Instance.PostAction(() => WwwAsyncLoader.LoadFile(path, this));
         }
     }
 }

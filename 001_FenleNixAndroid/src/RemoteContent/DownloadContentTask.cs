@@ -34,9 +34,7 @@ namespace FenleNix.Android.RemoteContent
 
         public void OnDownloadFailed(String errorMessage)
         {
-            // Fails on the calling thread, without posting to MessageQueue as the success paths
-            // do.
-            Finish(false, errorMessage);
+            MessageQueue.Instance.PostAction(() => Finish(false, errorMessage));
         }
 
         public abstract void OnDownloadSucceeded(String path);
