@@ -28,6 +28,7 @@ namespace Tests
             var worker = new Thread(() => task.FinishSuccessfully("done"));
             worker.Start();
             task.WaitUntilFinished();
+            Assert.True(System.Threading.Tasks.Task.Run(() => task.WaitUntilFinished()).Wait(2000));
             Assert.True(task.Finished && task.Success);
             Assert.Empty(calls);
             EngineHost.RunFrame();

@@ -21,6 +21,7 @@ namespace Tests
             Assert.Equal(true, inner["c"]);
             Assert.Null(inner["d"]);
             Assert.Equal(false, json["e"]);
+            Assert.Contains("\"it's, a: b\"", FenleNix.fastJSON.Formatter.PrettyPrint("{\"s\":\"it's, a: b\"}"));
             Assert.ThrowsAny<System.Exception>(() => FenleNix.fastJSON.JSON.Instance.Parse("[1,"));
             Assert.ThrowsAny<System.Exception>(() => FenleNix.fastJSON.JSON.Instance.Parse("{} x"));
         }

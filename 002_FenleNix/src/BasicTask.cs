@@ -18,9 +18,10 @@ namespace FenleNix
         private string _errorMessage;
 
         /// <summary>
-        /// Signalled by Finish so that WaitUntilFinished can block until completion.
+        /// Signalled by Finish so that WaitUntilFinished can block until completion; it stays set
+        /// for every later wait until Retry resets it.
         /// </summary>
-        private AutoResetEvent _event = new AutoResetEvent(false);
+        private ManualResetEvent _event = new ManualResetEvent(false);
         protected readonly object _locker = new object();
         private bool _eventFinishedFired = false;
 
@@ -163,13 +164,17 @@ namespace FenleNix
 
         protected virtual void FireEventFinished()
         {
-            var listeners = EventFinished;
+            Action<ITask> listeners;
+            lock (_locker)
+            {
+                listeners = EventFinished;
+                // The flag is set with the snapshot, so a callback added after it is called at once.
+                _eventFinishedFired = true;
+            }
             if (listeners != null)
             {
                 listeners(this);
             }
-            // The flag is set only after the listeners have run.
-            _eventFinishedFired = true;
         }
     }
 }

@@ -93,7 +93,12 @@ namespace FenleNix.Impl
 		{
 			if (_www.isDone)
 			{
-				MessageQueue.Instance.PostAction(() => _resultHandler(_www));
+				MessageQueue.Instance.PostAction(() =>
+				{
+					_resultHandler(_www);
+					// Posted actions run in posting order, so what the handler posted reads _www first.
+					MessageQueue.Instance.PostAction(_www.Dispose);
+				});
 			}
 			else
 			{

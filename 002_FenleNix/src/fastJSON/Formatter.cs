@@ -51,9 +51,10 @@ namespace FenleNix.fastJSON
                         output.Append( ch );
                         if (quote != null)
                         {
-                            // A quote closes the string only when it is preceded by an even number
-                            // of backslashes. In \\" the quote closes, but in \" it does not.
-                            if (!IsEscaped( output, output.Length - 1 )) quote = null;
+                            // A quote closes the string only when it is the one that opened it and
+                            // is preceded by an even number of backslashes. In \\" the quote closes,
+                            // but in \" it does not, nor does ' inside "..." or " inside '...'.
+                            if (ch == quote && !IsEscaped( output, output.Length - 1 )) quote = null;
                         }
                         else quote = ch;
                         break;
