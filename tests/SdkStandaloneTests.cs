@@ -5,6 +5,7 @@ using System.Threading;
 using Example;
 using FenleNix;
 using FenleNix.Default;
+using FenleNix.Default.RemoteContent;
 using FenleNix.IAP;
 using FenleNix.RemoteContent;
 using UnityEngine;
@@ -95,6 +96,13 @@ namespace Tests
             var cachedText = text.ReadTextFromCache();
             Assert.True(cachedText.Success);
             cachedText.Result.Dispose();
+            using (new FileStream(Path.Combine(Content.CacheDir, binary.Identifier), FileMode.Open, FileAccess.Read, FileShare.None))
+            {
+                Assert.False(binary.ReadBinaryFromCache().Success);
+                var locked = binary.DownloadAsBinary();
+                Frames.Until(() => locked.Finished);
+                Assert.False(locked.Success);
+            }
 
             manager.ClearCache();
             Assert.Empty(manager.GetContentList());
@@ -140,6 +148,7 @@ namespace Tests
             Frames.WhileServerDown(() =>
             {
                 var download = item.DownloadAsBinary();
+                Assert.False(SpinWait.SpinUntil(() => download.Finished, 1000)); // it finishes in a frame, as the other failures do
                 Frames.Until(() => download.Finished);
                 Assert.False(download.Success);
                 Assert.False(string.IsNullOrEmpty(download.ErrorMessage));
@@ -147,6 +156,12 @@ namespace Tests
                 Frames.Until(() => list.Finished);
                 Assert.False(list.Success);
             });
+            Config.MainUrl = "http://google.com"; // answers every path 200 with an empty body
+            var bad = manager.RequestContentList();
+            Frames.Until(() => bad.Finished);
+            Config.MainUrl = _serverUrl;
+            Assert.False(bad.Success);
+            Assert.NotNull(new ContentManagerEditor().GetContentList());
         }
 
         [Fact]

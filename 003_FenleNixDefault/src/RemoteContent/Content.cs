@@ -15,14 +15,14 @@ namespace FenleNix.Default.RemoteContent {
 		public long Size { get; private set; }
 
 		/// <summary>
-		/// True only if a cached file exists and was written no earlier than the server's update
-		/// time; the download sets the write time to that update time after saving.
+		/// True only if a cached file exists and carries the server's update time as its write time;
+		/// the download sets it only after a complete save, so a broken-off download does not count.
 		/// </summary>
 		public bool LatestInCache
 		{
 			get {
 				if (!File.Exists(FilePath)) return false;
-				return File.GetLastWriteTimeUtc(FilePath) >= Updated;
+				return File.GetLastWriteTimeUtc(FilePath) == Updated;
 			}
 		}
 
@@ -125,8 +125,8 @@ namespace FenleNix.Default.RemoteContent {
 
 		public ITask<BinaryReader> ReadBinaryFromCache() {
 			var task = new BasicTask<BinaryReader>();
-			// Fails at once with no exception when the file is absent; the catch below only covers
-			// the file vanishing between the check and the open.
+			// Fails at once with no exception when the file is absent; the catch below covers a file
+			// that vanishes between the check and the open or cannot be opened.
 			if (!File.Exists(FilePath)) {
 				task.Finish(false, "File not found");
 				return task;
@@ -135,9 +135,9 @@ namespace FenleNix.Default.RemoteContent {
 			try {
 				// The caller owns the returned reader and must dispose of it, which also closes
 				// the file.
-				var reader = new BinaryReader(new FileStream(FilePath, FileMode.Open));
+				var reader = new BinaryReader(new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read));
 				task.FinishSuccessfully(reader);
-			} catch (FileNotFoundException ex) {
+			} catch (Exception ex) {
 				Log.E("Can't load file " + FilePath, ex);
 				task.Finish(false, ex.Message);
 			}
@@ -152,9 +152,9 @@ namespace FenleNix.Default.RemoteContent {
 				return task;
 			}
 			try {
-				var reader = new StreamReader(new FileStream(FilePath, FileMode.Open));
+				var reader = new StreamReader(new FileStream(FilePath, FileMode.Open, FileAccess.Read, FileShare.Read));
 				task.FinishSuccessfully(reader);
-			} catch (FileNotFoundException ex) {
+			} catch (Exception ex) {
 				Log.E("Can't load file " + FilePath, ex);
 				task.Finish(false, ex.Message);
 			}

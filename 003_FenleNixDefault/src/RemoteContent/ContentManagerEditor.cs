@@ -75,13 +75,12 @@ namespace FenleNix.Default.RemoteContent {
 				var responce = HttpRequestHelper.HttpGet(Config.RemoteContentUrl);
 				// if request error throws exception
 	           	var contentList = ParseResponce(responce);
-	            // The raw response is saved even when parsing fails, so the next start-up may load
-	            // a list that cannot be parsed and set _contentList to null.
-	            SaveCachedContentList(responce);
 	            if (contentList == null) {
 					task.Finish(false, "Can't parse content list");
 	               return;
 	            }
+	            // Only a response that parses is saved, for the next start-up to load.
+	            SaveCachedContentList(responce);
 	            // A failed parse leaves the previous list in place.
 	            _contentList = contentList;
 				task.FinishSuccessfully(_contentList);

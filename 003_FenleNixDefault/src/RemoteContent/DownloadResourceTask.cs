@@ -53,9 +53,7 @@ namespace FenleNix.Default.RemoteContent {
 					File.SetLastWriteTimeUtc(_content.FilePath, _serverTimeStamp);
 				} catch (Exception ex) {
 					Log.E("Can't download content file: " + _content.Identifier, ex);
-					// Unlike the other failures this Finish call is not posted through
-					// MessageQueue, so it runs on the worker thread.
-					Finish(false, ex.Message);
+					MessageQueue.Instance.PostAction(() => Finish(false, ex.Message));
 					return;
 				}
 			}

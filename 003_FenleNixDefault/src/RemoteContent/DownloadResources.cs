@@ -22,9 +22,9 @@ namespace FenleNix.Default.RemoteContent {
 			try {
 				// The file is opened on the worker thread, but completion is posted to the main
 				// thread; the caller owns the reader.
-				reader = new BinaryReader(new FileStream(_content.FilePath, FileMode.Open));
+				reader = new BinaryReader(new FileStream(_content.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read));
 			}
-			catch (FileNotFoundException ex) {
+			catch (Exception ex) {
 				MessageQueue.Instance.PostAction(() => Finish(false, "Can't load file: " + ex));
 				return;
 			}
@@ -40,11 +40,9 @@ namespace FenleNix.Default.RemoteContent {
 		{
 			StreamReader reader;
 			try {
-				// As with the binary task, only FileNotFoundException is handled; other IO errors
-				// escape on the worker thread.
-				reader = new StreamReader(new FileStream(_content.FilePath, FileMode.Open));
+				reader = new StreamReader(new FileStream(_content.FilePath, FileMode.Open, FileAccess.Read, FileShare.Read));
 			}
-			catch (FileNotFoundException ex) {
+			catch (Exception ex) {
 				MessageQueue.Instance.PostAction(() => Finish(false, "Can't load file: " + ex));
 				return;
 			}
