@@ -26,18 +26,19 @@ namespace FenleNix.Default
 		/// </summary>
 		public static HttpStatus SaveResponseToFile(string uri, string fileName)
 		{
-			var response = GetResponse(uri);
-
-			if (response.StatusCode == HttpStatusCode.OK) 
+			using (var response = GetResponse(uri))
 			{
-				SaveToFile(response, fileName);
+				if (response.StatusCode == HttpStatusCode.OK) 
+				{
+					SaveToFile(response, fileName);
+				}
+
+				return new HttpStatus
+				{
+					Code = response.StatusCode,
+					Description = response.StatusDescription,
+				};
 			}
-
-			return new HttpStatus
-			{
-				Code = response.StatusCode,
-				Description = response.StatusDescription,
-			};
 		}
 
 		static void SaveToFile(HttpWebResponse response, string fileName)

@@ -43,9 +43,9 @@ namespace FenleNix.Default {
 		/// <param name="channel">Channel identifier.</param>
 		public ITask Subscribe(string channel) {
 			var task = new BasicTask();
-			// The pending lists are touched from the caller's thread and from timer threads
-			// without a lock.
-			_subscribeTasks.Add(task);		
+			// The pending lists are touched from the caller's thread and from timer threads, so
+			// each is locked.
+			lock (_subscribeTasks) _subscribeTasks.Add(task);
 			var timer = new Timer(Latency);
 			timer.Elapsed += (s, a) => FinishSubscribe(task, timer);
 			timer.Start();
@@ -58,7 +58,7 @@ namespace FenleNix.Default {
 		/// <param name="channel">Channel identifier.</param>
 		public ITask Unsubscribe(string channel) {
 			var task = new BasicTask();
-			_unsubscribeTasks.Add(task);
+			lock (_unsubscribeTasks) _unsubscribeTasks.Add(task);
 			var timer = new Timer(Latency);
 			timer.Elapsed += (s, a) => FinishUnsubscribe(task, timer);
 			timer.Start();
@@ -85,12 +85,12 @@ namespace FenleNix.Default {
 		/// </summary>
 		private void FinishSubscribe(BasicTask task, Timer timer) {
 			FinishTask(task, timer);
-			_subscribeTasks.Remove(task);
+			lock (_subscribeTasks) _subscribeTasks.Remove(task);
 		}
 
 		private void FinishUnsubscribe(BasicTask task, Timer timer) {
 			FinishTask(task, timer);
-			_unsubscribeTasks.Remove(task);
+			lock (_unsubscribeTasks) _unsubscribeTasks.Remove(task);
 		}
 	}
 }
