@@ -67,6 +67,7 @@ namespace EvvoRo {
                 if (fileInfo.Directory != null)
                     fileInfo.Directory.Create();
                 File.WriteAllBytes(p, file.bytes);
+                file.Dispose();
                 path = p;
             } else
                 path = _root.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);

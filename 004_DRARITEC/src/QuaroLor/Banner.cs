@@ -192,6 +192,7 @@ namespace QuaroLor
       {
         Debug.Log($"[Banner] Sending tracking request succeeded");
       }
+      request.Dispose();
     }
 
     private void CloseClicked()

@@ -164,15 +164,15 @@ namespace DRARITEC.AppodealAds
             // Funnel events: USER_ARRIVED fires on every call, TIME_TO_SNOW when the interval has
             // passed, and CAN_SNOW when every check passes.
             GoogleAnalyticsV3.getInstance().LogEvent("Appodeal", "USER_ARRIVED", "Video", 1);
-            // Cleared before the checks so that a show callback setting it belongs to this
-            // attempt.
-            _videoActuallyStarted = false;
             if (_videoTimer.TimeToShow())
             {
                 GoogleAnalyticsV3.getInstance().LogEvent("Appodeal", "TIME_TO_SNOW", "Video", 1);
             }
             if(!CanShowVideo()) return false;
             GoogleAnalyticsV3.getInstance().LogEvent("Appodeal", "CAN_SNOW", "Video", 1);
+            // Cleared only once the checks pass, so that a show callback setting it belongs to
+            // this attempt and a refused call leaves a running attempt's flag alone.
+            _videoActuallyStarted = false;
             if (!Appodeal.show(Appodeal.SKIPPABLE_VIDEO | Appodeal.NON_SKIPPABLE_VIDEO)) return false;
             _videoVisible = true;
             // If no show callback arrives within 4 seconds, the ad is treated as closed.
@@ -237,7 +237,7 @@ namespace DRARITEC.AppodealAds
 
         /// <summary>
         /// Checks run in order and the first failure is logged. An interstitial is refused while a
-        /// video is visible, and CanShowVideo mirrors this.
+        /// video is visible, and CanShowVideo mirrors this and refuses a second video as well.
         /// </summary>
         private bool CanShowInterstitial()
         {
@@ -292,6 +292,12 @@ namespace DRARITEC.AppodealAds
             if (_interstitialVisible)
             {
                 Debug.Log("Skip video: Interstitial is shown");
+                return false;
+            }
+
+            if (_videoVisible)
+            {
+                Debug.Log("Skip video: Video is playing");
                 return false;
             }
 

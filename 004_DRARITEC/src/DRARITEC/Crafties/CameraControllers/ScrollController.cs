@@ -89,7 +89,10 @@ namespace DRARITEC.Crafties.CameraControllers
 
             Vector3 deltaPos = oldPoint - newPoint;
 
-            // If Time.deltaTime is zero, the velocity becomes infinite or NaN.
+            // With Time.deltaTime zero (time paused) no velocity can be taken, so the drag is
+            // skipped rather than making it infinite or NaN.
+            if (Time.deltaTime <= 0)
+                return;
             _velocity = (deltaPos)/Time.deltaTime;
 
             bool apply = _velocity.sqrMagnitude >= VelocityThreshold;

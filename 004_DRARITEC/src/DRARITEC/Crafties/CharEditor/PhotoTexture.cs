@@ -9,6 +9,7 @@ namespace DRARITEC.Crafties.CharEditor
     class PhotoTexture : MonoBehaviour
     {
         WebCamTexture _texture;
+        Texture2D _frozenTexture;
         Quaternion _baseRotation;
         [SerializeField]
         private int _width = 256;
@@ -31,9 +32,13 @@ namespace DRARITEC.Crafties.CharEditor
 
         public void OnDestroy()
         {
-            // Already stopped by Stop, so nothing to release here.
+            // Already stopped by Stop, so only the frozen frame it made is left to release.
             if(_texture == null)
+            {
+                if (_frozenTexture != null)
+                    UnityEngine.Object.Destroy(_frozenTexture);
                 return;
+            }
             _texture.Stop();
             UnityEngine.Object.DestroyObject(_texture);
             _stopped = true;
@@ -47,6 +52,7 @@ namespace DRARITEC.Crafties.CharEditor
             {
                 //create new texture
                 Texture2D texture = new Texture2D(_texture.width, _texture.height);
+                _frozenTexture = texture;
                 // Copies the current frame, since the webcam texture is destroyed just below.
                 texture.SetPixels(_texture.GetPixels());
                 texture.Apply();

@@ -33,10 +33,12 @@ namespace DRARITEC.Crafties.CharEditor
 
         /// <summary>
         /// tileNumber indexes _tileTools and must be in range. The old current tile is kept as
-        /// previous, with its Modified handler detached.
+        /// previous, with its Modified handler detached; an older previous tile is deactivated.
         /// </summary>
         public void Activate(Transform transform, int tileNumber)
         {
+            if (null != _previousTile)
+                _previousTile.Deactivate();
             _previousTile = _currentTile;
             if (null != _previousTile)
             {

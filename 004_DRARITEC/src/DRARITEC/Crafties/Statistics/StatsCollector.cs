@@ -15,7 +15,8 @@ namespace DRARITEC.Crafties.Statistics
 {
     /// <summary>
     /// Fans analytics events out to every registered sender and stamps most of them with the
-    /// current scene; any public call initializes lazily, so no caller has to call Init first.
+    /// current scene; any public call but Dispose initializes lazily, so no caller has to call Init
+    /// first.
     /// </summary>
     public class StatsCollector
     {
@@ -56,7 +57,8 @@ namespace DRARITEC.Crafties.Statistics
 
         public void Dispose()
         {
-            // Throws if called before Init, because the sender list does not exist until then.
+            // Before Init there are no senders, so there is nothing to dispose.
+            if (!_inited) return;
             foreach (var sender in _senders) sender.Dispose();
         }
 

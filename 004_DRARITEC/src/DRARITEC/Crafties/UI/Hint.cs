@@ -135,6 +135,11 @@ namespace DRARITEC.Crafties.UI
 
 			Sound.HintAppear.Play();
 
+			// The timer of an earlier show that was hidden early must not hide this one.
+			if (_waitAndHideCoroutine != null)
+			{
+				StopCoroutine(_waitAndHideCoroutine);
+			}
 			_waitAndHideCoroutine = WaitAndHide();
 			StartCoroutine(_waitAndHideCoroutine);
 		}

@@ -31,6 +31,7 @@ namespace DRARITEC.Crafties.UI
                 yield return new WaitForEndOfFrame(); 
                 _time += Time.fixedDeltaTime;
             }
+            _progressBar.value = 1;
         }
     }
 }

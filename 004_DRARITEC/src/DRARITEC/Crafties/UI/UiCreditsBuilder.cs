@@ -50,7 +50,7 @@ namespace DRARITEC.Crafties.UI
 
         /// <summary>
         /// The template label is edited and then cloned under uiRoot, so each clone keeps its own
-        /// text. If the color fails to parse, it is left at its default value.
+        /// text. If the color is missing or fails to parse, it is left at its default value.
         /// </summary>
         private static void CreateText(GameObject uiRoot, GameObject textBlock, string[] text)
         {
@@ -58,7 +58,7 @@ namespace DRARITEC.Crafties.UI
             label.text = string.Empty;
             label.text = Localization.Get(text[0]);
             Color color;
-            ColorUtility.TryParseHtmlString(text[2], out color);
+            ColorUtility.TryParseHtmlString(text.Length > 2 ? text[2] : string.Empty, out color);
             label.color = color;
             NGUITools.AddChild(uiRoot, textBlock);
         }

@@ -57,7 +57,8 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
         {
             base.Awake();
 
-            // The callback is removed on destroy, as the burner may outlive this object.
+            // The callbacks are removed on destroy, as the burner and the zoom helper may outlive
+            // this object.
             _burner.OnFireCallback += OnFire;
 
             foreach (var skewerSlot in _skewerSlots)
@@ -71,6 +72,7 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
         public void OnDestroy()
         {
             _burner.OnFireCallback -= OnFire;
+            ZoomHelper.ZoomInFinishedCallback -= OnZoomIn;
         }
 
         public void OnFire(bool isFiring)

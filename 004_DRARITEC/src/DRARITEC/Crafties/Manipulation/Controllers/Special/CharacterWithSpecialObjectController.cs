@@ -133,6 +133,10 @@ namespace DRARITEC.Crafties.Manipulation.Controllers.Special
             {
                 OnSpecialObjectLost(true);
             }
+            if (_specialObject != null)
+            {
+                _specialObject.OnDragStartedCallback -= OnSpecialObjectDragStarted;
+            }
             _charController = null;
             _specialObject = null;
 
