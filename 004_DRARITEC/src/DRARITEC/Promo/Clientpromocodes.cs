@@ -250,6 +250,7 @@ namespace DRARITEC.Promo {
 
                     OnComplete(ServerResponse.PromoNotFound);
                     Debug.Log("[promocode]: non promo  - ");
+                    www.Dispose();
                     yield break;
 
                 }
@@ -257,12 +258,14 @@ namespace DRARITEC.Promo {
                 OnComplete(ServerResponse.PromoServerError);
                 Debug.LogError("[promocode]: error serrever  - " + www.responseCode);
                 Debug.LogError("[promocode]: Please check Api Key and Secret Key");
+                www.Dispose();
 
 
 
                 yield break;
             }
 
+            www.Dispose();
             action();
         }
 
