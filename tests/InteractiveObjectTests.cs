@@ -57,8 +57,8 @@ namespace Tests
         static MovableObject Bread(float x, string roasted = "", string color = null)
         {
             var bread = LocationScene.Movable("Bread", new Vector3(x, 0, 0));
-            if (color != null) LocationScene.States(bread.gameObject, "Color", color, "Red");
             LocationScene.States(bread.gameObject, "Roasted", roasted, "Roasted");
+            if (color != null) LocationScene.States(bread.gameObject, "Color", color, "Red");
             return bread;
         }
 
@@ -76,6 +76,13 @@ namespace Tests
             MovableObject toaster = null, bread = null, painted = null, restored = null;
             SlotDropDetector slot = null, mouth = null;
             string Roasted(MovableObject item) => item.GetComponents<StatesContainer>().Single(c => c.ContainerGroup == "Roasted").CurrentState;
+            MovableObject UnpaintedBread(float x) // its Color container before its Roasted one
+            {
+                var item = LocationScene.Movable("Bread", new Vector3(x, 0, 0));
+                LocationScene.States(item.gameObject, "Color", "", "Red");
+                LocationScene.States(item.gameObject, "Roasted", "", "Roasted");
+                return item;
+            }
             Open(() =>
             {
                 LocationScene.Build();
@@ -84,9 +91,9 @@ namespace Tests
                 Set(controller, "_slot", slot = LocationScene.Slot<SlotDropDetector>(toaster.gameObject, "Slot", Vector3.up));
                 Set(controller, "_putIn", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, -1)));
                 Set(controller, "_putOut", new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
-                bread = Bread(-2, "", "");
+                bread = UnpaintedBread(-2);
                 painted = Bread(-4, "Roasted", "Red");
-                restored = Bread(-6, "", "");
+                restored = UnpaintedBread(-6);
                 mouth = LocationScene.Slot<ConsumeSlotDropDetector>(LocationScene.Static("CHA_Bear", new Vector3(3, 0, 0)), "Mouth", Vector3.up);
             });
 
