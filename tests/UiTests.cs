@@ -351,6 +351,9 @@ namespace Tests
             Assert.All(UnityEngine.Object.FindObjectsOfType<Hint>(), h => Assert.False(h.IsVisible));
             foreach (var id in new[] { "Apple", "Carrot", "Contrabass", "Dig", "Shower" })
                 Assert.True(Hit("HINT_DESIRE_SATISFACTION") && Hit("GUI_Hints_" + id), id);
+            // Past the AppearDelay (3 s) the bear wishes for no apple: it ate the only one.
+            EngineHost.RunFrames(100);
+            Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<Hint>(), h => h.IsVisible && h.Id == "GUI_Hints_Apple");
 
             // A shower hint let go of its owner no longer listens; with no shower in the scene one is not met.
             var shower = GameObject.Find("Static/Shower").GetComponent<OpenCloseController>();

@@ -79,7 +79,8 @@ namespace DRARITEC.Crafties.UI
 
 		/// <summary>
 		/// While the character exists: picks a hint, waits its AppearDelay, shows it unless the wish
-		/// is already met, and waits until the bubble hides (lifetime over or wish met).
+		/// is already met or its required objects or instruments are gone, and waits until the bubble
+		/// hides (lifetime over or wish met).
 		/// </summary>
 		private IEnumerator ShowHints(CharacterMovableObject character, Hint hint)
 		{
@@ -88,7 +89,12 @@ namespace DRARITEC.Crafties.UI
 				var data = PickHint(character);
 				// With nothing to wish for, the character is looked at again a second later.
 				yield return new WaitForSeconds(data != null ? data.AppearDelay : 1f);
-				if (data != null && character != null)
+				// What it asks for may have gone during the delay (eaten, destroyed): it is not shown then.
+				if (data != null)
+				{
+					data.UpdateData();
+				}
+				if (data != null && character != null && data.AtLeastOneRequiredObjectExists && data.AtLeastOneRequiredInstrumentExists)
 				{
 					hint.Data = data;
 					hint.Id = data.Id;
