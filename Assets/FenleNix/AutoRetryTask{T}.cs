@@ -148,10 +148,10 @@ namespace FenleNix
                 listeners(this);
             }
             
-            var listeners2 = _eventFinishedT;
-            if (listeners2 != null)
+            var typedListeners = _eventFinishedT;
+            if (typedListeners != null)
             {
-                listeners2(this);
+                typedListeners(this);
             }
             // The flag is set after both listener sets have run.
             _eventFinishedFired = true;

@@ -75,10 +75,10 @@ namespace FenleNix.Impl
             }
             
             // Typed listeners run after the untyped ones.
-            var listeners2 = EventFinishedT;
-            if (listeners2 != null)
+            var typedListeners = EventFinishedT;
+            if (typedListeners != null)
             {
-                listeners2(this);
+                typedListeners(this);
             }
         }
 
