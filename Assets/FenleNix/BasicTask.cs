@@ -132,7 +132,6 @@ namespace FenleNix
 
         public ITask Finish(bool success, string errorMessage)
         {
-            ITask ret;
             lock (_locker)
             {
                 Finished = true;
@@ -143,8 +142,7 @@ namespace FenleNix
                 // Releases any thread blocked in WaitUntilFinished.
                 _event.Set();
             }
-            ret = this;
-            return ret;
+            return this;
         }
 
         public ITask FinishSuccessfully()
