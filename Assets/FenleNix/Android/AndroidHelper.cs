@@ -42,8 +42,7 @@ namespace FenleNix.Android
         public static AndroidJavaObject ToAndroidEnum<T>(AndroidJavaClass cls, T value) where T : struct
         {
             AndroidJavaClass javaEnum = new AndroidJavaClass("java.lang.Enum");
-            AndroidJavaObject valueOf = javaEnum.CallStatic<AndroidJavaObject>("valueOf", cls, value.ToString());
-            return valueOf;
+            return javaEnum.CallStatic<AndroidJavaObject>("valueOf", cls, value.ToString());
         }
 
         #endregion

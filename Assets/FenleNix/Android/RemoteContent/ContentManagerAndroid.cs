@@ -77,8 +77,7 @@ namespace FenleNix.Android.RemoteContent
         IEnumerable<ContentAndroid> GetContentListInternal()
         {
             AndroidJavaObject contentListAndroid = _manager.Call<AndroidJavaObject>("getContentList");
-            var contentList = AndroidHelper.ConvertArray<ContentAndroid>(contentListAndroid, ContentFromJavaObject);
-            return contentList;
+            return AndroidHelper.ConvertArray<ContentAndroid>(contentListAndroid, ContentFromJavaObject);
         }
     }
 }
