@@ -88,68 +88,58 @@ namespace FenleNix.Default
 
 		static GUIStyle CreateWindowStyle()
 		{
-			var res = new GUIStyle(GUI.skin.box)
+			return new GUIStyle(GUI.skin.box)
 			{
 				fontStyle = FontStyle.Bold,
 				fontSize = 20,
 				normal = { background = Back }
 			};
-
-			return res;
 		}
 
 		static GUIStyle CreateTitleStyle()
 		{
-			var res = new GUIStyle(GUI.skin.label)
+			return new GUIStyle(GUI.skin.label)
 			{
 				fontStyle = FontStyle.Bold,
 				alignment = TextAnchor.UpperCenter,
 				fontSize = 20,
 				normal = { textColor = Color.black }
 			};
-
-			return res;
 		}
 
 		static GUIStyle CreateLabelStyle()
 		{
-			var res = new GUIStyle(GUI.skin.label)
+			return new GUIStyle(GUI.skin.label)
 			{
 				fontStyle = FontStyle.Bold,
 				alignment = TextAnchor.MiddleCenter,
 				fontSize = 15,
 				normal = { textColor = Color.black }
 			};
-
-			return res;
 		}
 		
 		static GUIStyle CreateTextFieldStyle()
 		{
-			var res = new GUIStyle(GUI.skin.textField)
+			return new GUIStyle(GUI.skin.textField)
 			{
 				fontStyle = FontStyle.Bold,
 				alignment = TextAnchor.MiddleLeft,
 				fontSize = 15,
 				normal = { textColor = Color.black }
 			};
-
-			return res;
 		}
 
 		static GUIStyle CreateButtonStyle()
 		{
 			// Pressing swaps to the inverted texture while hover keeps the normal one, so only the
 			// click shows a change of background.
-			var res = new GUIStyle(GUI.skin.button)
+			return new GUIStyle(GUI.skin.button)
 			{
 				fontSize = 30,
 				normal = { background = Back, textColor = Color.black },
 				active = { background = BackInverted, textColor = Color.blue },
 				hover = { background = Back, textColor = Color.blue },
 			};
-
-			return res;
 		}
 
 		/// <summary>
