@@ -40,7 +40,7 @@ namespace FenleNix.Default.RemoteContent {
 				try {
 					var status = HttpRequestHelper.SaveResponseToFile(_content.Url, _content.FilePath);
 					// http://en.wikipedia.org/wiki/List_of_HTTP_status_codes
-					if ((int) status.Code != (int) HttpStatusCode.OK) {
+					if (status.Code != HttpStatusCode.OK) {
 						MessageQueue.Instance.PostAction(
 							() => Finish(false, "Error downloading file from server. Server response: " + status));
 						return;
