@@ -68,9 +68,9 @@ namespace FenleNix.Default.RemoteContent {
         /// <summary>
         /// Requests the content list (to be called in ThreadPool only)
         /// </summary>
-		private void RequestContentListSync(object obj) 
+		private void RequestContentListSync(object state) 
 		{
-			var task = (BasicTask<IEnumerable<IContent>>) obj;
+			var task = (BasicTask<IEnumerable<IContent>>) state;
 			try {
 				var responce = HttpRequestHelper.HttpGet(Config.RemoteContentUrl);
 				// if request error throws exception
@@ -122,10 +122,10 @@ namespace FenleNix.Default.RemoteContent {
 
             var list = new List<IContent>();
             // A single bad entry rejects the whole list, so partial lists are never returned.
-            foreach (var r in responceJson) {
-                var j = (IDictionary<string, object>) r;
+            foreach (var entry in responceJson) {
+                var json = (IDictionary<string, object>) entry;
                 try {
-                    var content = Content.FromJson(j);
+                    var content = Content.FromJson(json);
                     list.Add(content);
                 }
                 catch (Exception ex) {
