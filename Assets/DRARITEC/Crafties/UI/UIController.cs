@@ -242,7 +242,7 @@ namespace DRARITEC.Crafties.UI
 
 			if (!_faders.Exists (f => f.Id == id))
 			{
-				var faderInstance = (Fader)Instantiate(prefab);
+				var faderInstance = Instantiate(prefab);
                 _faders.Add(faderInstance);
 
                 faderInstance.transform.SetParent(_uiRoot.transform);
