@@ -121,8 +121,7 @@ namespace DRARITEC.Crafties.UI
                 AddObject(movableObject, UICamera.currentCamera.ScreenToWorldPoint(UICamera.lastTouchPosition));
 				// Characters that are sent back to the panel are recorded under the scene name
 				// "LOC_Panel".
-				var sceneName = "LOC_Panel";
-				ObjectIndexer.PanelState.Characters[movableObject.name] = sceneName;
+				ObjectIndexer.PanelState.Characters[movableObject.name] = "LOC_Panel";
 				ObjectIndexer.PanelState.OnCharacterSceneChanged(movableObject.name);
 				SaveTempOrder();
                 _grid.Reposition();

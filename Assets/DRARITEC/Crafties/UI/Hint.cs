@@ -214,10 +214,8 @@ namespace DRARITEC.Crafties.UI
 				var offset = Camera.main.WorldToViewportPoint(target == null ? Owner.transform.position + Vector3.up * 2 : target.GetPosition(_animationController));
 				// Viewport 0..1 mapped to UI units centred on zero; for width 1024 and x 0.75,
 				// 1024*0.75-512 = 256.
-				var localOffset = _uiRoot.manualWidth * offset.x - _uiRoot.manualWidth / 2f;
-				var hintX = localOffset;
-				localOffset = _uiRoot.manualHeight * offset.y - _uiRoot.manualHeight / 2f;
-				var hintY = localOffset;
+				var hintX = _uiRoot.manualWidth * offset.x - _uiRoot.manualWidth / 2f;
+				var hintY = _uiRoot.manualHeight * offset.y - _uiRoot.manualHeight / 2f;
 				// Scaled by the UI root's x scale to turn UI units into world position.
 				transform.position = new Vector3(hintX, hintY) * _uiRoot.transform.localToWorldMatrix.m00;
 			}

@@ -80,8 +80,7 @@ namespace DRARITEC.Crafties.UI
 
         private bool DoNotShowPanel()
         {
-            int androidApiVersion = AndroidExtensions.GetAndroidApiVersion();
-            return androidApiVersion < 19;
+            return AndroidExtensions.GetAndroidApiVersion() < 19;
         }
 
         /// <summary>

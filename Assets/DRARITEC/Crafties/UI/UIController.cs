@@ -206,8 +206,7 @@ namespace DRARITEC.Crafties.UI
             {
                 CurrentPopup.IsActived = false;
             }
-            var popup = NGUITools.AddChild(_uiRoot, popupPrefab).GetComponent<Popup>();
-            CurrentPopup = popup;
+            CurrentPopup = NGUITools.AddChild(_uiRoot, popupPrefab).GetComponent<Popup>();
             CurrentPopup.Show();
             _popupsStack.Push(CurrentPopup);
 
