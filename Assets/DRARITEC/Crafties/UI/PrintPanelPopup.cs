@@ -65,7 +65,7 @@ namespace DRARITEC.Crafties.UI
 
             // The tweener is swapped to the buttons panel, so later Hide and TweenComplete calls
             // act on it.
-            _centerTweener = gameObject.FindChildRecoursively("ButtonsPopup").GetComponent<UITweener>();;
+            _centerTweener = gameObject.FindChildRecoursively("ButtonsPopup").GetComponent<UITweener>();
             _centerTweener.AddOnFinished(TweenComplete);
             _centerTweener.PlayForward();
         }
