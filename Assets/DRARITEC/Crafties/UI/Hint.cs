@@ -158,7 +158,7 @@ namespace DRARITEC.Crafties.UI
                     _tweener.PlayReverse();
                     _tweenerScale.enabled = false;
                     _tweenerScale.ResetToBeginning();
-                    _tweenerScale.gameObject.transform.localScale = new Vector3(1,1,1);
+                    _tweenerScale.gameObject.transform.localScale = Vector3.one;
                 });
 			}
 			else
