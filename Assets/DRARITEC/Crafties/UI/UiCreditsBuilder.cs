@@ -14,7 +14,7 @@ namespace DRARITEC.Crafties.UI
         /// template: Department, Name or CompanyName. Other types are skipped. A line with fewer
         /// than two fields throws.
         /// </summary>
-        public void BuildCredits(GameObject uiRoot, GameObject textBlockOne, GameObject textBlockTwo, GameObject textBlockThree)
+        public void BuildCredits(GameObject uiRoot, GameObject departmentBlock, GameObject nameBlock, GameObject companyNameBlock)
         {
             var reader = new ResourceReader();
             var lines = new List<string>();
@@ -33,17 +33,17 @@ namespace DRARITEC.Crafties.UI
 
                 if (words[1] == "Department")
                 {
-                    CreateText(uiRoot, textBlockOne, words);
+                    CreateText(uiRoot, departmentBlock, words);
                 }
 
                 if (words[1] == "Name")
                 {
-                    CreateText(uiRoot, textBlockTwo, words);
+                    CreateText(uiRoot, nameBlock, words);
                 }
 
                 if (words[1] == "CompanyName")
                 {
-                    CreateText(uiRoot, textBlockThree, words);    
+                    CreateText(uiRoot, companyNameBlock, words);    
                 }
             }
         }
