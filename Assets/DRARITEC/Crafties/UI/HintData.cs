@@ -89,9 +89,9 @@ namespace DRARITEC.Crafties.UI
 			if (Id.Contains("Weapon"))
 			{
 				var stick = HintManager.MovableObjects.FirstOrDefault(mo => mo != null && mo.name.Contains("Stick"));
-				var head = HintManager.MovableObjects.Exists(mo => mo != null && (mo.name.Contains("Hammerhead") || mo.name.Contains("Spearhead")));
+				var hasHead = HintManager.MovableObjects.Exists(mo => mo != null && (mo.name.Contains("Hammerhead") || mo.name.Contains("Spearhead")));
 				var hasStick = stick != null;
-				var isWeaponExists = hasStick && head;
+				var isWeaponExists = hasStick && hasHead;
 
 				AtLeastOneRequiredObjectExists = RequiredObjects.Count == 0 || isWeaponExists;
 			}
