@@ -64,9 +64,9 @@ namespace DRARITEC.Crafties.UI
 
         public void ShowManualButtonPressed()
         {
-            HtmlPagePopup webViewPopup = gameObject.FindChildRecoursively("ButtonManual").GetComponent<HtmlPagePopup>();
-            webViewPopup.Url = UniWebViewHelper.streamingAssetURLForPath("faq/Paper-tales.html");
-            webViewPopup.ShowPage();
+            HtmlPagePopup htmlPagePopup = gameObject.FindChildRecoursively("ButtonManual").GetComponent<HtmlPagePopup>();
+            htmlPagePopup.Url = UniWebViewHelper.streamingAssetURLForPath("faq/Paper-tales.html");
+            htmlPagePopup.ShowPage();
         }
 
         private void AdjustManualButton()
