@@ -114,8 +114,7 @@ namespace DRARITEC.Crafties.UI
 
         public bool TryToTransmitMovableObjectFromGame(MovableObject movableObject)
         {
-            var id = movableObject.name;
-            var charInfo = ObjectIndexer.GetCharacterInfo(id);
+            var charInfo = ObjectIndexer.GetCharacterInfo(movableObject.name);
             if (charInfo != null)
             {
                 AddObject(movableObject, UICamera.currentCamera.ScreenToWorldPoint(UICamera.lastTouchPosition));
