@@ -206,8 +206,7 @@ namespace DRARITEC.Crafties.UI
             {
                 CurrentPopup.IsActived = false;
             }
-            var popup = NGUITools.AddChild(_uiRoot, popupPrefab).GetComponent<Popup>();
-            CurrentPopup = popup;
+            CurrentPopup = NGUITools.AddChild(_uiRoot, popupPrefab).GetComponent<Popup>();
             CurrentPopup.Show();
             _popupsStack.Push(CurrentPopup);
 
@@ -242,7 +241,7 @@ namespace DRARITEC.Crafties.UI
 
 			if (!_faders.Exists (f => f.Id == id))
 			{
-				var faderInstance = (Fader)Instantiate(prefab);
+				var faderInstance = Instantiate(prefab);
                 _faders.Add(faderInstance);
 
                 faderInstance.transform.SetParent(_uiRoot.transform);
