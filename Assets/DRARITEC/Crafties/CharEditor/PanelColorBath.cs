@@ -114,9 +114,7 @@ namespace DRARITEC.Crafties.CharEditor
 
         private void MixBathColor(PanelColorContainer newColorContainer)
         {
-            Color mixedColor;
-            mixedColor = new Color();
-            mixedColor = ColorBlender.ColorBlender.Blend(_colorContainerInBath._color, newColorContainer._color);
+            Color mixedColor = ColorBlender.ColorBlender.Blend(_colorContainerInBath._color, newColorContainer._color);
             _colorContainerInBath._color = mixedColor;
             _colorContainerInBath.ColorContainerClick();
             _colorContainerInBath.SetColor(mixedColor);

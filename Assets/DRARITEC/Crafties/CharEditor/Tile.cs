@@ -266,8 +266,7 @@ namespace DRARITEC.Crafties.CharEditor
             var dir1 = end2 - start;
             var atan0 = Mathf.Atan2(dir0.y, dir0.x);
             var atan1 = Mathf.Atan2(dir1.y, dir1.x);
-            var angle = (atan1 - atan0) * Mathf.Rad2Deg;
-            return angle;
+            return (atan1 - atan0) * Mathf.Rad2Deg;
         }
 
         /// <summary>
