@@ -82,7 +82,7 @@ namespace DRARITEC.Crafties.CharEditor
 
         private void Point(Vector3 pos)
         {
-            var instance = GameObject.Instantiate(_prefab) as GameObject;
+            var instance = GameObject.Instantiate(_prefab);
 
             instance.transform.parent = _attachRoot.transform;
 
@@ -92,7 +92,7 @@ namespace DRARITEC.Crafties.CharEditor
 
         private void Line(Vector3 from, Vector3 to)
         {
-            var instance = GameObject.Instantiate(_prefab) as GameObject;
+            var instance = GameObject.Instantiate(_prefab);
             UISprite lineSprite = instance.GetComponent<UISprite>();
             instance.transform.parent = _attachRoot.transform;
             instance.transform.localScale = Vector3.one;

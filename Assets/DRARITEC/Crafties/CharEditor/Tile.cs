@@ -45,7 +45,7 @@ namespace DRARITEC.Crafties.CharEditor
 
             _startPos = transform.position;
 
-            _instance = GameObject.Instantiate(_prefab) as GameObject;
+            _instance = GameObject.Instantiate(_prefab);
             _instance.transform.parent = _attachRoot.transform;
             _instance.transform.position = transform.position;
             _instance.transform.rotation = transform.rotation;

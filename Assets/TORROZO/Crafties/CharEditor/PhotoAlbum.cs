@@ -86,7 +86,7 @@ namespace TORROZO.Crafties.CharEditor
             if(!_activated)
                 return;
             Debug.Log("Texture loaded: (" + tex.width + "x" + tex.height + ")");
-            GameObject tile = (GameObject)UnityEngine.Object.Instantiate(_prefab);
+            GameObject tile = UnityEngine.Object.Instantiate(_prefab);
             UITexture uiTexture = tile.GetComponentInChildren<UITexture>();
             uiTexture.mainTexture = tex;
             // recalc tile size to fit texture ratio
