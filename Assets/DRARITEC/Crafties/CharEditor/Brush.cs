@@ -107,7 +107,7 @@ namespace DRARITEC.Crafties.CharEditor
 
             // The sprite's x axis is aligned with the stroke direction, so its width runs from
             // `from` to `to`.
-            lineSprite.transform.rotation = Quaternion.FromToRotation(new Vector3(1,0,0), (to-from).normalized);
+            lineSprite.transform.rotation = Quaternion.FromToRotation(Vector3.right, (to-from).normalized);
         }
     }
 }

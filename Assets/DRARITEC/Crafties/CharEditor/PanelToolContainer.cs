@@ -78,7 +78,7 @@ namespace DRARITEC.Crafties.CharEditor
             if (!_state)
                 return;
             if (_activeSprite != null)
-                _activeSprite.color = new Color(0, 0, 0, 0);
+                _activeSprite.color = Color.clear;
             TweenPosition.Begin(gameObject, _timeSetActive, _initialPos);
             _state = false;
             _slider.value = 0;
