@@ -239,9 +239,9 @@ namespace DRARITEC.Crafties.CharEditor
                                   out Vector3 center, out float angle) {
             // Check if touches are moved in opposite directions compared to the 
             // initial position.
-            var startDir = touch1.To - touch1.From;
-            var stopDir = touch2.To - touch2.From;
-            if (0 < Vector3.Dot(startDir, stopDir) || 
+            var dir1 = touch1.To - touch1.From;
+            var dir2 = touch2.To - touch2.From;
+            if (0 < Vector3.Dot(dir1, dir2) || 
                 ((touch1.From - touch2.From).sqrMagnitude < 0.001f)) {
                 center = Vector3.zero;
                 angle = 0;
@@ -275,14 +275,14 @@ namespace DRARITEC.Crafties.CharEditor
         /// (0.75,0.25).
         /// </summary>
         private Vector3 CalcMove(Touch3D touch1, Touch3D touch2) {
-            var startDir = touch1.To - touch1.From;
-            var stopDir = touch2.To - touch2.From;
+            var dir1 = touch1.To - touch1.From;
+            var dir2 = touch2.To - touch2.From;
 
-            // Check if startDir is in the same direction as stopDir.
-            if (0 >= Vector3.Dot(startDir, stopDir))
+            // Check if dir1 is in the same direction as dir2.
+            if (0 >= Vector3.Dot(dir1, dir2))
                 return Vector3.zero;
 
-            return (startDir + stopDir) / 2.0f;
+            return (dir1 + dir2) / 2.0f;
         }
 
         /// <summary>
