@@ -189,7 +189,7 @@ namespace DRARITEC.Crafties.CharEditor
             _buttonClear.gameObject.SetActive(false);
         }
 
-        private void OnColorChangedInBath(Color obj)
+        private void OnColorChangedInBath(Color color)
         {
             // Clear shows only once some bath holds paint.
             _buttonClear.gameObject.SetActive(true);
