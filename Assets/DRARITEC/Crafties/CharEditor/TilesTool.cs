@@ -15,7 +15,7 @@ namespace DRARITEC.Crafties.CharEditor
         public ToolType ToolType { get; private set; }
 
         private const float DistanceDeactive = 0.2f;
-        private readonly GameObject[] _tileTools;
+        private readonly GameObject[] _tilePrefabs;
         private readonly GameObject _overlayRoot;
 
         private Tile _currentTile;
@@ -26,13 +26,13 @@ namespace DRARITEC.Crafties.CharEditor
 
         public TilesTool(GameObject[] tiles, GameObject overlayRoot)
         {
-            _tileTools = tiles;
+            _tilePrefabs = tiles;
             _overlayRoot = overlayRoot;
             ToolType = ToolType.Tiles;
         }
 
         /// <summary>
-        /// tileNumber indexes _tileTools and must be in range. The old current tile is kept as
+        /// tileNumber indexes _tilePrefabs and must be in range. The old current tile is kept as
         /// previous, with its Modified handler detached; an older previous tile is deactivated.
         /// </summary>
         public void Activate(Transform transform, int tileNumber)
@@ -45,7 +45,7 @@ namespace DRARITEC.Crafties.CharEditor
                 _previousTile.Modified -= OnModified;
             }
 
-            _currentTile = new Tile(_tileTools[tileNumber], _overlayRoot, ToolType);
+            _currentTile = new Tile(_tilePrefabs[tileNumber], _overlayRoot, ToolType);
             _currentTile.Modified += OnModified;
             _currentTile.Activate(transform);
 
