@@ -82,7 +82,7 @@ namespace DRARITEC.Crafties.CharEditor
 
         private void Point(Vector3 pos)
         {
-            var instance = GameObject.Instantiate(_prefab) as GameObject;
+            var instance = GameObject.Instantiate(_prefab);
 
             instance.transform.parent = _attachRoot.transform;
 
@@ -92,7 +92,7 @@ namespace DRARITEC.Crafties.CharEditor
 
         private void Line(Vector3 from, Vector3 to)
         {
-            var instance = GameObject.Instantiate(_prefab) as GameObject;
+            var instance = GameObject.Instantiate(_prefab);
             UISprite lineSprite = instance.GetComponent<UISprite>();
             instance.transform.parent = _attachRoot.transform;
             instance.transform.localScale = Vector3.one;
@@ -107,7 +107,7 @@ namespace DRARITEC.Crafties.CharEditor
 
             // The sprite's x axis is aligned with the stroke direction, so its width runs from
             // `from` to `to`.
-            lineSprite.transform.rotation = Quaternion.FromToRotation(new Vector3(1,0,0), (to-from).normalized);
+            lineSprite.transform.rotation = Quaternion.FromToRotation(Vector3.right, (to-from).normalized);
         }
     }
 }
