@@ -40,7 +40,7 @@ namespace DRARITEC.Crafties.State
 
         public IEnumerable<MovableObject> AllCharacters
         {
-            get { return Objects.OfType<CharacterMovableObject>().Cast<MovableObject>(); }
+            get { return Objects.OfType<CharacterMovableObject>(); }
         }
 
         public CharInfo GetCharacterInfo(string id)
