@@ -44,30 +44,29 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
 
         private void CastSpell(SpellContainer spell)
         {
-            SpellContainer spellFxPrefab = spell;
             GameObject cameraPlaneFx = null;
-            IEffect effect = spellFxPrefab.SpellFx.GetComponent<IEffect>();
+            IEffect effect = spell.SpellFx.GetComponent<IEffect>();
 
             // An effect prefab without IEffect is skipped with a warning, and the tank stays open.
             if (effect == null)
             {
-                Debug.LogWarning("Нет аниматора для заклинаний!: " + spellFxPrefab.SpellFx.name);
+                Debug.LogWarning("Нет аниматора для заклинаний!: " + spell.SpellFx.name);
 
                 return;
             }
 
-            if (spellFxPrefab.DisableBubbles)
+            if (spell.DisableBubbles)
             {
                 // Bubbles are toggled here and again on finish; each toggle flips the current
                 // state instead of setting it.
                 SwitchBubblesFx();
             }
 
-            spellFxPrefab.Sound.Play();
+            spell.Sound.Play();
 
-            if (spellFxPrefab.CameraPlaneFxPrefab != null)
+            if (spell.CameraPlaneFxPrefab != null)
             {
-                cameraPlaneFx = Instantiate(spellFxPrefab.CameraPlaneFxPrefab);
+                cameraPlaneFx = Instantiate(spell.CameraPlaneFxPrefab);
                 cameraPlaneFx.transform.position = Camera.main.transform.position;
                 // The camera-plane effect is parented to the main camera, so it follows the view
                 // until the spell ends.
@@ -83,12 +82,12 @@ namespace DRARITEC.Crafties.Manipulation.Controllers
                 }
 
 
-                if (spellFxPrefab.DisableBubbles)
+                if (spell.DisableBubbles)
                 {
                     SwitchBubblesFx();
                 }
 
-                spellFxPrefab = null;
+                spell = null;
                 AcceptEnabled = true;
             });
 
