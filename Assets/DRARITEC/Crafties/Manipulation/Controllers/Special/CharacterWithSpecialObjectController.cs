@@ -19,7 +19,7 @@ namespace DRARITEC.Crafties.Manipulation.Controllers.Special
 
         protected abstract void OnSpecialObjectFound();
 
-        protected abstract void OnSpecialObjectLost(bool character);
+        protected abstract void OnSpecialObjectLost(bool characterLeaving);
 
         protected HandLessCharAnimationController CharController
         {

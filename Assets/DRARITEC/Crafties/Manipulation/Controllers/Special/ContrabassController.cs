@@ -57,9 +57,9 @@ namespace DRARITEC.Crafties.Manipulation.Controllers.Special
             }
         }
 
-        protected override void OnSpecialObjectLost(bool character)
+        protected override void OnSpecialObjectLost(bool characterLeaving)
         {
-            if (!character)
+            if (!characterLeaving)
             {
                 CharController.SetBodyState(CharacterBodyState.Stand);
             }

@@ -32,7 +32,7 @@ namespace DRARITEC.Crafties.Manipulation.Controllers.Special
             CharController.SetBodyState(CharacterBodyState.Fishing);
         }
 
-        protected override void OnSpecialObjectLost(bool character)
+        protected override void OnSpecialObjectLost(bool characterLeaving)
         {
             Debug.Log("STOP FISHING");
             Generator childGenerator = SpecialObject.GetComponentInChildren<Generator>();
@@ -40,7 +40,7 @@ namespace DRARITEC.Crafties.Manipulation.Controllers.Special
             childGenerator.Paused = true;
             SpecialObject.GetComponent<FishingRodAnimationController>().SetFishing(false);
             
-            if (!character)
+            if (!characterLeaving)
             {
                 CharController.SetBodyState(CharacterBodyState.Stand);
             }
