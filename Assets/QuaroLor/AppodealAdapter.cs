@@ -12,8 +12,8 @@ namespace QuaroLor
     /// </summary>
     public class AppodealAdapter : MonoBehaviour, INonSkippableVideoAdListener, ISkippableVideoAdListener, IExternalAdvertisingNetwork
     {
-        private const int SkippableVideoAdType = 2;
-        private const int VideoAdTypes = 130;
+        private const int SkippableVideoAdType = Appodeal.SKIPPABLE_VIDEO;
+        private const int VideoAdTypes = Appodeal.SKIPPABLE_VIDEO | Appodeal.NON_SKIPPABLE_VIDEO;
 
         [SerializeField] private string _freeAppKey;
         [SerializeField] private string _paidAppKey;
