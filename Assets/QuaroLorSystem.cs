@@ -26,9 +26,7 @@ public class QuaroLorSystem
 
     public void ShowBannerIfPossible()
     {
-        bool showed = false;
-
-        showed = BannerSystem.ShowBannerIfPossible(this);
+        bool showed = BannerSystem.ShowBannerIfPossible(this);
 
         if (!showed)
         {

@@ -19,15 +19,13 @@ namespace EvvoRo {
         public string GetUserAgreementUrl() {
             var path = "UserAgreement";
             var pth = new System.Uri(GeneratePath(path));
-            var url =pth.AbsoluteUri;
-            return url;
+            return pth.AbsoluteUri;
         }
 
         public string GetPrivacyPolicyUrl() {
             var path = "PrivacyPolicy";
             var pth = new System.Uri(GeneratePath(path));
-            var url = pth.AbsoluteUri;
-            return url;    
+            return pth.AbsoluteUri;
         }
 
         private string LocalizedResourseName {

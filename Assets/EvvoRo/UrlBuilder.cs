@@ -15,13 +15,11 @@ namespace EvvoRo {
 
         public string CreatePrivacyPolicyUrl() {
             // AbsoluteUri returns the normalised form of the fixed address.
-            var url = new Uri(_rootRedirectUrlPrivacy).AbsoluteUri;
-            return url;
+            return new Uri(_rootRedirectUrlPrivacy).AbsoluteUri;
         }
 
         public string CreateUserAgreementUrl() {
-           var url = new Uri(_rootRedirectUrlAgreement).AbsoluteUri;
-            return url;
+            return new Uri(_rootRedirectUrlAgreement).AbsoluteUri;
         }
 
         public string CreateLocalPrivacyPolicyUrl() {

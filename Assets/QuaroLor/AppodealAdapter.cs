@@ -93,8 +93,7 @@ namespace QuaroLor
             Appodeal.setNonSkippableVideoCallbacks(this);
             Appodeal.confirm(SkippableVideoAdType);
 
-            var adTypes = VideoAdTypes;
-            Appodeal.initialize(_freeAppKey, adTypes);
+            Appodeal.initialize(_freeAppKey, VideoAdTypes);
         }
 
         public void Init()

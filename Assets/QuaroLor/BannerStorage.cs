@@ -190,8 +190,7 @@ namespace QuaroLor
         private List<BannerInfo> PossibleBannersToShow(IList<BannerInfo> banners, int pickedPriority)
         {
             var pickedCampaignsIds = _campaignStorage.Campaigns.Where(c => c.Priority == pickedPriority).Select(c => c.Id).ToList();
-            var campaignsWithMostRelevant = banners.Where(x => pickedCampaignsIds.Contains(x.CampaignId)).ToList();
-            return campaignsWithMostRelevant;
+            return banners.Where(x => pickedCampaignsIds.Contains(x.CampaignId)).ToList();
         }
 
         /// <summary>

@@ -49,8 +49,7 @@ namespace DRARITEC.Market
 					CloseWebView();
 					break;
 				default:
-					string url = message.path;
-					OnClickOnLink(url);
+					OnClickOnLink(message.path);
 					break;
 			}
 		}
@@ -107,8 +106,7 @@ namespace DRARITEC.Market
 
 		string createMarketURL (string url)
 		{
-			url = "market://details?id=" + url;
-			return url;
+			return "market://details?id=" + url;
 		}
 
 		void CloseWebView()

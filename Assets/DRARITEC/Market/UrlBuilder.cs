@@ -36,8 +36,7 @@ namespace DRARITEC.Market
 				"/" + ApplicationIdentifier +
 				"/MarketV3/" + language + "/";
 			// AbsoluteUri gives the normalised, escaped form of the address.
-			var url = new Uri(str).AbsoluteUri;
-			return url;
+			return new Uri(str).AbsoluteUri;
 		}
 
 		public static string CreateMarketRootFolderURL()
@@ -51,8 +50,7 @@ namespace DRARITEC.Market
 				"http://cdn.market-cdn.example" +
 				"/" + ApplicationIdentifier +
 				"/MarketV3/" + language;
-			var url = new Uri(str).AbsoluteUri;
-			return url;
+			return new Uri(str).AbsoluteUri;
 		}
 
 		static string ApplicationIdentifier
