@@ -18,14 +18,14 @@ namespace EvvoRo {
 
         public string GetUserAgreementUrl() {
             var path = "UserAgreement";
-            var pth = new System.Uri(GeneratePath(path));
-            return pth.AbsoluteUri;
+            var uri = new System.Uri(GeneratePath(path));
+            return uri.AbsoluteUri;
         }
 
         public string GetPrivacyPolicyUrl() {
             var path = "PrivacyPolicy";
-            var pth = new System.Uri(GeneratePath(path));
-            return pth.AbsoluteUri;
+            var uri = new System.Uri(GeneratePath(path));
+            return uri.AbsoluteUri;
         }
 
         private string LocalizedResourseName {
@@ -54,19 +54,19 @@ namespace EvvoRo {
             // again on each call.
             if (Application.platform == RuntimePlatform.Android) {
 
-                var p1 = _root.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
-                WWW file = new WWW(p1);
+                var sourcePath = _root.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
+                WWW file = new WWW(sourcePath);
 
                 while (!file.isDone) {}
-                var p = Application.persistentDataPath.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
+                var copyPath = Application.persistentDataPath.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
         
-                FileInfo fileInfo = new FileInfo(p);
+                FileInfo fileInfo = new FileInfo(copyPath);
                 // The target folder must exist before WriteAllBytes.
                 if (fileInfo.Directory != null)
                     fileInfo.Directory.Create();
-                File.WriteAllBytes(p, file.bytes);
+                File.WriteAllBytes(copyPath, file.bytes);
                 file.Dispose();
-                path = p;
+                path = copyPath;
             } else
                 path = _root.CombinePathWith(folderName).CombinePathWith(LocalizedResourseName);
 
