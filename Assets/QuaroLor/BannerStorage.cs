@@ -169,22 +169,22 @@ namespace QuaroLor
         {
             var allBanners = _staticBanners.Union(_videoBanners).ToList();
             var pickedPriority = PickRandomWeighedBannerPriority(allBanners, _campaignStorage);
-            var campaignsWithMostRelevant = PossibleBannersToShow(allBanners, pickedPriority);
-            return FindOldestLoadedBanner(campaignsWithMostRelevant);
+            var possibleBanners = PossibleBannersToShow(allBanners, pickedPriority);
+            return FindOldestLoadedBanner(possibleBanners);
         }
         
         private BannerInfo FindMostRelevantBanner()
         {
             var pickedPriority = PickRandomWeighedBannerPriority(_staticBanners, _campaignStorage);
-            var campaignsWithMostRelevant = PossibleBannersToShow(_staticBanners, pickedPriority);
-            return FindOldestLoadedBanner(campaignsWithMostRelevant);
+            var possibleBanners = PossibleBannersToShow(_staticBanners, pickedPriority);
+            return FindOldestLoadedBanner(possibleBanners);
         }
         
         private BannerInfo FindMostRelevantVideo()
         {
             var pickedPriority = PickRandomWeighedBannerPriority(_videoBanners, _campaignStorage);
-            var campaignsWithMostRelevant = PossibleBannersToShow(_videoBanners, pickedPriority);
-            return FindOldestLoadedBanner(campaignsWithMostRelevant);
+            var possibleBanners = PossibleBannersToShow(_videoBanners, pickedPriority);
+            return FindOldestLoadedBanner(possibleBanners);
         }
 
         private List<BannerInfo> PossibleBannersToShow(IList<BannerInfo> banners, int pickedPriority)
@@ -198,39 +198,39 @@ namespace QuaroLor
         /// however many campaigns share it. For example, priorities [3, 1] give a sum of 4; a draw
         /// of 0–2 picks 3 and a draw of 3 picks 1.
         /// </summary>
-        private int PickRandomWeighedBannerPriority(IEnumerable<BannerInfo> staticBanners, CampaignStorage campaignStorage)
+        private int PickRandomWeighedBannerPriority(IEnumerable<BannerInfo> banners, CampaignStorage campaignStorage)
         {
-            var maxPriority = 1;
-            var allBannersCampaignsIds = staticBanners.Select(bi => bi.CampaignId).ToList();
-            var prioritySaturation = campaignStorage.Campaigns.Where(c => allBannersCampaignsIds.Contains(c.Id)).Select(x => x.Priority).Distinct().ToList();
+            var pickedPriority = 1;
+            var allBannersCampaignsIds = banners.Select(bi => bi.CampaignId).ToList();
+            var priorities = campaignStorage.Campaigns.Where(c => allBannersCampaignsIds.Contains(c.Id)).Select(x => x.Priority).Distinct().ToList();
             
             // Random.Range with ints excludes the upper bound, so the draw stays below the sum.
-            var sum = UnityEngine.Random.Range(0, prioritySaturation.Sum());
-            for (int i = 0; i < prioritySaturation.Count; i++)
+            var draw = UnityEngine.Random.Range(0, priorities.Sum());
+            for (int i = 0; i < priorities.Count; i++)
             {
-                if (sum < prioritySaturation[i])
+                if (draw < priorities[i])
                 {
-                    maxPriority = prioritySaturation[i];
+                    pickedPriority = priorities[i];
                     break;
                 }
-                sum -= prioritySaturation[i];
+                draw -= priorities[i];
             }
             // With no matching campaigns, or a priority sum of 0, this falls back to 1.
-            return maxPriority;
+            return pickedPriority;
         }
         
         private BannerInfo FindOldestLoadedBanner(IEnumerable<BannerInfo> banners)
         {
-            BannerInfo bi = null;
+            BannerInfo oldest = null;
             foreach (var info in banners)
             {
                 // The strict less-than keeps the earlier item on ties.
-                if (bi == null || info.ShowTimestamp < bi.ShowTimestamp)
+                if (oldest == null || info.ShowTimestamp < oldest.ShowTimestamp)
                 {
-                    bi = info;
+                    oldest = info;
                 }
             }
-            return bi;
+            return oldest;
         }
 
         private void SaveTimestamps()
