@@ -38,8 +38,8 @@ namespace DRARITEC.Promo {
             return _rewardStoreList;
         }
 
-        public void RewardsAdd(Reward reward) {
-            _rewardStoreList.Add(reward);
+        public void RewardsAdd(Reward rewardReward) {
+            _rewardStoreList.Add(rewardReward);
             // The whole list is re-serialised on every add.
             string json = JsonConvert.SerializeObject(_rewardStoreList);
             ZPlayerPrefs.SetString(PromocodesPrefsKey, json);
