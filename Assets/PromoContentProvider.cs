@@ -70,8 +70,8 @@ public class PromoContentProvider : SceneObject
     {
         // One reward id can map to several rows, so every matching content object is passed on. If
         // there are no matches, the event still fires with an empty array.
-        var contentObjects = _rewardsInfos.Where((inApp) => inApp.PurchaseIdendificator == reward.Id).Select((inap) => inap.PurchaseObj).ToArray();
-        if (this.OnActivationSuccess != null) this.OnActivationSuccess(contentObjects);
+        var hhh = _rewardsInfos.Where((inApp) => inApp.PurchaseIdendificator == reward.Id).Select((inap) => inap.PurchaseObj).ToArray();
+        if (this.OnActivationSuccess != null) this.OnActivationSuccess(hhh);
     }
 
     public IEnumerable<string> GetUnlockedContent()
