@@ -124,7 +124,7 @@ namespace DRARITEC.Multiresolution
         {
             MultiresolutionData multiresolutionData = Resources.Load<MultiresolutionData>("MultiresolutionData");
             if (multiresolutionData == null)
-                Debug.Log((object)"Can't load 'MultiresolutionData' from resources.");
+                Debug.Log("Can't load 'MultiresolutionData' from resources.");
             return multiresolutionData;
         }
 
@@ -197,9 +197,9 @@ namespace DRARITEC.Multiresolution
                     // are compared with ordinal, case-sensitive ==, and the first duplicate key
                     // wins.
                     if (array == null || array.Length == 0)
-                        return (string)null;
-                    int index = System.Array.FindIndex<MultiresolutionData.ResolutionData.StringKeyValue>(array, (System.Predicate<MultiresolutionData.ResolutionData.StringKeyValue>)(entry => entry.Key == key));
-                    return index != -1 ? array[index].Value : (string)null;
+                        return null;
+                    int index = System.Array.FindIndex<MultiresolutionData.ResolutionData.StringKeyValue>(array, entry => entry.Key == key);
+                    return index != -1 ? array[index].Value : null;
                 }
             }
         }
@@ -226,19 +226,19 @@ namespace DRARITEC.Multiresolution
             {
                 if (array == null || array.Length == 0)
                     return -1;
-                int index = System.Array.FindIndex<MultiresolutionData.ManualHeightOverride>(array, (System.Predicate<MultiresolutionData.ManualHeightOverride>)(entry =>
+                int index = System.Array.FindIndex<MultiresolutionData.ManualHeightOverride>(array, entry =>
                 {
                     if (entry.ScreenHeight == screenHeight)
                         return entry.ScreenWidth == screenWidth;
                     return false;
-                }));
+                });
                 if (index == -1)
-                    index = System.Array.FindIndex<MultiresolutionData.ManualHeightOverride>(array, (System.Predicate<MultiresolutionData.ManualHeightOverride>)(entry =>
+                    index = System.Array.FindIndex<MultiresolutionData.ManualHeightOverride>(array, entry =>
                     {
                         if (entry.ScreenHeight == screenHeight)
                             return entry.ScreenWidth == -1;
                         return false;
-                    }));
+                    });
                 return index;
             }
         }

@@ -122,7 +122,7 @@ namespace DRARITEC.Multiresolution
 			if (_data != null && _data.Resolutions != null)
 			{
 				string newResolutionName = this.DetermineBestResolution();
-				MultiresolutionData.ResolutionData resolution = System.Array.Find<MultiresolutionData.ResolutionData>(this._data.Resolutions, (System.Predicate<MultiresolutionData.ResolutionData>)(entry => entry.Name == newResolutionName));
+				MultiresolutionData.ResolutionData resolution = System.Array.Find<MultiresolutionData.ResolutionData>(this._data.Resolutions, entry => entry.Name == newResolutionName);
 				if (resolution != null)
 				{
 					if (resolution != this._currentResolution || force)
@@ -133,7 +133,7 @@ namespace DRARITEC.Multiresolution
 				}
 				else
 				{
-					Debug.LogWarning((object)("Can't switch resolution to \"" + newResolutionName + "\". Unknown resolution."));
+					Debug.LogWarning("Can't switch resolution to \"" + newResolutionName + "\". Unknown resolution.");
 					return false;
 				}
 				this.UpdateAllScalingParams();
@@ -157,7 +157,7 @@ namespace DRARITEC.Multiresolution
 					this.UpdateScalingParams(new UIRoot[1] { componentInChildren });
 			}
 			else
-				Debug.LogError((object)"Current resolution has not been set!");
+				Debug.LogError("Current resolution has not been set!");
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace DRARITEC.Multiresolution
 			// Returns null when Resolutions is empty.
 			DraritecTuple<int, int> screenSize = MultiresolutionManager.GetScreenSize();
 			int second = screenSize.Second;
-			string str = (string)null;
+			string str = null;
 			if (_data != null && _data.Resolutions != null)
 			{
 				foreach (MultiresolutionData.ResolutionData resolution in this._data.Resolutions)
@@ -241,24 +241,24 @@ namespace DRARITEC.Multiresolution
 			UIFont[] loadedFonts = Resources.FindObjectsOfTypeAll(typeof(UIFont)) as UIFont[];
 			foreach (string referenceFontName in this._data.ReferenceFonts)
 			{
-				UIFont referenceFont = System.Array.Find<UIFont>(loadedFonts, (System.Predicate<UIFont>)(entry => ((Object)entry).name == referenceFontName));
+				UIFont referenceFont = System.Array.Find<UIFont>(loadedFonts, entry => entry.name == referenceFontName);
 				// Reference fonts that are not currently loaded are skipped.
-				if (!(bool)((Object)referenceFont))
+				if (!referenceFont)
 					continue;
 				
 				string replacementFontPath = _currentResolution.GetReplacementFontPath(referenceFontName);
 				string fileName = Path.GetFileName(replacementFontPath);
 				// Fonts are compared by file name only. If the current replacement already has the
 				// target name, the load is skipped.
-				if ((bool)((Object)referenceFont.replacement) && ((Object)referenceFont.replacement).name == fileName)
+				if (referenceFont.replacement && referenceFont.replacement.name == fileName)
 					continue;
 				
 				GameObject gameObject = Resources.Load(replacementFontPath, typeof(GameObject)) as GameObject;
-				UIFont uifont = (bool)((Object)gameObject) ? gameObject.GetComponent<UIFont>() : (UIFont)null;
-				if ((bool)((Object)uifont))
+				UIFont uifont = gameObject ? gameObject.GetComponent<UIFont>() : null;
+				if (uifont)
 					referenceFont.replacement = uifont;
 				else
-					Debug.LogError((object)(string.Format("Can't load replacement font for \"{0}\": {1}", (object)referenceFontName, (object)replacementFontPath)));
+					Debug.LogError(string.Format("Can't load replacement font for \"{0}\": {1}", referenceFontName, replacementFontPath));
 			}
 		}
 
@@ -273,25 +273,25 @@ namespace DRARITEC.Multiresolution
 				// Renderer-owned copies of a material carry the " (Instance)" suffix, so both
 				// shared and per-renderer copies are retargeted.
 				string referenceMaterialInstanceName = referenceMaterialName + " (Instance)";
-				Material[] referenceMaterials = System.Array.FindAll<Material>(loadedMaterials, (System.Predicate<Material>)(entry =>
+				Material[] referenceMaterials = System.Array.FindAll<Material>(loadedMaterials, entry =>
 				{
-					if (!(((Object)entry).name == referenceMaterialName))
-						return ((Object)entry).name == referenceMaterialInstanceName;
+					if (!(entry.name == referenceMaterialName))
+						return entry.name == referenceMaterialInstanceName;
 					else
 						return true;
-				}));
+				});
 				foreach (Material referenceMaterial in referenceMaterials)
 				{
 					string materialTexturePath = this._currentResolution.GetReplacementTexturePath(referenceMaterialName);
 					string fileName = Path.GetFileName(materialTexturePath);
 					// Skips the load when the main texture already has the target file name.
-					if ((bool)((Object)referenceMaterial.mainTexture) && ((Object)referenceMaterial.mainTexture).name == fileName)
+					if (referenceMaterial.mainTexture && referenceMaterial.mainTexture.name == fileName)
 						continue;
 					Texture texture = Resources.Load(materialTexturePath, typeof(Texture)) as Texture;
-					if ((bool)((Object)texture))
+					if (texture)
 						referenceMaterial.mainTexture = texture;
 					else
-						Debug.LogError((object)(string.Format("Can't load replacement texture for material \"{0}\": {1}", (object)referenceMaterialName, (object)materialTexturePath)));
+						Debug.LogError(string.Format("Can't load replacement texture for material \"{0}\": {1}", referenceMaterialName, materialTexturePath));
 				}
 			}
 		}
