@@ -10,14 +10,14 @@ namespace DRARITEC.Unity
         /// </summary>
         public static T InstantiatePrefab<T>(this T prefab) where T : Component
         {
-            var instance = (T)Object.Instantiate(prefab);
+            var instance = Object.Instantiate(prefab);
             instance.name = prefab.name;
             return instance;
         }
 
         public static GameObject InstantiatePrefab(this GameObject prefab)
         {
-            var instance = (GameObject)Object.Instantiate(prefab);
+            var instance = Object.Instantiate(prefab);
             instance.name = prefab.name;
             return instance;
         }
