@@ -121,8 +121,7 @@ namespace DRARITEC.CameraTools
         static Quaternion FixUpVector(Quaternion quat)
         {
             Vector3 normal = quat * Vector3.forward;
-            Quaternion rot = Quaternion.LookRotation(normal, Vector3.up);
-            return rot;
+            return Quaternion.LookRotation(normal, Vector3.up);
         }
 
         Quaternion FixPitch(Quaternion quat)

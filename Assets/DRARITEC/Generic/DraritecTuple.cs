@@ -51,13 +51,11 @@ namespace DRARITEC.Generic
     {
         public static DraritecTuple<T1, T2> New<T1, T2>(T1 item1, T2 item2)
         {
-            DraritecTuple<T1, T2> tuple = new DraritecTuple<T1, T2>(item1, item2);
-            return tuple;
+            return new DraritecTuple<T1, T2>(item1, item2);
         }
         public static DraritecTuple<T1, T2, T3> New<T1, T2, T3>(T1 item1, T2 item2, T3 item3)
         {
-            DraritecTuple<T1, T2, T3> tuple = new DraritecTuple<T1, T2, T3>(item1, item2, item3);
-            return tuple;
+            return new DraritecTuple<T1, T2, T3>(item1, item2, item3);
         }
     }
 }

@@ -212,9 +212,7 @@ namespace DRARITEC.Multiresolution
 			// Falls back to the first override's ManualHeight when nothing matches. Requires Init
 			// with data and at least one ManualHeightOverrides entry, otherwise this throws.
 			DraritecTuple<int, int> screenSize = MultiresolutionManager.GetScreenSize();
-			int first = screenSize.First;
-			int second = screenSize.Second;
-			int overrideIndex = MultiresolutionData.ManualHeightOverride.FindOverrideIndex(this._data.ManualHeightOverrides, first, second);
+			int overrideIndex = MultiresolutionData.ManualHeightOverride.FindOverrideIndex(this._data.ManualHeightOverrides, screenSize.First, screenSize.Second);
 			if (overrideIndex != -1)
 				return this._data.ManualHeightOverrides[overrideIndex].ManualHeight;
 			else

@@ -38,9 +38,7 @@ namespace DRARITEC.Crafties.CloudSave
             }
 
             prefs.IntDictionary.Add("SaveDate", PlayerPrefs.GetInt("SaveDate"));
-            var data = BinarySerializeObject(prefs);
-
-            return data;
+            return BinarySerializeObject(prefs);
         }
 
         public static CloudSavePrefs PrepareDataToLoad(byte[] data)

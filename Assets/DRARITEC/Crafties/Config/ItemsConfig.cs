@@ -39,8 +39,7 @@ namespace DRARITEC.Crafties.Config
             if(null == _mainConfig)
                 Load();
             ItemInfo itemInfo;
-            bool findObject = _mainConfig.ItemInfos.TryGetValue(itemId, out itemInfo);
-            if (!findObject)
+            if (!_mainConfig.ItemInfos.TryGetValue(itemId, out itemInfo))
             {
                 Debug.LogError("Can't find info for object \"" + itemId + "\"");
                 // Unknown ids log an error and get a default info, not null.

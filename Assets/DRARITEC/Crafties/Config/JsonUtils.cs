@@ -19,8 +19,7 @@ namespace DRARITEC.Crafties.Config
                 ContractResolver = contractResolver
             };
 
-            string result = JsonConvert.SerializeObject(input, Formatting.Indented, settings);
-            return result;
+            return JsonConvert.SerializeObject(input, Formatting.Indented, settings);
         }
 
         public static T GetObjectFromJson<T>(String input, TypeNameHandling typeNameHandling = TypeNameHandling.All,
@@ -32,8 +31,7 @@ namespace DRARITEC.Crafties.Config
                 ContractResolver = contractResolver
             };
 
-            T inputObject = JsonConvert.DeserializeObject<T>(input, settings);
-            return inputObject;
+            return JsonConvert.DeserializeObject<T>(input, settings);
         }
     }
 }
