@@ -178,18 +178,18 @@ namespace DRARITEC.Multiresolution
 			// SD=768 and HD=1536, a height of 640 picks SD, while 1080 and 2048 both pick HD.
 			// Returns null when Resolutions is empty.
 			DraritecTuple<int, int> screenSize = MultiresolutionManager.GetScreenSize();
-			int second = screenSize.Second;
-			string str = null;
+			int screenHeight = screenSize.Second;
+			string resolutionName = null;
 			if (_data != null && _data.Resolutions != null)
 			{
 				foreach (MultiresolutionData.ResolutionData resolution in this._data.Resolutions)
 				{
-					str = resolution.Name;
-					if (second <= resolution.MaximumHeight)
+					resolutionName = resolution.Name;
+					if (screenHeight <= resolution.MaximumHeight)
 						break;
 				}
 			}
-			return str;
+			return resolutionName;
 		}
 
 		/// <summary>
