@@ -227,8 +227,8 @@ namespace DRARITEC.Multiresolution
 			// FindObjectsOfTypeAll also returns loaded assets that are not in the scene, so
 			// atlases on prefabs are updated as well.
 			UIAtlas[] atlases = Resources.FindObjectsOfTypeAll(typeof(UIAtlas)) as UIAtlas[];
-			foreach (UIAtlas UIAtlas in atlases)
-				UIAtlas.ForceUpdateMultiresolution();
+			foreach (UIAtlas atlas in atlases)
+				atlas.ForceUpdateMultiresolution();
 		}
 
 		/// <summary>
