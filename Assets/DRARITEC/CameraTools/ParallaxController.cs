@@ -58,7 +58,7 @@ namespace DRARITEC.CameraTools
 
         public void LateUpdate()
         {
-            Quaternion attitude = GetFilteredAttitude();
+            Quaternion attitude = GetGyroAttitude();
             // The gyro can report an all-zero quaternion before it has data. The dot product is
             // zero in that case, so initialisation waits for a real reading.
             if (!_inited && Quaternion.Dot(attitude, attitude) > 0)
@@ -149,7 +149,7 @@ namespace DRARITEC.CameraTools
             return Quaternion.FromToRotation(orgForward, newForward);
         }
 
-        Quaternion GetFilteredAttitude()
+        Quaternion GetGyroAttitude()
         {
             return ConvertRotation(Input.gyro.attitude);
         }
