@@ -90,11 +90,7 @@ namespace DRARITEC.Crafties.UI
 				// With nothing to wish for, the character is looked at again a second later.
 				yield return new WaitForSeconds(data != null ? data.AppearDelay : 1f);
 				// What it asks for may have gone during the delay (eaten, destroyed): it is not shown then.
-				if (data != null)
-				{
-					data.UpdateData();
-				}
-				if (data != null && character != null && data.AtLeastOneRequiredObjectExists && data.AtLeastOneRequiredInstrumentExists)
+				if (data != null && character != null && RequirementsPresent(data))
 				{
 					hint.Data = data;
 					hint.Id = data.Id;
@@ -126,8 +122,7 @@ namespace DRARITEC.Crafties.UI
 				.Where(d => string.IsNullOrEmpty(d.PermanentOwnerName) || d.PermanentOwnerName == "None" || d.PermanentOwnerName == character.name)
 				.Where(d => Intencity(d, scene) > 0)
 				.ToList();
-			candidates.ForEach(d => d.UpdateData());
-			candidates = candidates.Where(d => d.AtLeastOneRequiredObjectExists && d.AtLeastOneRequiredInstrumentExists).ToList();
+			candidates = candidates.Where(RequirementsPresent).ToList();
 
 			var roll = UnityEngine.Random.Range(0f, candidates.Sum(d => Intencity(d, scene)));
 			foreach (var data in candidates)
@@ -139,6 +134,15 @@ namespace DRARITEC.Crafties.UI
 				}
 			}
 			return candidates.LastOrDefault();
+		}
+
+		/// <summary>
+		/// Looks again at the location: whether the hint's required objects and instruments are there.
+		/// </summary>
+		private static bool RequirementsPresent(HintData data)
+		{
+			data.UpdateData();
+			return data.AtLeastOneRequiredObjectExists && data.AtLeastOneRequiredInstrumentExists;
 		}
 
 		private static float Intencity(HintData data, string scene)
